@@ -1,0 +1,9 @@
+/// <summary>
+/// Adds nothing to CardLoadoutPanel.
+/// </summary>
+public class AirCardLoadoutPanel : CardLoadoutPanel
+{
+    public AirCardLoadoutPanel()
+    {
+    }
+}

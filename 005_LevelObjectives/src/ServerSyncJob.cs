@@ -1,0 +1,168 @@
+using System.Collections;
+using System.Diagnostics;
+using SelnoRelClient.Ribbit.LoadBalancing;
+using System;
+using SelnoRelClient;
+using UnityEngine;
+using Debug = UnityEngine.Debug;
+
+/// <summary>
+/// Start-up coroutine that refreshes the static cache, falls back to fetching the server list, and
+/// waits out maintenance or offline errors before reporting a result.
+/// </summary>
+public class ServerSyncJob
+{
+    public enum eResult
+    {
+        CompletedNoChanges,
+        CompletedCacheChanged,
+        Failed,
+    }
+
+    /// <summary>
+    /// progressCallback receives elapsed time as a fraction of the spool retry time, 0 to 1.
+    /// </summary>
+    public static IEnumerator Job(Action<float> progressCallback, Action<eResult> onResultCallback, bool debug = false)
+    {
+        if (debug)
+            Debug.LogWarning("Performing sync manual download");
+
+        var watchdog = new Stopwatch();
+        watchdog.Start();
+
+        // Functor for detecting timeout
+        Func<bool> hasTimedOut = () =>
+        {
+            var elapsed = (float) watchdog.Elapsed.TotalSeconds;
+            var retryTime = (float) SelnoRelWWWSpool.RetryTime;
+            // For example 3 seconds into a 10 second retry time reports 0.3; the same watchdog
+            // covers every wait, so later waits start with less time left.
+            progressCallback(Mathf.Clamp01(elapsed / retryTime));
+            return elapsed >= retryTime;
+        };
+
+        var hasPerformedValidation = false;
+        SelnoRelError updateCacheError = null;
+        var updateCacheForced = false;
+
+        // Only the fact that validation ran is recorded; the valid flag is not read.
+        UpdateCacheJob.Complete complete = valid => { hasPerformedValidation = true; };
+        SingletonMonoBehaviour<ValteriaStaticCacheMgr>.Instance.UpdateCache(complete);
+
+        // Wait for the cache update to finish
+        while (!hasPerformedValidation)
+        {
+            if (hasTimedOut())
+            {
+                Debug.LogError("Update Cache Forced : Performing Ribbit Stuff");
+                // The error is only set by a timeout here, so the server list fetch runs only
+                // after a cache timeout.
+                if (updateCacheError == null)
+                {
+                    updateCacheError = new SelnoRelError();
+                    updateCacheError.message = "Request timed out";
+                }
+                break;
+            }
+
+            yield return null;
+        }
+
+        if (updateCacheError != null)
+        {
+            var hasReceivedServerList = false;
+
+            // Perform our Get Server List
+            var getServerList = new GetServerList();
+            getServerList.selnorelRequestCompleteCallback = 
+                (_request) => { hasReceivedServerList = true; };
+            ((BasicSelnoRelter) SelnoRelterManager.Instance.GetSelnoRelter(null)).Send(getServerList);
+
+            // SelnoRel is now attempting to retrieve the server list. Keep the player waiting while we do this
+            while (!hasReceivedServerList)
+            {
+                if (hasTimedOut())
+                {
+                    Debug.LogError("Update Cache Forced : Performing Ribbit Stuff");
+                    if (updateCacheError == null)
+                    {
+                        updateCacheError = new SelnoRelError();
+                        updateCacheError.message = "Request timed out";
+                    }
+                    break;
+                }
+
+                yield return null;
+            }
+        }
+
+        // Check if the server is in maintenance. We'll wait until the server is finished 
+        // performing maintenance in the background, detect this and resend this request
+        if (SelnoRelWWWSpool.CurrentMaintenanceStatus == SelnoRelWWWSpool.eMaintenanceStatus.Maintenance)
+        {
+            // Our game server is in maintenance. We need to wait
+            var retryJob = false;
+            // Maintenance waits are capped at 30 seconds from this point.
+            var startMaintenance = DateTime.UtcNow;
+
+            UISingletonScreen<Message>.Instance.DisplaySimpleLabelButtonMessage(string.Empty,
+                SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.MaintenanceActiveMessage),
+                SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Retry),
+                () => { retryJob = true; },
+                null,
+                false
+            );
+
+            while (retryJob == false) {
+                var timeDelta = DateTime.UtcNow - startMaintenance;
+
+                var isTimeout = timeDelta.TotalSeconds > 30;
+                // On timeout or when maintenance ends the message is dismissed as if tapped, which
+                // sets retryJob and leaves the loop.
+                if (isTimeout || SelnoRelWWWSpool.CurrentMaintenanceStatus != SelnoRelWWWSpool.eMaintenanceStatus.Maintenance)
+                {
+                    // This means we've successfully gotten the maintenance off. We can resend our job
+                    UISingletonScreen<Message>.Instance.OnTickPressed();
+                }
+
+                yield return null;
+            }
+
+            // Retry and Cancel will re-enter the same state. 
+            onResultCallback(eResult.Failed);
+        }
+        else
+        {
+            // In debug runs the error is only logged and the job goes on to report completion.
+            if (debug && updateCacheError != null)
+            {
+                Debug.LogError("Error: " + updateCacheError.message);
+            }
+            else if (updateCacheError != null)
+            {
+                Debug.LogError(" Error - " + updateCacheError.message);
+
+                var hasSystemMessageBeenDisplayed = false;
+                UISingletonScreen<Message>.Instance.DisplaySimpleLabelButtonMessage(
+                    SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.OfflineMsgTitle), 
+                    SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.OfflineMsgBody), 
+                    SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Retry), 
+                    () => { hasSystemMessageBeenDisplayed = true; },
+                    null,
+                    false
+                );
+
+                // Waits until the player taps Retry on the offline message before reporting
+                // failure.
+                while (!hasSystemMessageBeenDisplayed)
+                    yield return null;
+
+                onResultCallback(eResult.Failed);
+                yield break;
+            }
+
+            // updateCacheForced is never set in this method, so this reports CompletedNoChanges.
+            onResultCallback(updateCacheForced ? eResult.CompletedCacheChanged : eResult.CompletedNoChanges);
+        }
+    }
+}

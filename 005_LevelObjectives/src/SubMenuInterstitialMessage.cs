@@ -1,0 +1,12 @@
+public class SubMenuInterstitialMessage : global::InterstitalMessage
+{
+	/// <summary>
+	/// Public name of the interstitial message space.
+	/// </summary>
+	public const string MESSAGE_SPACE_NAME = "SubMenuInterstitials";
+
+	public static void CreateMessage()
+	{
+		global::SingletonMonoBehaviour<global::MessageScreens.MessageManager>.Instance.CreateMessage(global::jf.axu(375681439));
+	}
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Lazily created logger that sends to Unity's logger by default; the handler can be replaced.
+/// </summary>
+public class TrackLogger
+{
+    private static TrackLogger m_Instance;
+    public bool IsDebugEnabled = true;
+
+    public TrackLogger()
+    {
+        this.Logger = Debug.unityLogger;
+    }
+
+    public static TrackLogger Instance
+    {
+        get
+        {
+            // Not thread safe; creation is expected on the main thread.
+            if (TrackLogger.m_Instance == null)
+                TrackLogger.m_Instance = new TrackLogger();
+            return TrackLogger.m_Instance;
+        }
+    }
+
+    public ILogHandler Logger { get; set; }
+
+    /// <summary>
+    /// The message is passed as the format string, so braces in it are read as format items.
+    /// </summary>
+    public void Log(string message) => this.Logger.LogFormat(LogType.Log, null, message);
+
+    public void LogWarning(string message) => this.Logger.LogFormat(LogType.Warning, null, message);
+
+    public void LogError(string message) => this.Logger.LogFormat(LogType.Error, null, message);
+
+    public void Log(string message, Object context)
+    {
+        this.Logger.LogFormat(LogType.Log, context, message);
+    }
+
+    public void LogWarning(string message, Object context)
+    {
+        this.Logger.LogFormat(LogType.Warning, context, message);
+    }
+
+    public void LogError(string message, Object context)
+    {
+        this.Logger.LogFormat(LogType.Error, context, message);
+    }
+}

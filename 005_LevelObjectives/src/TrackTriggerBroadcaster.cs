@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Track trigger broadcaster.
+/// </summary>
+public class TrackTriggerBroadcaster : MonoBehaviour {
+	
+	
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+[CreateAssetMenu(menuName = "QPS/Stepped Transfer")]
+public class qpsSteppedTransfer : qpsLinearTransfer { }
