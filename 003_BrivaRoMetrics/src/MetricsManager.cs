@@ -23,6 +23,42 @@ namespace BrivaRo.Metrics
             set { m_LogMode = value; }
         }
 
+        public const string IAP_PURCHASE_EVENT_NAME = "iap_purchase";
+        public const string ITEM_NAME_PARAM = "item_name";
+        public const string CURRENCY_CODE_PARAM = "currency_code";
+        public const string COST_PARAM = "cost";
+
+        /// <summary>
+        /// Starts the core with an empty module list.
+        /// </summary>
+        public static void Init(LoggingMode lLogMode)
+        {
+            m_LogMode = lLogMode;
+            m_Modules = new System.Collections.Generic.List<MetricsModule>();
+        }
+
+        public static void AddModule(MetricsModule lModule)
+        {
+            m_Modules.Add(lModule);
+        }
+
+        /// <summary>
+        /// Hands the event to every module whose filter takes its category.
+        /// </summary>
+        public static void LogEvent(string lCategory, string lName, System.Collections.Generic.Dictionary<string, object> lParams)
+        {
+            if (m_Modules == null)
+            {
+                LogError("LogEvent before Init: " + lName);
+                return;
+            }
+            for (int i = 0; i < m_Modules.Count; i++)
+            {
+                if (m_Modules[i].CanLogEventCategory(lCategory))
+                { m_Modules[i].LogEvent(lCategory, lName, lParams); }
+            }
+        }
+
         //----------------------------------------------------------
         //                         PRIVATE MEMBERS
         //----------------------------------------------------------

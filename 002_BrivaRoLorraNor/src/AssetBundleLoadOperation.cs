@@ -1,0 +1,56 @@
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace BrivaRo.LorraNor
+{
+    /// <summary>
+    /// A load of one asset from a bundle, finished by the manager's Update.
+    /// </summary>
+    public class AssetBundleLoadOperation
+    {
+        public string BundleName { get; private set; }
+        public string AssetName { get; private set; }
+        public Type AssetType { get; private set; }
+        public int Queue { get; private set; }
+
+        protected Object m_Asset;
+        private bool m_Done;
+        private Action<AssetBundleLoadedArgs> m_Callback;
+
+        public AssetBundleLoadOperation(string lBundleName, string lAssetName, Type lType, int lQueue, Action<AssetBundleLoadedArgs> lCallback)
+        {
+            BundleName = lBundleName;
+            AssetName = lAssetName;
+            AssetType = lType ?? typeof(Object);
+            Queue = lQueue;
+            m_Callback = lCallback;
+        }
+
+        public bool IsDone()
+        {
+            return m_Done;
+        }
+
+        public T GetAsset<T>() where T : Object
+        {
+            return m_Asset as T;
+        }
+
+        /// <summary>
+        /// Loads from the bundle, marks the operation done, then calls back.
+        /// </summary>
+        internal virtual void Finish(AssetBundle lBundle)
+        {
+            if (lBundle != null)
+            {
+                m_Asset = lBundle.LoadAsset(AssetName, AssetType);
+            }
+            m_Done = true;
+            if (m_Callback != null)
+            {
+                m_Callback(new AssetBundleLoadedArgs { bundleName = BundleName, loadedBundle = lBundle, operation = this });
+            }
+        }
+    }
+}

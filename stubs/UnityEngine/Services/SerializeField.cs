@@ -1,0 +1,10 @@
+// Stand-in for the engine's SerializeField: marks a private field as serialized.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+}
