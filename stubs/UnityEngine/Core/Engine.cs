@@ -18,7 +18,7 @@ namespace UnityEngine
         static List<Coroutine> s_Coroutines = new List<Coroutine>();
         static List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
-        static Dictionary<string, MethodInfo> s_MethodCache = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string, int), MethodInfo> s_MethodCache = new Dictionary<(Type, string, int), MethodInfo>();
         static int s_Phase;
 
         /// <summary>Game time that one frame advances, in seconds.</summary>
@@ -413,7 +413,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
-            string key = type.FullName + ":" + name + ":" + args;
+            (Type, string, int) key = (type, name, args);
             MethodInfo found;
             if (s_MethodCache.TryGetValue(key, out found))
             {
