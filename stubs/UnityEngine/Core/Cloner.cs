@@ -151,6 +151,47 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Calls OnAfterDeserialize on the object and the serialized objects inside it, innermost first, as a load does.</summary>
+        internal static void AfterDeserialize(object target)
+        {
+            AfterDeserialize(target, 0);
+        }
+
+        static void AfterDeserialize(object target, int depth)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                object v = f.GetValue(target);
+                if (v == null || v is Object || IsPlainValue(v.GetType()))
+                {
+                    continue;
+                }
+                if (v is IList)
+                {
+                    foreach (object item in (IList)v)
+                    {
+                        if (item != null && !(item is Object) && !IsPlainValue(item.GetType()))
+                        {
+                            AfterDeserialize(item, depth + 1);
+                        }
+                    }
+                }
+                else if (!v.GetType().IsValueType)
+                {
+                    AfterDeserialize(v, depth + 1);
+                }
+            }
+            ISerializationCallbackReceiver receiver = target as ISerializationCallbackReceiver;
+            if (receiver != null)
+            {
+                receiver.OnAfterDeserialize();
+            }
+        }
+
         // ---- Instantiate ----
 
         internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
@@ -169,6 +210,7 @@ namespace UnityEngine
                 Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
                 copy.name = original.name + "(Clone)";
                 CopyFields(original, copy, new Dictionary<object, object>());
+                AfterDeserialize(copy);
                 if (copy is ScriptableObject)
                 {
                     Engine.CallMessage(copy, "Awake", null);
@@ -185,6 +227,7 @@ namespace UnityEngine
                 if (pair.Key is Component && !(pair.Key is Transform))
                 {
                     CopyFields(pair.Key, pair.Value, map);
+                    AfterDeserialize(pair.Value);
                     Behaviour b = pair.Key as Behaviour;
                     if (b != null)
                     {

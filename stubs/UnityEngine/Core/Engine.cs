@@ -252,6 +252,17 @@ namespace UnityEngine
             s_Loading = false;
             foreach (GameObject go in s_GameObjects.ToArray())
             {
+                if (go.m_Destroyed || go.m_IsPrefab)
+                {
+                    continue;
+                }
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    Cloner.AfterDeserialize(c);
+                }
+            }
+            foreach (GameObject go in s_GameObjects.ToArray())
+            {
                 if (go.m_Destroyed || go.m_IsPrefab || !go.activeInHierarchy)
                 {
                     continue;
