@@ -1,0 +1,2 @@
+// Stand-in for Curvy's CurvySplineEventHandler: the handler of CurvySplineBase.OnRefresh.
+public delegate void CurvySplineEventHandler(CurvySplineBase sender);

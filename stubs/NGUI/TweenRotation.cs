@@ -1,0 +1,28 @@
+// Stand-in for NGUI's TweenRotation: tweens the object's local rotation between two sets of Euler angles.
+using UnityEngine;
+
+public class TweenRotation : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+	public bool quaternionLerp = false;
+
+	Transform mTrans;
+
+	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+
+	public Quaternion value { get { return cachedTransform.localRotation; } set { cachedTransform.localRotation = value; } }
+
+	protected override void OnUpdate (float factor, bool isFinished)
+	{
+		value = quaternionLerp ? Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor) :
+			Quaternion.Euler(new Vector3(
+			Mathf.Lerp(from.x, to.x, factor),
+			Mathf.Lerp(from.y, to.y, factor),
+			Mathf.Lerp(from.z, to.z, factor)));
+	}
+
+	public override void SetStartToCurrentValue () { from = value.eulerAngles; }
+
+	public override void SetEndToCurrentValue () { to = value.eulerAngles; }
+}
