@@ -131,7 +131,7 @@ public class AudioPoolManager : SingletonMonoBehaviour<AudioPoolManager>
         return PlayClip(lPoolClip.m_Clip, lPoolClip.m_Volume, lPoolClip.m_Pitch, lPoolClip.m_Loop, lAudioSource);
     }
 
-    public AudioSource PlayClip(AudioClip lClip, float lVolume, float lPitch, bool lLoop, AudioSource lAudioSource)
+    public AudioSource PlayClip(AudioClip lClip, float lVolume, float lPitch, bool lLoop, AudioSource lAudioSource = null)
     {
         if (lAudioSource == null)
         {

@@ -15,6 +15,10 @@ namespace BrivaRo.LorraNor
         public int Queue { get; private set; }
 
         protected Object m_Asset;
+        /// <summary>
+        /// What the load found, once done: empty when the bundle or the asset is missing.
+        /// </summary>
+        public Object[] loadedAssets = new Object[0];
         private bool m_Done;
         private Action<AssetBundleLoadedArgs> m_Callback;
 
@@ -38,14 +42,39 @@ namespace BrivaRo.LorraNor
         }
 
         /// <summary>
+        /// Why the load found nothing, once done; null when it found what it was asked for.
+        /// </summary>
+        public string Error { get; protected set; }
+
+        /// <summary>
         /// Loads from the bundle, marks the operation done, then calls back.
         /// </summary>
         internal virtual void Finish(AssetBundle lBundle)
         {
-            if (lBundle != null)
+            if (lBundle == null)
+            {
+                Error = "No bundle named " + BundleName;
+            }
+            else
             {
                 m_Asset = lBundle.LoadAsset(AssetName, AssetType);
+                if (m_Asset != null)
+                {
+                    loadedAssets = new Object[] { m_Asset };
+                }
+                else
+                {
+                    Error = "No " + AssetType.Name + " named " + AssetName + " in bundle " + BundleName;
+                }
             }
+            Complete(lBundle);
+        }
+
+        /// <summary>
+        /// Marks the operation done and calls back.
+        /// </summary>
+        protected void Complete(AssetBundle lBundle)
+        {
             m_Done = true;
             if (m_Callback != null)
             {

@@ -10,5 +10,26 @@ namespace BrivaRo.LorraNor
         public string bundleName;
         public AssetBundle loadedBundle;
         public AssetBundleLoadOperation operation;
+
+        /// <summary>
+        /// The load has finished, found or not.
+        /// </summary>
+        public bool IsLoaded
+        {
+            get { return operation != null && operation.IsDone(); }
+        }
+
+        /// <summary>
+        /// The bundle opened and the load found what it was asked for.
+        /// </summary>
+        public bool IsSuccess
+        {
+            get { return IsLoaded && loadedBundle != null && operation.Error == null; }
+        }
+
+        public string Error
+        {
+            get { return operation != null ? operation.Error : null; }
+        }
     }
 }

@@ -128,7 +128,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 
             // The current behaviour adds its bend weighted by progress, and the outgoing one adds
             // the remainder, so the two weights always sum to 1.
-            m_CurrentBehaviour.ApplyToCurvedWorld (CurvedWorldController,m_lastTransitionTime); 
+            m_CurrentBehaviour.DoCurvedWorld (CurvedWorldController,m_lastTransitionTime); 
 
 
             if (InTransition)
@@ -137,7 +137,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
                 // cameras.
                 lastBehaviour.InternalUpdate();
                 lastBehaviour.InterpolateUpdateResults();
-                lastBehaviour.ApplyToCurvedWorld(CurvedWorldController,1.0f - m_lastTransitionTime);
+                lastBehaviour.DoCurvedWorld(CurvedWorldController,1.0f - m_lastTransitionTime);
 
                 // Transition time and factor is used to control the transition between cameras so really long transitions can be effected, like from the helicopter section to release.
                 time += Time.deltaTime;
@@ -256,7 +256,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
             {
                 m_lastTransitionTime = 1.0f;
                 // The full bend is applied at once because no blend will run.
-                m_CurrentBehaviour.ApplyToCurvedWorld (CurvedWorldController,1.0f);
+                m_CurrentBehaviour.DoCurvedWorld (CurvedWorldController,1.0f);
             }
 
             // Finally evaluate the time between both current and suspended behaviour modes

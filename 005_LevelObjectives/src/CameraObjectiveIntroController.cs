@@ -73,7 +73,7 @@ public class CameraObjectiveIntroController : SingletonMonoBehaviour<CameraObjec
 
                 var touchPress = new TouchPressHandler();
                 // Releasing a touch skips just this camera.
-                TouchPressHandler.TouchReleased onReleased = (TouchPressHandler.TouchReleased releaseArg) => skippedCurrent = true;
+                TouchPressHandler.TouchReleased onReleased = (sender, timeHeld, distMoved) => skippedCurrent = true;
                 touchPress.OnTouchReleased += onReleased;
 
                 while (waitTime > 0f)
@@ -139,7 +139,7 @@ public class CameraObjectiveIntroController : SingletonMonoBehaviour<CameraObjec
         for (int i = 0; i < objectives.Count; i++)
         {
             var cameras = objectives[i].Definition.IntroCameras;
-            for (int c = 0; c < cameras.Count; c++)
+            for (int c = 0; c < cameras.Length; c++)
             {
                 var camInfo = cameras[c];
                 var ctov = SingletonMonoBehaviour<CameraTrackObjectMgr>.Instance.FindCamera(camInfo.CameraIdentifier);

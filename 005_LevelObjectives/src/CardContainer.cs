@@ -529,7 +529,7 @@ public class CardContainer : MonoBehaviour {
         if (level <= SingletonMonoBehaviour<CardManager>.Instance.GetMaxUpgradeLevel(m_CardDefinition))
         {
             var levelInfo = SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(m_CardDefinition.TrickRarity, level);
-            return StoreManager.gmc().StoreFrontCollection.GetStoreItem(levelInfo.NextUpgradeCostStoreId);
+            return StoreManager.instance.StoreFrontCollection.GetStoreItem(levelInfo.NextUpgradeCostStoreId);
         }
         return null;
     }

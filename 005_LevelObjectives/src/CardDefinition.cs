@@ -101,7 +101,7 @@ public class CardDefinition : ScriptableObject, ValidationUtility.IValidatable
 		}
 
 		// Get the item from the store
-		SelnoRelClient.Store.Core.StoreItem item = StoreManager.gmc().StoreFrontCollection.GetStoreItem(StoreID);
+		SelnoRelClient.Store.Core.StoreItem item = StoreManager.instance.StoreFrontCollection.GetStoreItem(StoreID);
 		if (item != null)
 		{
 			// This throws if the store item has no reward packages.

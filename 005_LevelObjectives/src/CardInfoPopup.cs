@@ -53,8 +53,8 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
     [SerializeField] Transform m_TrickCardPosition;
     [SerializeField] float m_TrickCardScale = 1.0f;
 
-    [SerializeField] FFSoundMarker m_UpgradeSfx;
-    [SerializeField] FFSoundMarker m_XPLevelIncreasedAudio;
+    [SerializeField] FFPooledAudio.FFSoundMarker m_UpgradeSfx;
+    [SerializeField] FFPooledAudio.FFSoundMarker m_XPLevelIncreasedAudio;
     [SerializeField] int m_MaximumSegments = 24;
     [SerializeField] string m_SegmentPrefix;
     [SerializeField] string m_CenterGemPrefix;
@@ -104,7 +104,7 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
         // The kudos value read here is not used further; the kudos label is overwritten again by
         // UpdateKudosInfo for signature cards.
         var kulevelinfo = SingletonMonoBehaviour<CardManager>.Instance.GetKudosUpgradeInfo(m_TrickCardDefinition.TrickRarity, UpgradeLevel);
-        float kudos = kulevelinfo.Value;
+        float kudos = kulevelinfo.Value.KudosPerSecond;
         if (a_TrickCard.TrickData.Type == TrickData.TrickType.Air)
         {
             m_KudosLabel.text = a_TrickCard.GetAerialSignatureKudos().ToString();
@@ -327,7 +327,7 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
         if (UpgradeLevel <= SingletonMonoBehaviour<CardManager>.Instance.GetMaxUpgradeLevel(m_TrickCardDefinition))
         {
             var cls = SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(m_TrickCardDefinition.TrickRarity, UpgradeLevel);
-            return StoreManager.Instance.StoreFrontCollection.GetStoreItem(cls.NextUpgradeCostStoreId);
+            return StoreManager.instance.StoreFrontCollection.GetStoreItem(cls.NextUpgradeCostStoreId);
         }
         else
         {
@@ -351,8 +351,8 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
             return;
         }
 
-        StoreManager.Instance.Purchase(null, item,
-            (itr, itm)
+        StoreManager.instance.PurchaseAtUITransform(null, item,
+            itm
             =>
             {
                 Debug.Log("Purchased Success, Do Transaction ...");

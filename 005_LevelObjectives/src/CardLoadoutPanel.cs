@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Fan.UI;
-using FancyDebugger;
-using Fan.Audio;
 
 /// <summary>
 /// Base panel for one loadout mode (air or grind). It lists inventory cards in a scroll view, shows
@@ -169,7 +166,7 @@ public abstract class CardLoadoutPanel : MainMenuPanelController {
 		// Inventory changes are only queued here. A card unlock rebuilds both the loadout and the
 		// scroll view.
 		SingletonMonoBehaviour<CardManager>.Instance.OnCardInventoryChanged += OnCardItemAdd;
-		UISingletonScreen<LevelUpPopup>.Instance.OnCardUnlocked += InitializeTables;
+		UISingletonScreen<LevelUpPopup>.Instance.OnCardUnlocked += (card, quantity) => InitializeTables();
 
 		// Update any new notifications
 		InvokeRepeating("UpdateNotifications", 0f, 1f);
@@ -188,7 +185,7 @@ public abstract class CardLoadoutPanel : MainMenuPanelController {
 	void UpdateNotifications() {
 		// This is deferred. Each Count() below re-runs the filter against the card manager's
 		// current state.
-		var pendingNotificationCards = SingletonMonoBehaviour<CardManager>.Instance.GetCardDefs().Where(card => SingletonMonoBehaviour<CardManager>.Instance.IsUpgradePending(card));
+		var pendingNotificationCards = SingletonMonoBehaviour<CardManager>.Instance.GetAllCards().Where(card => SingletonMonoBehaviour<CardManager>.Instance.IsUpgradePending(card));
 		
 		if (m_Mode == eMode.Air) {
 			SingletonMonoBehaviour<MainMenuNavBar>.Instance.LoadoutBadgeAirCount = pendingNotificationCards.Where(card => {
@@ -577,7 +574,7 @@ public abstract class CardLoadoutPanel : MainMenuPanelController {
 
 		// If the selected card sits in a slot, the tapped card takes that slot. Otherwise the
 		// selected card goes into the tapped card's slot.
-		if( otherSlot != CardLoadoutController.LoadoutSlot.Inventory ) {
+		if( otherSlot != CardLoadoutController.LoadoutSlot.None ) {
 			SingletonMonoBehaviour<CardLoadoutController>.Instance.AssignTrickCardToLoadoutSlot( dst.CardDefinition, otherSlot );
 		}
 		else {

@@ -12,6 +12,11 @@ using UnityEngine.Serialization;
 
 public class CardManager : SingletonMonoBehaviour<CardManager>
 {
+	/// <summary>
+	/// Name of the card a ticket reward adds to the inventory.
+	/// </summary>
+	public static readonly string TicketCardName = jf.axu(375761413);
+
 	public event Action OnInitialised;
 
 	public event CardManager.CardInventoryChanged OnCardInventoryChanged;
@@ -649,7 +654,7 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 				}
 			}
 		}
-		StoreItem storeItem = StoreManager.gmc().StoreFrontCollection.GetStoreItem(card.StoreID);
+		StoreItem storeItem = StoreManager.instance.StoreFrontCollection.GetStoreItem(card.StoreID);
 		return storeItem != null && SingletonMonoBehaviour<User>.Instance.CheckPurchase(storeItem.ItemId) == result;
 	}
 
@@ -787,6 +792,26 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 		return null;
 	}
 
+	/// <summary>
+	/// Refused, returning false, when the card is not in the inventory or the level is outside 0
+	/// to the rarity's maximum. Otherwise the level is saved and OnCardUpgraded fires.
+	/// </summary>
+	public bool TrySetCardInventoryUpgradeLevel(TrickCardDefinition card, int upgradeLevel)
+	{
+		CardManager.CardInventory equippedCardInventory = this.GetEquippedCardInventory(card);
+		if (equippedCardInventory == null || upgradeLevel < 0 || upgradeLevel > this.GetMaxUpgradeLevel(card))
+		{
+			return false;
+		}
+		equippedCardInventory.UpgradeLevel = upgradeLevel;
+		this.SaveInventory();
+		if (this.OnCardUpgraded != null)
+		{
+			this.OnCardUpgraded(card);
+		}
+		return true;
+	}
+
 	public int InventoryUpgradeLevel(CardDefinition card)
 	{
 		CardManager.CardInventory equippedCardInventory = this.GetEquippedCardInventory(card);
@@ -850,7 +875,7 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 		{
 		case CardDefinition.CardCategory.Board:
 		{
-			StoreItem storeItem = StoreManager.gmc().StoreFrontCollection.GetStoreItem(card.StoreID);
+			StoreItem storeItem = StoreManager.instance.StoreFrontCollection.GetStoreItem(card.StoreID);
 			if (SingletonMonoBehaviour<CharacterManager>.Instance.CurrentOutfit["socket_hipL"].Equals(storeItem.Name))
 			{
 				return true;
@@ -859,7 +884,7 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 		}
 		case CardDefinition.CardCategory.Character:
 		{
-			StoreItem storeItem2 = StoreManager.gmc().StoreFrontCollection.GetStoreItem(card.StoreID);
+			StoreItem storeItem2 = StoreManager.instance.StoreFrontCollection.GetStoreItem(card.StoreID);
 			if (SingletonMonoBehaviour<CharacterManager>.Instance.CurrentOutfit["character"].Equals(storeItem2.Name))
 			{
 				return true;

@@ -40,14 +40,14 @@ public class CardManagerDataClient : ScriptableObject, ValidationUtility.IValida
     /// pooled card missing from CardDefinitions is dropped.
     /// </summary>
     public CardDefinition[] GetCardsUnlockedUptoXPLevel(int level) {
-        var unlockedCards = from x in XPCardPools where x.starting_at_xp_level <= level from c in x.CardPool.CardDefinitions select c;
+        var unlockedCards = from x in XPCardPools where x.MinimumXPLevel <= level from c in x.CardPool.CardDefinitions select c;
         return CardDefinitions.Where(x => unlockedCards.Contains(x)).ToArray();
     }
 
     public CardDefinition[] GetCardsUnlockedAtXPLevel(int level) {
         // Only pools starting exactly at this level count, and cards are returned in pool order,
         // so a card listed in two pools at that level appears twice.
-        return (from x in XPCardPools where x.starting_at_xp_level == level from c in x.CardPool.CardDefinitions select c).ToArray();
+        return (from x in XPCardPools where x.MinimumXPLevel == level from c in x.CardPool.CardDefinitions select c).ToArray();
     }
     #endregion
 

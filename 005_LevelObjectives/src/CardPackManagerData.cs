@@ -8,7 +8,7 @@ public class CardPackManagerData : ScriptableObject, ValidationUtility.IValidata
     /// </summary>
     public void RunValidation() {
         if (m_CardPackGenerators.Length == 0) {
-            throw new ValidationException(FSStrings.CardManagerRewardPackageEmpty);
+            throw new ValidationException(FSStrings.CardManagerRewardPackageEmpty, this);
         }
     }
     #endregion

@@ -38,7 +38,7 @@ public class CardReward : BaseObjectiveReward
         {
             // The int overload excludes the upper bound, so the index runs from 0 to Count - 1.
             int randomIndex = UnityEngine.Random.Range(0, tricks.Count);
-            CardManager.Instance.AddToInventory(tricks[randomIndex]);
+            CardManager.Instance.AddToInventory(tricks[randomIndex], true);
             return new CardDefinition[] { tricks[randomIndex] };
         }
         else

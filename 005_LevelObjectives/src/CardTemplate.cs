@@ -4,7 +4,6 @@ using SelnoRelClient.Store.Core;
 
 #if UNITY_EDITOR
 using UnityEditor;
-using Fuzz;
 using SelnoRelClient.Store;
 #endif
 
@@ -205,7 +204,7 @@ public class CardTemplate : MonoBehaviour
 
     public void Reward()
     {
-        switch (Definition.MultiCardType)
+        switch ((int)Definition.MultiCardType)
         {
             case 0: break;
             case 1: break;

@@ -1120,7 +1120,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
     {
         if (!string.IsNullOrEmpty(characterEnableName))
         {
-            var _storeFront = StoreManager.Instance.GetFront("characters");
+            var _storeFront = StoreManager.instance.GetStoreFront("characters");
 
             if (_storeFront != null && _storeFront.Items != null)
             {
@@ -1144,7 +1144,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 
     public StoreItem GetCharacterItem(string characterUnlockName)
     {
-        return StoreManager.Instance.GetStoreItem(characterUnlockName);
+        return StoreManager.instance.GetStoreItem("characters", characterUnlockName);
     }
 
     public void SetBonusCharacterUnlocked()
@@ -1192,7 +1192,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
                 continue;
             }
 
-            var _outfitStoreFront = StoreManager.Instance.GetFront(searchName);
+            var _outfitStoreFront = StoreManager.instance.GetStoreFront(searchName);
             StoreItem _item = null;
             if (_outfitStoreFront != null)
             {
@@ -1240,7 +1240,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 
     protected StoreItem[] GetRemainingTokenUnlocksOrdered()
     {
-        var _allItems = StoreManager.Instance.GetFronts();
+        var _allItems = StoreManager.instance.StoreFrontCollection.StoreFronts;
 
         var _tokenItems = _allItems.SelectMany(match => match.Items)
             .Where(match => match.ItemEnabled
@@ -1270,7 +1270,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
             if (curTokens >= reqTokens)
             {
                 var currentUnlock = _tokenList[i];
-                StoreManager.Instance.Unlock(currentUnlock);
+                StoreManager.instance.ProcessPurchasedItem(currentUnlock, true);
 
                 string message = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Toast_TokenUnlocked), SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(currentUnlock.Name));
 
@@ -1390,7 +1390,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
 
             if (User.Instance.GetSetting(characterOutfit, out itemName))
             {
-                item = StoreManager.Instance.GetStoreItem(categoryName, itemName);
+                item = StoreManager.instance.GetStoreItem(categoryName, itemName);
                 string assetString = string.Format("Outfit_{0}_{1}_{2}", m_CurrentCharacter.m_AssetName, categoryName, itemName);
                 var _assetState = AssetBundleManager.Instance.GetLoadedState(assetString);
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ValidationUtility;
+using static ValidationUtility;
 
 [RequireComponent(typeof(Collider))]
 public class ContextualTutorialTrigger: MonoBehaviour, IValidatable
@@ -137,7 +137,7 @@ public class ContextualTutorialTrigger: MonoBehaviour, IValidatable
     {
         // Triggers on any other layer receive no collisions from the player, so this is a
         // validation error.
-        if(gameObject.layer != GameController.GameLayers.MiscPlayerTrigger)
+        if(gameObject.layer != (int)GameController.GameLayers.MiscPlayerTrigger)
         {
             throw new ValidationException("gameObject must have a layer of GameController.GameLayers.MiscPlayerTrigger to receive collisions with active player. Layer: " + GameController.GameLayers.MiscPlayerTrigger, this.gameObject);
         }

@@ -69,7 +69,7 @@ public class CostDisplay : MonoBehaviour
             string itemString;
             // The label shows whatever string the store lookup returns; the return value is not
             // checked.
-            StoreManager.Instance.FindAppleIAPItemLocalisedOrDefault(iapCost, out itemString);
+            StoreManager.instance.IsItemAvailableForPurchase(iapCost, out itemString);
             m_IAPLabel.text = itemString;
             UpdateAffordability();
             return;

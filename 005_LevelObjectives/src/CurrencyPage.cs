@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using SelnoRelClient.Store.Core;
-using SelnoRelClient.Daybrook.StoreItems;
+using SelnoRelClient.Welrovio.StoreItems;
 
 public class CurrencyPage : StorePanelGroup
 {
@@ -23,8 +23,8 @@ public class CurrencyPage : StorePanelGroup
 		InAppPurchaseCost iapCost = storeItem.Costs[0] as InAppPurchaseCost;
 
 		CardTemplate template = CardManager.Instance.InstantiateCardTemplate(card, true);
-		template.transform.ObjectAttach(root.transform);
-		template.gameObject.ForceLayer(root.gameObject.layer);
+		Generic.ObjectAttach(template.transform, root.transform);
+		Generic.ForceLayer(template.gameObject, root.gameObject.layer);
 		if (template.Sprite != null)
 			template.Sprite.spriteName = card.ForegroundSprite;
 
@@ -32,7 +32,7 @@ public class CurrencyPage : StorePanelGroup
 		{
 			UILabel costLabel = root.transform.Find("Cost").GetComponentInChildren<UILabel>();
 			string displayPrice;
-			StoreManager.Instance.GetIAPPrice(iapCost, out displayPrice);
+			StoreManager.instance.IsItemAvailableForPurchase(iapCost, out displayPrice);
 			costLabel.text = displayPrice;
 		}
 
@@ -66,7 +66,7 @@ public class CurrencyPage : StorePanelGroup
 		// Cleared first so repeated population does not stack duplicate tiles.
 		this.ClearGrid();
 
-		StoreFront sf = StoreManager.Instance.StoreFrontCollection.GetStoreFront("Currency");
+		StoreFront sf = StoreManager.instance.StoreFrontCollection.GetStoreFront("Currency");
 		for (int i = 0; i < sf.Items.Length; i++)
 		{
 			GameObject root = this.CreateTile(sf.Items[i].Name);
@@ -74,5 +74,13 @@ public class CurrencyPage : StorePanelGroup
 		}
 
 		this.PopulationComplete();
+	}
+
+	/// <summary>
+	/// A tile's buy button starts the purchase of its item.
+	/// </summary>
+	private void OnGeneratePurchaseMessage(StoreItem item)
+	{
+		this.OnBuyButtonClicked(null, item);
 	}
 }

@@ -109,7 +109,7 @@ public class DynamicCharacterTintZoneDetector : MonoBehaviour
             var runTime = Time.time - startTime;
             // With a 0.25 s transition, 0.1 s elapsed gives a 40% blend.
             var percent = Mathf.Clamp01(runTime / time);
-            SetColour(EffectsState.LerpColour(from, to, percent, clampTime:true));
+            SetColour(EffectsState.LerpColour(from, to, percent, true));
 
             if(runTime >= time)
             {

@@ -206,8 +206,8 @@ public class DynamicTrack : TrackBase
         // find all spline components on the passed in instance. at this level shouldnt be need to delete components
         // that might not be got with the below search (like particle systems)
         var splines = new List<TrackRefSpline>();
-        behaviourInstance.FindConnectedAlignmentSplines(ref splines);
-        behaviourInstance.FindConnectedLaneSplines(ref splines);
+        behaviourInstance.FindConnectedAlignmentSplines(ref splines, true);
+        behaviourInstance.FindConnectedLaneSplines(ref splines, true);
 
         // the base position of the spline instance.
         // trying to leave the instance close to the position of this track object in the scaene
@@ -256,7 +256,7 @@ public class DynamicTrack : TrackBase
         {
 
             var splines = new List<TrackRefSpline>();
-            value.FindConnectedAlignmentSplines(ref splines);
+            value.FindConnectedAlignmentSplines(ref splines, true);
             foreach (var spline in splines)
             {
                 spline.ShowGizmos = CurvySpline.GizmoVisibility.OnlySelected;

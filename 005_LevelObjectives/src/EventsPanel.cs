@@ -334,16 +334,16 @@ public class EventsPanel : MainMenuPanelController
         m_CompetitionTable.gameObject.SetActive(true);
 
         m_CompetitionTable.Initialise(
-            args: args,
-            endTimeUtcOverride: null,
-            currentTimeUtcOverride: null,
-            qaNoIAPBehaviour: false,
-            qaNoBadgeTally: false, 
-            objectiveType: SingletonMonoBehaviour<CompetitionController>.Instance.CurrentCompetition.ObjectiveSetIndex, 
-            objectives: SingletonMonoBehaviour<ServiceLocator>.Instance.GetService<LevelObjectiveMgr>().GetLoadedObjectives(),
-            competitionInstance: null,
-            qaNoBuyButtons: false,
-            opponentProfiles: null);
+            args,
+            null,
+            null,
+            false,
+            false, 
+            SingletonMonoBehaviour<CompetitionController>.Instance.CurrentCompetition.ObjectiveSetIndex, 
+            SingletonMonoBehaviour<ServiceLocator>.Instance.GetService<LevelObjectiveMgr>().GetLoadedObjectives(),
+            null,
+            false,
+            null);
 
         
         m_CompetitionContainer.SetActive(true);
@@ -435,7 +435,7 @@ public class EventsPanel : MainMenuPanelController
             }
 
             var marker = Instantiate(competitionMarkerPrefab); 
-            marker.transform.ObjectAttachDepth(competitionTransform);
+            NGUIDepthAssist.ObjectAttachDepth(marker.transform, competitionTransform);
 
             marker.Initialise(m_Competitions[i]);
         }

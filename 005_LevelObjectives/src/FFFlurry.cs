@@ -1,5 +1,4 @@
 using BrivaRo.Adverts;
-using BrivaRo.Tracking;
 using KHD;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Generic = FFStdLib.Generic;
-using BrivaRoNest.Design;
 using UnityEngine;
 
 /// <description>
@@ -166,7 +164,7 @@ public class FFWindow : MonoBehaviour {
                                 // return handler from every owner they have served.
                                 button.onClick.Clear();
                                 button.onClick.Add(new EventDelegate(delegate () {
-                                    currentScreen.ReturnToScreen();
+                                    currentScreen.HideMenu();
                                 }));
                             }
                         }

@@ -54,7 +54,7 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 
 	#region Button Callbacks
 	public void OnBuyOnceClicked() {
-		var item = StoreManager.gmc().StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards,
+		var item = StoreManager.instance.StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards,
 			string.Format(Store.StoreIDs.BUY_BONUS_CARD, ((TrickCardDefinition)m_CardDefinition).TrickRarity.ToString()));
 		var kudosCost = new KudosCostPackage();
 		// One card costs the base price times (1 + upgradeQuantity - numCardsAvailable); with
@@ -83,7 +83,7 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 	/// </summary>
 	public void OnBuyMultiClicked() {
 		string itemName = string.Format( Store.StoreIDs.BUY_BONUS_CARD, ((TrickCardDefinition)m_CardDefinition).TrickRarity.ToString() );
-		var item = StoreManager.gmc().StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards, itemName);
+		var item = StoreManager.instance.StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards, itemName);
 
 		var currentLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(m_CardDefinition);
 		CardManager.CardLevelInfo currentLimits = SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(( (TrickCardDefinition)m_CardDefinition ).TrickRarity, currentLevel);
@@ -116,7 +116,7 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 		{
 			Consumable = true,
 			ItemEnabled = true,
-			Name = StoreIDs.BUY_CARD_MULTIPLE,
+			Name = Store.StoreIDs.BUY_CARD_MULTIPLE,
 			Costs = new Store.StoreCostPackage[] { dynamicCostPackage },
 			Rewards = new Store.StoreRewardPackage[] { },
 			CostsAlt = new Store.StoreCostPackage[] { },
@@ -135,13 +135,13 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 	private void PurchaseCardCallback(Store.StoreItem storeItem, int numCardsAvailable) {
 		// The success dialog, and then the stored callback, run only after the store reports a
 		// completed purchase.
-		StoreManager.gmc().gmc(m_CardRoot.transform, storeItem, (Store.StoreItem itemInfo) => {
+		StoreManager.instance.PurchaseAtUITransform(m_CardRoot.transform, storeItem, (Store.StoreItem itemInfo) => {
 			SingletonMonoBehaviour<TransactionDialog>.Instance.OpenConsumableItemSuccessDialog(itemInfo.Rewards, 0f, () => {
 				if (m_OnPurchaseSuccess != null) {
 					m_OnPurchaseSuccess(m_CardDefinition, numCardsAvailable);
 				}
 			});
-		});
+		}, null);
 	}
 
 	/// <summary>
@@ -170,7 +170,7 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 		Generic.ForceLayer(cardTemplate.gameObject, m_CardRoot.gameObject.layer);
 
 		// Cost per 1
-		var item1 = StoreManager.gmc().StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards,
+		var item1 = StoreManager.instance.StoreFrontCollection.GetStoreItem(StoreCollections.BonusCards,
 			string.Format(Store.StoreIDs.BUY_BONUS_CARD, ((TrickCardDefinition)m_CardDefinition).TrickRarity.ToString()));
 		var row1Cost = item1.Costs[0] as KudosCostPackage;
 		var currentLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(m_CardDefinition);
@@ -206,8 +206,8 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 		}
 		int cost2 = pureTotal - totalCostImpact;
 
-		m_SparksCostOne.Initialise(cost, UI.ICON_KUDOS);
-		m_SparksCostMany.Initialise(cost2, UI.ICON_KUDOS);
+		m_SparksCostOne.Initialise(cost, Constants.kCurrencyKey_Kudos);
+		m_SparksCostMany.Initialise(cost2, Constants.kCurrencyKey_Kudos);
 
 		m_BuyManyButtonRoot.SetActive(true);
 		// The alert shows once the held count meets the next upgrade target.

@@ -265,7 +265,7 @@ public class FeaturedPage : StorePanelGroup
 
                 // Setup the store item
                 string storeItemIdentifier = $"Featured_{trartyStr}";
-                var storeItem = StoreManager.Collection.StoreFrontCollection.GetStoreItem("Featured", storeItemIdentifier);
+                var storeItem = StoreManager.instance.StoreFrontCollection.GetStoreItem("Featured", storeItemIdentifier);
                 if (storeItem != null)
                 {
                     var price = storeItem.Costs[0];
@@ -388,7 +388,7 @@ public class FeaturedPage : StorePanelGroup
             int purchased = GetFeaturedCardCount(i);
             string trartyStr = ((TrickCardDefinition)cardDefinition).TrickRarity.ToString();
             string storeItemIdentifier = $"Featured_{trartyStr}";
-            var costPackage = StoreManager.Collection.StoreFrontCollection.GetStoreItem("Featured", storeItemIdentifier).Costs[0] as SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
+            var costPackage = StoreManager.instance.StoreFrontCollection.GetStoreItem("Featured", storeItemIdentifier).Costs[0] as SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
             // The price grows linearly with purchases. With a base of 50 kudos and 2 already
             // bought, the next one costs 50 × 3 = 150.
             int price = costPackage.decryptedKudos * (purchased + 1);

@@ -11,13 +11,11 @@ using FFTutorial;
 using SelnoRelClient;
 using SelnoRelClient.Facebook.SignIn;
 using BrivaRo;
-using BrivaRo.Audio;
 using GameLeaderboards;
 using MessageScreens;
 using ResourceMan;
 using UnityEngine;
-using ValidationUtility;
-using ValidationUtility.ValidationDelegates;
+using static ValidationUtility;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
@@ -1267,7 +1265,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, IValidatab
 		{
 			cacheChanged = true;
 		}
-		else if (syncResult.Value == ServerSyncJob.eResult.Completed)
+		else if (syncResult.Value == ServerSyncJob.eResult.CompletedNoChanges)
 		{
 			cacheChanged = false;
 		}
@@ -1577,7 +1575,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, IValidatab
 
 	public GameStates.PlayLevelIntroState PushPlayLevelIntroState()
 	{
-		GameStates.PlayLevelIntroState playLevelIntroState = GameStates.PlayLevelIntroState.CreateState(gameStateStack, m_StateDataPlayLevelIntro);
+		GameStates.PlayLevelIntroState playLevelIntroState = GameStates.PlayLevelIntroState.Create(gameStateStack, m_StateDataPlayLevelIntro);
 		gameStateStack.PushState(playLevelIntroState);
 		return playLevelIntroState;
 	}
@@ -1602,7 +1600,7 @@ public class GameController : SingletonMonoBehaviour<GameController>, IValidatab
 
 	public void PushRunSuccessfulState(Action callBack)
 	{
-		gameStateStack.PushState(GameStates.RunSuccessfulState.CreateState(gameStateStack, m_StateDataRunSuccessful, callBack));
+		gameStateStack.PushState(GameStates.RunSuccessfulState.Create(gameStateStack, m_StateDataRunSuccessful, callBack));
 	}
 
 	public void PushBailedState(GameStates.BailState.BailStateCompleted bailCompletion = null)

@@ -8,8 +8,8 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
 
 	void Start () {
         SingletonMonoBehaviour<XPManager>.Instance.OnXPLevelIncreased += OnXPLevelIncreased;
-        StoreManager.gmc().gmc(OnStoreItemPriceResolved);
-        StoreManager.gmc().gmc(OnStoreItemPurchased);
+        StoreManager.instance.OnCardPackOpened += OnStoreItemPriceResolved;
+        StoreManager.instance.OnPurchaseSucceeded += OnStoreItemPurchased;
         SingletonMonoBehaviour<GameController>.Instance.OnLevelWillStart += OnLevelWillStart;
         SingletonMonoBehaviour<GameController>.Instance.OnLevelResultStateWillShow += OnLevelResultStateWillShow;
         SingletonMonoBehaviour<CardManager>.Instance.OnCardUpgraded += OnTrickCardUpgraded;
@@ -150,7 +150,7 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
                 currentCompetitonState = "local";
             } else {
                 var leaderboardMeta = GameLeaderboards.LeaderboardController.Instance.GetLeaderboardMeta(Competitions.CompetitionController.Instance.CurrentCompetition.LeaderboardId);
-                if (leaderboardMeta == null || leaderboardMeta.RewardState == GameLeaderboards.LeaderboardController.ILeaderboardMeta.RewardResultState.Uncollected) {
+                if (leaderboardMeta == null || leaderboardMeta.RewardState == GameLeaderboards.eRewardState.ServerCollectionPending) {
                     // A missing meta is also treated as "waitingForRewards", and an error is
                     // logged.
                     if (leaderboardMeta == null) UnityEngine.Debug.LogError("Game Metrics: no leademeta with leaderboard id " + Competitions.CompetitionController.Instance.CurrentCompetition.LeaderboardId);
@@ -257,7 +257,7 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
         // Only purchases that succeeded and were not cancelled are recorded.
         if(success == true && wasCancelled == false) {
             //localize our buy event to each type of store
-            SelnoRelClient.Store.Core.StoreFront front = StoreManager.gmc().StoreFrontCollection.GetStoreFrontByItem(item.ItemId);
+            SelnoRelClient.Store.Core.StoreFront front = StoreManager.instance.StoreFrontCollection.GetStoreFrontByItem(item.ItemId);
             // Items that belong to no store front are not logged at all.
             if(front == null) return;
 
@@ -457,10 +457,10 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
 
         public StoreMetric()
         {
-            StoreManager.gmc().gmc(new StoreManager.zy(OnPurchaseStarted));
-            StoreManager.gmc().gmc(new StoreManager.zx(OnPurchaseFinished));
-            StoreManager.gmc().gme(new StoreManager.zy(OnPurchaseFinished));
-            StoreManager.gmc().gme(new StoreManager.zx(OnPurchaseStarted));
+            StoreManager.instance.OnAttemptPurchaseSparks += OnPurchaseStarted;
+            StoreManager.instance.OnItemPurchaseFailedInsufficientSparks += OnPurchaseFinished;
+            StoreManager.instance.OnAttemptPurchaseKudos += OnPurchaseStarted;
+            StoreManager.instance.OnItemPurchaseFailedInsufficientKudos += OnPurchaseFinished;
             m_pendingPurchases = new Stack<PurchaseRecord>();
             m_completedPurchases = new List<PurchaseRecord>();
         }

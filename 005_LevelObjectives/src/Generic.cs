@@ -32,6 +32,17 @@ public static class Generic
         }
     }
 
+    /// <summary>
+    /// Deactivates the children when hide is set and activates them otherwise.
+    /// </summary>
+    public static void HideChildren(Transform parent, bool hide)
+    {
+        foreach (Transform child in parent)
+        {
+            child.gameObject.SetActive(!hide);
+        }
+    }
+
     public static string GameObjectPath(GameObject obj)
     {
         string path = obj.name;

@@ -394,7 +394,7 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
                     // land exactly on a multiple of 100 to trigger it.
                     if ((m_PlayerSparkCount + UI.Instance.m_Sparks) % 100 == 0)
                     {
-                        m_TweenController.PlayTweenGroupForward("SparkMilestone");
+                        m_TweenController.PlayTweenGroupForward("SparkMilestone", false);
                         if (m_SparkMilestoneObject != null)
                             m_SparkMilestoneObject.SetActive(true);
                     }
@@ -411,7 +411,7 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
 
                 default:
                     {
-                        var pickupDef = PickupManager.Instance.GetPickupState(pickup);
+                        var pickupDef = PickupManager.Instance.GetPickup(pickup);
                         var currentPickupLevel = pickupDef.DataReference.GetCurrentUpgradeLevel();
                     }
                     break;

@@ -1,4 +1,3 @@
-using EndlessRunner_CardSystem;
 using UnityEngine;
 
 /// <summary>
@@ -58,7 +57,7 @@ public class IndividualCardInfo : MonoBehaviour
 
         m_CardDescriptionLabel.text = LocalisationManager.Instance.GetLocalisation(cardDefinitionQuantity.Card.CardText);
 
-        var cardTemplate = CardManager.Instance.InstantiateCardTemplate(cardDefinitionQuantity.Card, useParticles: true);
+        var cardTemplate = CardManager.Instance.InstantiateCardTemplate(cardDefinitionQuantity.Card, true);
         // Old templates are cleared so only one card shows under the locator; the forced layer
         // makes the card render with that UI camera.
         Generic.DestroyChildren(m_CardLocator.transform);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FFTools;
 using EndlessTrack.Controller;
 
 /// <summary>

@@ -201,7 +201,7 @@ public class IntegerAnimCurve : IComparer<IntegerKeyframe>
             for (int i = 0; i < keys.Count; i++)
             {
                 //Let's assume the slope is infinite
-                newKeys[i] = new Keyframe(keys[i].time.ToFloat(), keys[i].value.ToFloat(), Mathf.Infinity, 0);
+                newKeys[i] = new Keyframe(FxMath.ToFloat(keys[i].time), FxMath.ToFloat(keys[i].value), Mathf.Infinity, 0);
             }
         }
         else

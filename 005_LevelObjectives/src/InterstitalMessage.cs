@@ -1,4 +1,4 @@
-using MiderelAdverts;
+using static MiderelAdverts;
 
 public abstract class InterstitalMessage : UIScreen, MessageScreens.IMessage
 {
@@ -21,9 +21,9 @@ public abstract class InterstitalMessage : UIScreen, MessageScreens.IMessage
         MoonBug.Log("Showing Display Advert : " + adSector.ToString());
 #endif
 
-        if (MiderelAdverts.MiderelAdverts.Instance.IsAdSectorAvailable(adSector))
+        if (MiderelAdverts.Instance.IsAdSectorAvailable(adSector))
         {
-            MiderelAdverts.MiderelAdverts.Instance.DisplayAdvert(adSector);
+            MiderelAdverts.Instance.DisplayAdvert(adSector, null);
         }
 
         HideMenu();
@@ -37,7 +37,7 @@ public abstract class InterstitalMessage : UIScreen, MessageScreens.IMessage
     public virtual bool ReadyToDisplayMessage()
     {
         AdSector sector = GetAdSector();
-        bool isAvail =  MiderelAdverts.MiderelAdverts.Instance.IsAdSectorAvailable(sector);
+        bool isAvail =  MiderelAdverts.Instance.IsAdSectorAvailable(sector);
 #if LOGGING
         if (UnityEngine.Time.realtimeSinceStartup - lastLogTime > 1.0f)
         {

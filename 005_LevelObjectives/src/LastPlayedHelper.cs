@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using SelnoRelClient.Metrics;
 using UnityEngine;
 
 /// <summary>

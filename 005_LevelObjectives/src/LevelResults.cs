@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using GameStates.CashPrizes;
-using GameStates.PlayLevelState;
+using static GameStates.PlayLevelState;
 using LevelObjectives;
 using System;
 using System.Collections.Generic;

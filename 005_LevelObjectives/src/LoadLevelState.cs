@@ -38,6 +38,17 @@ public class LoadLevelState : TrackControllerState
 		StartCoroutine(Process());
 	}
 
+	/// <summary>
+	/// Passes the level's loading progress on to the caller.
+	/// </summary>
+	private void OnProgress(float progress)
+	{
+		if (m_onProgress != null)
+		{
+			m_onProgress(progress);
+		}
+	}
+
 	private IEnumerator Process()
 	{
 		var timer = new YieldTimer(Data.YieldMaxProcessTime);

@@ -249,6 +249,7 @@ public enum LocalisationEnum
 	Language_zh_cn,
 	Language_zh_tw,
 	Last_Day,
+	Last_Week,
 	Later,
 	Leaderboard,
 	LeaderboardsLocked,

@@ -32,7 +32,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 		Debug.Log("[AM] MetricsManager::Awake()");
 
 		// The metrics core must be initialised before modules are added to it below.
-		BrivaRo.Metrics.MetricsManager.Init(LoggingMode.Debug);
+		BrivaRo.Metrics.MetricsManager.Init(BrivaRo.Metrics.MetricsManager.LoggingMode.Verbose);
 
 		InitFlurry();
 		InitUnity();

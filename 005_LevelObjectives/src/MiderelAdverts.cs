@@ -259,10 +259,10 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
     /// <summary>
     /// Call staged after server's advertMetaData is downloaded
     /// </summary>
-    /// <param name="requestStatus"></param>
-    private static void MetaDataValidationCheckCallback(int requestStatus)
+    /// <param name="flags"></param>
+    private static void MetaDataValidationCheckCallback(string[] flags)
     {
-        Log("MetaData Request status = " + requestStatus);
+        Log("MetaData flags = " + string.Join(",", flags));
     }
 
     #region "Regions"

@@ -25,7 +25,7 @@ public class NoTicketsPopup : UISingletonScreen<NoTicketsPopup>
 		base.ShowMenu();
 
         // The store item must exist and have at least one cost, or this throws.
-        StoreItem item = StoreManager.Get().StoreFrontCollection.GetStoreItem(TicketStoreItemId);
+        StoreItem item = StoreManager.instance.StoreFrontCollection.GetStoreItem(TicketStoreItemId);
 		m_AdvertsPlusTicketLabel.text = "+" + TicketController.TicketsToGiftAd;
         m_CostDisplay.Initialise(item.Costs[0]);
 	}
@@ -50,8 +50,8 @@ public class NoTicketsPopup : UISingletonScreen<NoTicketsPopup>
 
     public void BuyAllTickets()
     {    
-        StoreItem item = StoreManager.Get().StoreFrontCollection.GetStoreItem(TicketStoreItemId);
-        StoreManager.Get().PurchaseItem(null, item, OnStoreBuyComplete, null);
+        StoreItem item = StoreManager.instance.StoreFrontCollection.GetStoreItem(TicketStoreItemId);
+        StoreManager.instance.PurchaseAtUITransform(null, item, OnStoreBuyComplete, null);
     }
 
     /// <summary>

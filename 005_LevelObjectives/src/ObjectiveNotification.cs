@@ -35,7 +35,7 @@ public class ObjectiveNotification : MonoBehaviour
 		m_Text = notificationData.m_Message;
 	}
 	
-    public virtual void TriggerObjectiveNotification(ObjectiveNotificationController.NotificationData notificationData)
+    internal virtual void Show(ObjectiveNotificationController.NotificationData notificationData)
 	{
 		gameObject.SetActive(true);
 
@@ -44,7 +44,7 @@ public class ObjectiveNotification : MonoBehaviour
 		Trigger();
 	}
 
-	public virtual void UpdateObjectiveNotification(ObjectiveNotificationController.NotificationData notificationData)
+	internal virtual void HandleUpdate(ObjectiveNotificationController.NotificationData notificationData)
 	{
 		m_Text = notificationData.m_Message;
 

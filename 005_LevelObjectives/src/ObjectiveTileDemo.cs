@@ -1,10 +1,8 @@
 using System;
 using Competitions;
-using CompetitionRewards;
 using SelnoRelClient.Welrovio.StoreItems;
 using SelnoRelClient.Store.Core;
 using LevelObjectives;
-using StoreLocationManagement;
 using UnityEngine;
 
 /// <summary>
@@ -76,6 +74,21 @@ public class ObjectiveTileDemo : MonoBehaviour
     public StoreItem SkipStoreItem { get { return m_SkipStoreItem; } }
 
     public bool CanSkip { get { return (m_SkipStoreItem != null); } }
+
+    /// <summary>
+    /// The objective was completed in this run and its reward is still to play.
+    /// </summary>
+    public bool Completed { get { return m_Objective != null && m_Objective.IsComplete && RewardAllowed; } }
+
+    /// <summary>
+    /// The objective was completed before this run.
+    /// </summary>
+    public bool AlreadyCompleted { get { return m_Objective != null && m_Objective.IsComplete && !RewardAllowed; } }
+
+    /// <summary>
+    /// Set once the reveal sequence has moved past this tile.
+    /// </summary>
+    public bool Skipped { get; set; }
 
     public void Initialise(LevelObjectiveInstance objective, bool showAutomaticFormat, bool isRevealed, bool rewardAllowed, StoreItem skipStoreItem = null, Action<ObjectiveTileDemo> skipDelegate = null)
     {
@@ -254,6 +267,28 @@ public class ObjectiveTileDemo : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Holds the tile back for a timed reveal: its skip button is hidden until TimedUnlock.
+    /// </summary>
+    public void SetTimeout()
+    {
+        Skipped = false;
+        m_SkipButtonRoot.SetActive(false);
+    }
+
+    /// <summary>
+    /// Reveals a tile held back by SetTimeout with its blink animation.
+    /// </summary>
+    public void TimedUnlock()
+    {
+        m_SkipButtonRoot.SetActive(m_SkipStoreItem != null && !Objective.IsComplete);
+
+        if (m_Animator != null)
+        {
+            m_Animator.SetTrigger("BlinkMe");
+        }
+    }
+
     void HandleRewardReadyness()
     {
     }
@@ -275,7 +310,7 @@ public class ObjectiveTileDemo : MonoBehaviour
     {
         if (CanSkip)
         {
-            UpdateAffordabilityDisplay(StoreManager.GetInstance().CanAfford(m_SkipStoreItem.Costs));
+            UpdateAffordabilityDisplay(StoreManager.instance.IsItemAffordableBySparksOrKudos(m_SkipStoreItem.Costs));
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using BrivaRo.Store;
-using BrivaRo.Singletons;
 using BrivaRo.DesignPatterns.ServiceLocators;
 using SelnoRelClient.Store.Core;
 
@@ -13,21 +12,20 @@ public class PacksPage : StorePanelGroup
 {
 	void Start()
 	{
-		StoreManager.StoreFrontLoadedDelegate storeFront = GetPacksStoreFront;
-		// Passes the storefront lookup as a delegate so the store manager can run it now or once
-		// storefronts have loaded.
-		StoreManager.Instance.AddOrRun_d(storeFront);
+		System.Func<StoreFront> storeFront = GetPacksStoreFront;
+		// Runs the storefront lookup now when the storefronts have loaded; its result is not kept.
+		if (StoreManager.instance.IsInitialized) storeFront();
 	}
 
 	StoreFront GetPacksStoreFront()
 	{
-		return StoreManager.Instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
+		return StoreManager.instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
 	}
 
 	protected override void Populate()
 	{
 		ClearGrid();
-		StoreFront front = StoreManager.Instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
+		StoreFront front = StoreManager.instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
 
 		for (int i = 0; i < front.Items.Length; i++)
 		{
@@ -36,7 +34,7 @@ public class PacksPage : StorePanelGroup
             if (front.Items[i].Name.StartsWith(Store_Consts.ItemNames.PACK_STARTER)) continue; // Filter 'First Pack' from list
 			// A non-consumable that has already been bought is not shown again; consumables stay
 			// listed after purchase.
-			if (!front.Items[i].Consumable && StoreManager.Instance.IsItemPurchased(front.Items[i].ItemId))
+			if (!front.Items[i].Consumable && StoreManager.instance.IsItemPurchased(front.Items[i].ItemId))
 			{
 			    continue;
 			}
@@ -69,7 +67,7 @@ public class PacksPage : StorePanelGroup
 
             for (int j = 0; j < front.Items[i].Rewards.Length; j++)
             {
-                RewardPackage reward = front.Items[i].Rewards[j];
+                StoreRewardPackage reward = front.Items[i].Rewards[j];
                 RandomCardPackRewardPackage cardPack = reward as RandomCardPackRewardPackage;
                 if (cardPack != null)
                 {
@@ -104,7 +102,7 @@ public class PacksPage : StorePanelGroup
 		    button.onClick.Clear();
 			
             // tie up the buy delegate with the current storefrontitem
-            StoreFrontItem studio_item = front.Items[i];
+            StoreItem studio_item = front.Items[i];
 
 		    // The item is copied to a local inside the loop so each delegate keeps its own item
 		    // instead of sharing the loop index.
@@ -120,10 +118,10 @@ public class PacksPage : StorePanelGroup
         // once it completes.
         UISingletonScreen<CardPackPurchasePopup>.Instance.ShowMenu(thisStoreFrontItem, () => // wrap in new delegate
         {
-            StoreManager.Instance.PurchaseItem(thisStoreFrontItem.EntitlementId, (item, entitlment) =>
+            StoreManager.instance.PurchaseAtUITransform(sender, thisStoreFrontItem, (item) =>
 	        {
                 RefreshStorePages();
-            });
+            }, null);
         });
     }
 
@@ -138,7 +136,7 @@ public class PacksPage : StorePanelGroup
         {
             // loop through all ui items, refreshing entitlement status
             // if necessary
-            StoreFront front = StoreManager.Instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
+            StoreFront front = StoreManager.instance.StoreFrontCollection.GetStoreFront(Store_Consts.StoreFronts.PACKS);
             
             for (int i = 0; i < front.Items.Length; i++)
             {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using Competitions;
 using BrivaRo.DesignPatterns.ServiceLocators;
-using BrivaRo.Services;
 using LevelObjectives;
 using GameStates;
-using BrivaRo.Singletons;
 using GameLeaderboards;
 
 public class PauseScreenDefault : UIScreen

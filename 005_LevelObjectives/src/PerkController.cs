@@ -27,14 +27,14 @@ public class PerkController : SingletonMonoBehaviour<PerkController>
                 switch (templateType)
                 {
                     case CardDefinition.CardCategory.Board:
-                        StoreItem storeItem = StoreManager.gmc().StoreFrontCollection.GetStoreItem(templatePerk.StoreID);
+                        StoreItem storeItem = StoreManager.instance.StoreFrontCollection.GetStoreItem(templatePerk.StoreID);
                         if (SingletonMonoBehaviour<CharacterManager>.Instance.CurrentOutfit["Skateboard"].Equals(((ClientStoreItem)storeItem).Name))
                         {
                             addPerk = true;
                         }
                         break;
                     case CardDefinition.CardCategory.Character:
-                        StoreItem storeItem2 = StoreManager.gmc().StoreFrontCollection.GetStoreItem(templatePerk.StoreID);
+                        StoreItem storeItem2 = StoreManager.instance.StoreFrontCollection.GetStoreItem(templatePerk.StoreID);
                         if (SingletonMonoBehaviour<CharacterManager>.Instance.CurrentOutfit["Character"].Equals(((ClientStoreItem)storeItem2).Name))
                         {
                             addPerk = true;

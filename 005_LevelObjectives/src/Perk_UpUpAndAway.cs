@@ -1,4 +1,3 @@
-using FFMetrics;
 using UnityEngine;
 
 public class Perk_UpUpAndAway : PerkBase

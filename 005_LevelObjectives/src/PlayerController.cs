@@ -3,13 +3,11 @@ using UnityEngine.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using MoonBug;
 using BrivaRo;
 using BrivaRo.Attributes;
 using BrivaRo.PickupManager;
 using BrivaRo.DesignPatterns.ServiceLocators;
 using GameStates;
-using Generic = BrivaRo.Generic;
 
 
 [RequireComponent(typeof(PhysicsVisualisation.PhysicsCastVisualiser))]
@@ -3386,7 +3384,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
 
     public void PlayAnimationQueued( string animationName, bool blend = true )
     {
-        m_MiderelAnimationManager.PlayAnimation( blend ? AnimationManager.ePLayType.QueuedBlend : AnimationManager.ePLayType.Queued, AnimationName( animationName ) );
+        m_MiderelAnimationManager.PlayAnimation( blend ? AnimationManager.ePLayType.CrossFadeQueue : AnimationManager.ePLayType.Queue, AnimationName( animationName ) );
     }
 
     public AnimationState GetAnimationState( string animationName )
@@ -3458,7 +3456,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
             case ePickups.TimeExtend:
                 if ( collected )
                 {
-                    FFPickupData pickupData = PickupManager.Instance.foj( ePickups.TimeExtend );
+                    FFPickupData pickupData = PickupManager.Instance.GetPickup( ePickups.TimeExtend );
                     FFPickupDefinitionUpgradeBase upgrade = pickupData.DataReference.GetCurrentUpgradeLevel();
                     PlayLevelState playLevelState = SingletonMonoBehaviour<GameController>.Instance.GetFirstActiveState<PlayLevelState>();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using MoonBug;
 using PlayerEffects;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -102,7 +102,7 @@ public class PlayerIKManager : SingletonMonoBehaviour<PlayerIKManager>
         {
             if (SingletonMonoBehaviour<PlayerController>.Instance.FloorcastHasHitSomething() && !SingletonMonoBehaviour<PlayerController>.Instance.RagdollStatus)
             {
-                m_BoardBoneRot.SetPosition(SingletonMonoBehaviour<PlayerController>.Instance.GetFloorcastCenterPos());
+                m_BoardBoneRot.SetOffsetPos(SingletonMonoBehaviour<PlayerController>.Instance.GetFloorcastCenterPos());
                 // The board tilt flips sign in reverse mode and scales with the current IK weight,
                 // so it fades with the blend.
                 m_BoardBoneRot.m_XAngle = SingletonMonoBehaviour<PlayerController>.Instance.m_SkateboardAngleController.CalculatedAngleLocal * ((SingletonMonoBehaviour<GameController>.Instance.ForwardsMode) ? 1 : -1) * m_FbbIK.solver.IKPositionWeight;

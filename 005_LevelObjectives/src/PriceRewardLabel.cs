@@ -107,7 +107,7 @@ public class PriceRewardLabel : MonoBehaviour
 		{
 			string text;
 			// The return value is not checked; the text from the out parameter is shown as is.
-			StoreManager.Instance.HasReceivedIAPDetails(currentStoreItem.Costs[0] as InAppPurchaseCost, out text);
+			StoreManager.instance.IsItemAvailableForPurchase(currentStoreItem.Costs[0] as InAppPurchaseCost, out text);
 			this.Set(text, PriceRewardLabel.PriceRewardType.IAP, null);
 		}
 		else if (currentStoreItem.Costs[0] is GemPackage)

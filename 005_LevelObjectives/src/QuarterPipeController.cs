@@ -191,7 +191,7 @@ public class QuarterPipeController : SingletonMonoBehaviour<QuarterPipeControlle
 			}
 
 			// Trigger up up and away perk
-			PerkController.Instance.TriggerPerk( typeof( Perk_UpUpAndAway ) );
+			PerkController.Instance.TriggerPerk( typeof( Perk_UpUpAndAway ), null );
 
 			m_Co_StartQuarterPipe = co_StartQuarterPipe(collider,debugMode);
 

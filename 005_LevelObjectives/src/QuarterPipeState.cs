@@ -1,4 +1,3 @@
-using ObleTia;
 using UnityEngine;
 
 public abstract class QuarterPipeState : ScriptableObject

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Diagnostics;
 using SelnoRelClient.Ribbit.LoadBalancing;
 using System;
+using System.Collections.Generic;
 using SelnoRelClient;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
@@ -18,6 +19,16 @@ public class ServerSyncJob
         CompletedCacheChanged,
         Failed,
     }
+
+    /// <summary>
+    /// Localisation key of the message shown for each result.
+    /// </summary>
+    public static readonly Dictionary<eResult, string> eResultToLocalisationKey = new Dictionary<eResult, string>
+    {
+        { eResult.CompletedNoChanges, LocalisationEnum.Success.ToString() },
+        { eResult.CompletedCacheChanged, LocalisationEnum.DownloadComplete.ToString() },
+        { eResult.Failed, LocalisationEnum.Error_GenericServerError.ToString() },
+    };
 
     /// <summary>
     /// progressCallback receives elapsed time as a fraction of the spool retry time, 0 to 1.
@@ -45,8 +56,13 @@ public class ServerSyncJob
         SelnoRelError updateCacheError = null;
         var updateCacheForced = false;
 
-        // Only the fact that validation ran is recorded; the valid flag is not read.
-        UpdateCacheJob.Complete complete = valid => { hasPerformedValidation = true; };
+        // A server error is kept like a timeout, and a changed cache is reported as such.
+        UpdateCacheJob.Complete complete = (error, changesOccurred, results) =>
+        {
+            hasPerformedValidation = true;
+            updateCacheError = error;
+            updateCacheForced = changesOccurred;
+        };
         SingletonMonoBehaviour<ValteriaStaticCacheMgr>.Instance.UpdateCache(complete);
 
         // Wait for the cache update to finish
@@ -55,8 +71,8 @@ public class ServerSyncJob
             if (hasTimedOut())
             {
                 Debug.LogError("Update Cache Forced : Performing Ribbit Stuff");
-                // The error is only set by a timeout here, so the server list fetch runs only
-                // after a cache timeout.
+                // A timeout counts as an error too, so the server list fetch runs after a cache
+                // error or a cache timeout.
                 if (updateCacheError == null)
                 {
                     updateCacheError = new SelnoRelError();
@@ -161,7 +177,7 @@ public class ServerSyncJob
                 yield break;
             }
 
-            // updateCacheForced is never set in this method, so this reports CompletedNoChanges.
+            // A cache update that changed data reports CompletedCacheChanged.
             onResultCallback(updateCacheForced ? eResult.CompletedCacheChanged : eResult.CompletedNoChanges);
         }
     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using SelnoRelClient.Store.Core;
-using SelnoRelClient.Daybrook.StoreItems;
+using SelnoRelClient.Welrovio.StoreItems;
 
 [AddComponentMenu("Obsolete/SoftCostDisplay (Obsolete)")]
 [System.Obsolete("Use UICostDisplay instead")]
@@ -22,7 +22,7 @@ public class SoftCostDisplay : MonoBehaviour
         if (iapCost != null)
         {
             string amount;
-            StoreManager.GetInstance().GetPriceForIAPCost(iapCost, out amount);
+            StoreManager.instance.IsItemAvailableForPurchase(iapCost, out amount);
             return;
         }
 

@@ -35,8 +35,8 @@ public class StaticTrack : TrackBase
 
     // Alignment and lane splines are gathered into one list so that all of them are refreshed
     // together.
-    instance.FindConnectedAlignmentSplines(ref splines, recurse: true);
-    instance.FindConnectedLaneSplines(ref splines, recurse: true);
+    instance.FindConnectedAlignmentSplines(ref splines, true);
+    instance.FindConnectedLaneSplines(ref splines, true);
 
     for (int i = 0; i < splines.Count; ++i) {
       // Refreshed now, so the splines match their new placement before anything samples them.
@@ -78,7 +78,7 @@ public class StaticTrack : TrackBase
       bool              first = true;
       Bounds            bounds = new Bounds();
       List<TrackRefSpline> splines = new List<TrackRefSpline>();
-      reference.FindAllConnectedSplines(ref splines, recurse: true);
+      reference.FindAllConnectedSplines(ref splines, true);
       foreach (TrackRefSpline spline in splines) {
         if (spline == null)
           continue;

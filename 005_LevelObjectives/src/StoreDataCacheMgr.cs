@@ -59,7 +59,7 @@ public class StoreDataCacheMgr : SingletonMonoBehaviour<StoreDataCacheMgr>, IVal
             {
                 StoreFrontCollection storeFrontCollection = new StoreFrontCollection(inResponse.StoreFronts, true);
 
-                StoreManager.GetInstance().SetStoreFrontCollection(storeFrontCollection, true);
+                StoreManager.instance.SetStoreFrontCollection(storeFrontCollection, true);
             }
             catch (System.Exception e)
             {

@@ -86,7 +86,7 @@ public static class StoreItemExtensions
             ItemReferenceReward itemReferenceReward = item.Rewards[i] as ItemReferenceReward;
             if (itemReferenceReward != null)
             {
-                StoreItem referencedStoreItem = StoreManager.GetInstance().StoreFrontCollection.GetStoreItem(itemReferenceReward.decryptedStoreRef, itemReferenceReward.decryptedItemRef);
+                StoreItem referencedStoreItem = StoreManager.instance.StoreFrontCollection.GetStoreItem(itemReferenceReward.decryptedStoreRef, itemReferenceReward.decryptedItemRef);
                 if (referencedStoreItem != null)
                 {
                     referencedStoreItem.GetCharacters(ref characters);
@@ -145,7 +145,7 @@ public static class StoreItemExtensions
                     case ObjectTags.OBJ_TAG_PerformanceNone:
                         return (int)PerformanceDetector.Instance.performanceLevel >= (int)PerformanceDetector.PerformanceLevel.LOW;
                     case ObjectTags.OBJ_TAG_PerformanceLow:
-                        return PerformanceDetector.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.UNDEFINED
+                        return PerformanceDetector.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.UNKNOWN
                                         || (int)PerformanceDetector.Instance.performanceLevel >= (int)PerformanceDetector.PerformanceLevel.MEDIUM;
                     case ObjectTags.OBJ_TAG_PerformanceHigh:
                         return PerformanceDetector.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.HIGH;

@@ -76,7 +76,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 		}
 		for (int i = 0; i < costs.Length; i++)
 		{
-			global::SelnoRelClient.Daybrook.StoreItems.SparksCostPackage sparksCostPackage = costs[i] as global::SelnoRelClient.Daybrook.StoreItems.SparksCostPackage;
+			global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage sparksCostPackage = costs[i] as global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage;
 			if (sparksCostPackage != null)
 			{
 				int num;
@@ -87,7 +87,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 					return false;
 				}
 			}
-			global::SelnoRelClient.Daybrook.StoreItems.KudosCostPackage kudosCostPackage = costs[i] as global::SelnoRelClient.Daybrook.StoreItems.KudosCostPackage;
+			global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage kudosCostPackage = costs[i] as global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
 			if (kudosCostPackage != null)
 			{
 				int num2;
@@ -103,12 +103,12 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 
 	public global::SelnoRelClient.Store.Core.StoreFront GetStoreFront(string storeFrontName)
 	{
-		return global::StoreFrontCollection.GetStoreFront(storeFrontName);
+		return base.StoreFrontCollection.GetStoreFront(storeFrontName);
 	}
 
 	public global::SelnoRelClient.Store.Core.StoreItem GetStoreItem(string storeFrontName, string storeItemName)
 	{
-		return global::StoreFrontCollection.GetStoreItem(storeFrontName, storeItemName);
+		return base.StoreFrontCollection.GetStoreItem(storeFrontName, storeItemName);
 	}
 
 	private global::StoreManager.PathInformation PeekPurchaseInformation()
@@ -231,14 +231,14 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 			}
 			else
 			{
-				global::SelnoRelClient.Daybrook.StoreItems.SparksCostPackage sparksCostPackage = item.Costs[0] as global::SelnoRelClient.Daybrook.StoreItems.SparksCostPackage;
+				global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage sparksCostPackage = item.Costs[0] as global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage;
 				if (sparksCostPackage != null)
 				{
 					global::System.Action action = delegate()
 					{
-						// Sparks purchases save inventory and patronage before reporting success;
-						// the Kudos branch below does not.
-						global::SingletonMonoBehaviour<global::CardPackManager>.Instance.SaveInventoryAndPatronage();
+						// Sparks purchases save the inventory before reporting success; the Kudos
+						// branch below does not.
+						global::SingletonMonoBehaviour<global::CardManager>.Instance.SaveInventory();
 						if (onSuccess != null)
 						{
 							onSuccess.Invoke(item);
@@ -273,7 +273,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				}
 				else
 				{
-					global::SelnoRelClient.Daybrook.StoreItems.KudosCostPackage kudosCostPackage = item.Costs[0] as global::SelnoRelClient.Daybrook.StoreItems.KudosCostPackage;
+					global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage kudosCostPackage = item.Costs[0] as global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
 					if (kudosCostPackage != null)
 					{
 						global::System.Action action2 = delegate()
@@ -325,13 +325,14 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 	protected override void ProcessCostsIAP(global::SelnoRelClient.Store.Core.StoreItem item, global::SelnoRelClient.Store.Core.InAppPurchaseCost iapCost, global::BrivaRo.Store.StoreManagerBase.SuccessHandler onSuccess, global::BrivaRo.Store.StoreManagerBase.FailureHandler onFailure)
 	{
 		// Holds an app background sync lock and shows the wait screen for the whole store
-		// transaction. The wrappers below hide the wait screen again on either outcome, but the
-		// lock is never released in this method.
+		// transaction. The wrappers below hide the wait screen and release the lock again on
+		// either outcome.
 		global::SingletonMonoBehaviour<global::GameController>.Instance.AddAppBackgroundSyncLock();
 		global::UISingletonScreen<global::WaitScreen>.Instance.ShowMenu();
 		global::BrivaRo.Store.StoreManagerBase.SuccessHandler onSuccess2 = delegate(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
 		{
 			global::UISingletonScreen<global::WaitScreen>.Instance.HideMenu();
+			global::SingletonMonoBehaviour<global::GameController>.Instance.ReleaseAppBackgroundSyncLock();
 			if (onSuccess != null)
 			{
 				onSuccess.Invoke(purchasedItem);
@@ -340,6 +341,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 		global::BrivaRo.Store.StoreManagerBase.FailureHandler onFailure2 = delegate(global::SelnoRelClient.Store.Core.StoreItem failedItem)
 		{
 			global::UISingletonScreen<global::WaitScreen>.Instance.HideMenu();
+			global::SingletonMonoBehaviour<global::GameController>.Instance.ReleaseAppBackgroundSyncLock();
 			if (onFailure != null)
 			{
 				onFailure.Invoke(failedItem);
@@ -355,7 +357,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 	public override void ProcessReward(global::SelnoRelClient.Store.Core.StoreItem item, global::SelnoRelClient.Store.Core.StoreRewardPackage rewardPackage, bool storingForLater)
 	{
 		global::System.Collections.Generic.List<global::CardDefinitionQuantity> list = new global::System.Collections.Generic.List<global::CardDefinitionQuantity>();
-		global::SelnoRelClient.Daybrook.StoreItems.SparksRewardPackage sparksRewardPackage = rewardPackage as global::SelnoRelClient.Daybrook.StoreItems.SparksRewardPackage;
+		global::SelnoRelClient.Welrovio.StoreItems.SparksRewardPackage sparksRewardPackage = rewardPackage as global::SelnoRelClient.Welrovio.StoreItems.SparksRewardPackage;
 		if (sparksRewardPackage != null)
 		{
 			// UnityEngine.Random.Range with int arguments excludes the maximum, so min 10 and max
@@ -370,7 +372,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 			global::CardDefinition cardByName2 = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375761413));
 			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(cardByName2, true, ticketsReward.DecryptedQuantity);
 		}
-		global::SelnoRelClient.Daybrook.StoreItems.KudosRewardPackage kudosRewardPackage = rewardPackage as global::SelnoRelClient.Daybrook.StoreItems.KudosRewardPackage;
+		global::SelnoRelClient.Welrovio.StoreItems.KudosRewardPackage kudosRewardPackage = rewardPackage as global::SelnoRelClient.Welrovio.StoreItems.KudosRewardPackage;
 		if (kudosRewardPackage != null)
 		{
 			int num2 = global::UnityEngine.Random.Range(kudosRewardPackage.decryptedMinKudos, kudosRewardPackage.decryptedMaxKudos);

@@ -212,7 +212,7 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 
 		if (SingletonMonoBehaviour<MiderelAdverts>.Instance.IsAdSectorAvailable(MiderelAdverts.AdSector.TicketReward))
 		{
-			// Tickets are only granted when the advert reports Completed.
+			// Tickets are only granted when the advert reports Finished.
 			SingletonMonoBehaviour<MiderelAdverts>.Instance.DisplayAdvert(MiderelAdverts.AdSector.TicketReward, new Action<AdvertDisplayResult>(TicketController.Instance.UpdateDisplays));
 			return true;
 		}
@@ -221,7 +221,7 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 
 	private void UpdateDisplays(BrivaRo.Adverts.AdvertDisplayResult adResult)
 	{
-		if(adResult == BrivaRo.Adverts.AdvertDisplayResult.Completed) {
+		if(adResult == BrivaRo.Adverts.AdvertDisplayResult.Finished) {
 			UpdateDisplays(SingletonMonoBehaviour<HTR2GlobalConfig>.Instance.TicketsToGiftAd());
 		}
 	}

@@ -243,7 +243,7 @@ public class ToastMessageData
 
     public static ToastMessageData CreateStoreItem(string a_message, StoreItem item, Action a_onComplete = null)
     {
-        var store = StoreManager.gmc().StoreFrontCollection.GetStoreFrontByItem(item.ItemId);
+        var store = StoreManager.instance.StoreFrontCollection.GetStoreFrontByItem(item.ItemId);
         string texturePath = null; string sprite = null;
         // Clothing items show a texture for a random character, and other items show a sprite
         // name; only one of the two is set.

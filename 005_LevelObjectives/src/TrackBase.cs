@@ -183,7 +183,7 @@ public partial class TrackBase : MonoBehaviour
 	{
 		this.splineLocalCache = new Dictionary<CurvySpline, CurvySplineLocalCache>();
 		List<TrackRefSpline> splines = new List<TrackRefSpline>();
-		this.instance.FindAllConnectedSplines(ref splines);
+		this.instance.FindAllConnectedSplines(ref splines, true);
 		for (int i = 0; i < splines.Count; ++i)
 		{
 			CurvySplineLocalCache cache = new CurvySplineLocalCache();
@@ -420,8 +420,8 @@ public partial class TrackBase : MonoBehaviour
 		// find the splines start
 		this.laneSplines = new List<TrackRefSpline>();
 		this.alignmentSplines = new List<TrackRefSpline>();
-		this.instance.FindConnectedLaneSplines(ref this.laneSplines);
-		this.instance.FindConnectedAlignmentSplines(ref this.alignmentSplines);
+		this.instance.FindConnectedLaneSplines(ref this.laneSplines, true);
+		this.instance.FindConnectedAlignmentSplines(ref this.alignmentSplines, true);
 		this.instance.FinaliseForInstance(this);
 		this.CaptureSplineLocalCache();
 

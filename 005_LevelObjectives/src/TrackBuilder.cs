@@ -3,16 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using FuzzPhysics;
 using UnityEngine;
 using ResourceMan;
 using Application = UnityEngine.Application;
-using FuzzUtils;
+using Debug = UnityEngine.Debug;
 #if (UNITY_IPHONE || UNITY_ANDROID || UNITY_TVOS) || VERSION_CHECK_3_2_OR_NEWER
 using UnityEngine.Analytics;
 #endif
-using FuzzyBase;
-using BackgroundImage = FFPCommon.BackgroundImage;
 
 public class TrackBuilder : MonoBehaviour
 {

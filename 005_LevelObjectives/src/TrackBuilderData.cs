@@ -1,6 +1,5 @@
 using UnityEngine;
 using ResourceMan;
-using BrivaRo.BundleManager;
 using BrivaRo;
 
 /// <summary>
@@ -29,7 +28,7 @@ public class TrackBuilderData : MonoBehaviour, ValidationUtility.IValidatable
 	public void RunValidation(){
 		for (int i = 0; i < trackSet.entries.Count; i ++){
 			if (string.IsNullOrEmpty(trackSet.entries[i].trackPrefabPath)){
-				throw new ValidationUtility.ValidationException("TrackSet "+ trackSet.name +" references a track prefab with no path at index "+ i, trackSet.gameObject);
+				throw new ValidationException("TrackSet "+ trackSet.name +" references a track prefab with no path at index "+ i, trackSet.gameObject);
 			}
 		}
 	}

@@ -1,12 +1,12 @@
 using System;
 
 /// <summary>
-/// Members are bit values, so they combine: Random | RandomBridge is 6. With no zero member, an
-/// empty mask prints as 0.
+/// Members are bit values, so they combine: Random | RandomBridge is 6. An empty mask is None.
 /// </summary>
 [Flags]
 public enum TrackCategory
 {
+	None = 0,
 	Start = 1,
 	ManuallyAdded = 512,
 	Random = 2,

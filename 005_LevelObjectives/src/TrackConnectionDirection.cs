@@ -4,5 +4,6 @@
 public enum TrackConnectionDirection
 {
 	Input,
-	Output
+	Output,
+	Begin = Input
 }

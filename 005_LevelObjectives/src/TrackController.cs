@@ -7,7 +7,6 @@ using BrivaRo.TalnoDex;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using ResourceMan;
-using BrivaRo.BundleManager;
 
 
 public class TrackController : TrackControllerBase

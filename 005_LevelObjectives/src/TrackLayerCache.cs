@@ -1,6 +1,4 @@
 using BrivaRo;
-using BrivaRo.FFBase;
-using BrivaRo.FFBase.Extensions;
 using BrivaRo.TalnoDex;
 using UnityEngine;
 using UnityEngine.Assertions;

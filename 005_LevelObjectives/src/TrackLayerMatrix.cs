@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using BrivaRo;
-using BrivaRo.FFBase;
 using BrivaRo.TalnoDex;
 using BrivaRo.Random;
 using UnityEngine;

@@ -80,7 +80,7 @@ public class TrackLevelState : TrackControllerState
                     PickupLimitData pickupLimitData = dst[index];
                     // During the Qualify stage, spark pickups are capped at zero. In any other
                     // stage the Spark Hunter perk bonus is added to the level's limit.
-                    pickupLimitData.MaxNumberInLevel = SingletonMonoBehaviour<CompetitionController>.Instance.CurrentCompetition.State != Competitions.CompetitionController.Competition.CompetitionState.Qualify ? pickupLimitData.MaxNumberInLevel + SingletonMonoBehaviour<PerkController>.Instance.GetScoreBonus(typeof (Perk_SparkHunter)) : 0;
+                    pickupLimitData.MaxNumberInLevel = SingletonMonoBehaviour<CompetitionController>.Instance.CurrentCompetition.State != Competitions.CompetitionState.Qualifying ? pickupLimitData.MaxNumberInLevel + SingletonMonoBehaviour<PerkController>.Instance.GetScoreBonus(typeof (Perk_SparkHunter)) : 0;
                     dst[index] = pickupLimitData;
                 }
             }

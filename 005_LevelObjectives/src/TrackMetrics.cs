@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using BrivaRo.MiniJSON;
-using ResourceAdapters.ProfileKeys;
 
 /// <summary>
 /// Builds analytics fields describing where the player is on the track and which layers surround

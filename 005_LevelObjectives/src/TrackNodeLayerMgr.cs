@@ -207,7 +207,7 @@ public class TrackNodeLayerMgr : MonoBehaviour
 					localTravel = p_travelAtStartPoint - iData.transform.localPosition.z;
 				}
 
-				bool isInRange = TrackLayer.IsInRange(iData, layerMeta.layerPrefab.GetConfiguration(layerConfigIdx).scale,
+				bool isInRange = TrackLayer.IsInRange(iData, layerTrackCache.scale,
 					localTravel, p_rangeBehind, p_rangeAhead, p_rangeType);
 				if (isInRange && IsTrackViewDisabled(iData, viewId, localTravel))
 				{
@@ -381,7 +381,7 @@ public class TrackNodeLayerMgr : MonoBehaviour
 				}
 				else
 				{
-					isInRange = TrackLayer.IsInRange(iData, layerMeta.layerPrefab.GetConfiguration(layerConfigIdx).scale, localTravel, p_rangeBehind, float.MaxValue, p_rangeType);
+					isInRange = TrackLayer.IsInRange(iData, layerTrackCache.scale, localTravel, p_rangeBehind, float.MaxValue, p_rangeType);
 				}
 
 				if (isInRange)

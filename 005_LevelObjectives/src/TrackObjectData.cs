@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEditor;
 #endif
 
+[TrackOptimiserType]
 public class TrackObjectData : MonoBehaviour, ITrackObjectData, ValidationUtility.IValidatable, ISerializationCallbackReceiver
 {
     [Header("Positioning")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ResourceMan;
 using UnityEngine;
-using FF.PoolingMan;
 
 // Track layer objects represent a 'view' in the MVC paradigm, that represent data in the project.
 // These objects rely on scripted objects in ResourceMan in order to store the data.

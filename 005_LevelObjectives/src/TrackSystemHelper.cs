@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using ValidationUtility;
+using static ValidationUtility;
 
 using ResourceMan;
 

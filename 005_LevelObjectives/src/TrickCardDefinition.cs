@@ -9,6 +9,18 @@ public class TrickCardDefinition : CardDefinition
     public TrickData TrickData;
 
     public bool Upgradable = true;
+    /// <summary>
+    /// The loadout slot the card goes to when a default loadout is filled in.
+    /// </summary>
+    public InputController.State DirectionPreference = InputController.State.None;
+
+    /// <summary>
+    /// The card's upgrade level as the card manager holds it.
+    /// </summary>
+    public int GlobalUpgradeLevel
+    {
+        get { return GetUpgradeLevel(); }
+    }
 
     public string CardTextShort
     {

@@ -4,7 +4,7 @@ using UnityEngine.Serialization;
 /// <summary>
 /// Editor-placed track data describing a box trigger's layer, tag, size, name and direction filter.
 /// </summary>
-public class TriggerObjectData : TrackObjectData
+public class TriggerObjectData : TrackObjectData, ITriggerObject
 {
     public enum eDirectionMode
     {

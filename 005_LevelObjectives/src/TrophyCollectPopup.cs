@@ -73,7 +73,7 @@ public class TrophyCollectPopup : UISingletonScreen<TrophyCollectPopup>, IMessag
 
         if (card_def != null)
         {
-            var trophy_card_view = CardManager.Instance.InstantiateCardTemplate(card_def, instantiateInWorld: true);
+            var trophy_card_view = CardManager.Instance.InstantiateCardTemplate(card_def, true);
             Generic.ObjectAttach(trophy_card_view.transform, m_RankPlaceholder);
             m_TrophyRankName.text = LocalisationManager.Instance.GetLocalisation(card_def.CardText);
         }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using TrickType = TrickData.TrickType;
 
 /// <summary>
 /// Fills the four direction slots with the foreground sprites of the player's current air or grind

@@ -51,10 +51,10 @@ public class UICompetitionHud : MonoBehaviour
         var leaderboardController = SingletonMonoBehaviour<LeaderboardController>.Instance;
         var leaderboardMeta = leaderboardController.GetLeaderboardMeta(m_Competition.LeaderboardId);
 
-        // The score block shows only when meta exists, a reward state is set and a trophy rank has
+        // The score block shows only when meta exists, a score was sent and a trophy rank has
         // been received. In every other case it is hidden, so no stale score stays on screen.
         if(leaderboardMeta != null &&
-           leaderboardMeta.RewardState != LeaderboardRewardState.None &&
+           leaderboardMeta.RewardState != eRewardState.ScoreSubmissionPending &&
            leaderboardMeta.HasReceivedTrophyRank)
         {
             m_CompetingLayout.ScoreRoot.SetActive(true);
@@ -67,7 +67,7 @@ public class UICompetitionHud : MonoBehaviour
             // the rank label keeps its old text.
             if(definition != null)
             {
-                CardTemplate template = SingletonMonoBehaviour<CardManager>.Instance.InstantiateCardTemplate(definition);
+                CardTemplate template = SingletonMonoBehaviour<CardManager>.Instance.InstantiateCardTemplate(definition, true);
                 Generic.ObjectAttach(template.transform, m_CompetingLayout.ScoreTrophyPlaceholder);
 
                 m_CompetingLayout.ScoreRankLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(definition.CardText);

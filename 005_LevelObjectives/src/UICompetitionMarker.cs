@@ -56,7 +56,7 @@ public class UICompetitionMarker : MonoBehaviour
 
                     if(definition != null)
                     {
-                        CardTemplate template = SingletonMonoBehaviour<CardManager>.Instance.InstantiateCardTemplate(definition);
+                        CardTemplate template = SingletonMonoBehaviour<CardManager>.Instance.InstantiateCardTemplate(definition, true);
                         Generic.ObjectAttach(template.transform, m_Trophy.gameObject.transform);
                     }
                     else

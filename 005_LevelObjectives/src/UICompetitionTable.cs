@@ -143,7 +143,7 @@ public partial class UICompetitionTable : MonoBehaviour
         {
             // The completion work runs in the purchase callback. The stack is re-checked there
             // because it can change between the tap and the purchase finishing.
-            StoreManager.Instance.PurchaseItem(affordableTile.transform, affordableTile.SkipStoreItem, delegate (StoreItem item)
+            StoreManager.instance.PurchaseAtUITransform(affordableTile.transform, affordableTile.SkipStoreItem, delegate (StoreItem item)
             {
                 State currentState = null;
                 // Skips are applied only while the competing state is on top. A purchase that
@@ -161,7 +161,7 @@ public partial class UICompetitionTable : MonoBehaviour
 
                         foreach(var objective in standardObjectives)
                         {
-                            objective.ForceCompletion();
+                            objective.CompleteObjective();
                         }
                     }
                     else
@@ -171,7 +171,7 @@ public partial class UICompetitionTable : MonoBehaviour
                         completedObjectives = true;
                         // Every other store item is treated as a bonus skip. This needs at least
                         // one bonus objective, otherwise the index throws.
-                        bonusObjectives[0].ForceCompletion();
+                        bonusObjectives[0].CompleteObjective();
                         bonusObjectives[0].QueueBonusMessageUpdate();
                     }
 
@@ -179,7 +179,7 @@ public partial class UICompetitionTable : MonoBehaviour
                     {
                         if(m_SkippedObjSfx != null)
                         {
-                            m_SkippedObjSfx.PlayClip();
+                            m_SkippedObjSfx.Play();
                         }
                     }
                 }
@@ -419,11 +419,11 @@ public partial class UICompetitionTable : MonoBehaviour
 
             m_BonusCards = new Queue<TrickCardDefinition>();
 
-            for(int i = 0; i < bonusObjectiveMgr.GetActiveObjectives().Count; i++)
+            for(int i = 0; i < bonusObjectiveMgr.GetLoadedObjectives().Count; i++)
             {
-                if(bonusObjectiveMgr.GetActiveObjectives()[i].Definition.IsBonusObjective)
+                if(bonusObjectiveMgr.GetLoadedObjectives()[i].Definition.IsBonusObjective)
                 {
-                    m_BonusCards.Enqueue(bonusObjectiveMgr.GetActiveObjectives()[i].Definition.RewardCard);
+                    m_BonusCards.Enqueue(bonusObjectiveMgr.GetLoadedObjectives()[i].Definition.RewardCard);
                 }
             }
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SelnoRelClient.Daybrook.StoreItems;
+using SelnoRelClient.Welrovio.StoreItems;
 using SelnoRelClient.Store.Core;
 using UnityEngine;
 
@@ -117,7 +117,7 @@ public class UICostDisplay : MonoBehaviour, ValidationUtility.IValidatable
         /// </summary>
         public void Initialise(InAppPurchaseCost cost)
         {
-            StoreManager.gmc().gmc(cost, out string price);
+            StoreManager.instance.IsItemAvailableForPurchase(cost, out string price);
 
             if (CostLabel)
             {

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Facebook.Unity;
-using Stores;
-using FuzzyFullInspector;
 
 /// <summary>
 /// Popup shown after a trick card upgrade: the bar drains from full to empty, then LevelUp counts

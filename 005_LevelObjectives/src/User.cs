@@ -17,6 +17,11 @@ public class User : UserBase<User>
     /// </summary>
     private const int k_DataVersion = 5;
 
+    /// <summary>
+    /// Whether the player has Play Games sign-in switched on.
+    /// </summary>
+    public const string s_playGameEnabled = "playGameEnabled";
+
     private List<int> m_PurchaseList;
 
     private int m_SaveDisableCount = 0;

@@ -1,4 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
+using BrivaRo;
 
 /// <summary>
 /// Settings go into a cache, which is written to disk at most once per frame from LateUpdate;

@@ -75,7 +75,7 @@ public static class ValteriaDateTime_Epoch
 			string format = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Last_Week);
 			// From 2 to 7 days back the Last_Week format is used, and from 8 to 13 the Last_Day
 			// format. Either one is filled with the localised weekday name, looked up by the
-			// DayOfWeek enum name as key.
+			// DayOfWeek_ key of the DayOfWeek enum name.
 			if (num > 7)
 			{
 				format = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Last_Day);
@@ -88,7 +88,7 @@ public static class ValteriaDateTime_Epoch
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Yesterday);
 			}
-			return string.Format(format, SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(a.DayOfWeek.ToString()));
+			return string.Format(format, SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("DayOfWeek_" + a.DayOfWeek));
 		}
 		// Fixed day/month/year pattern; it does not follow the device culture's date order.
 		return a.ToString("dd/MM/yyyy");
@@ -563,22 +563,22 @@ public class HTR2GlobalConfig : SelnoRelGlobalConfig<HTR2GlobalConfig>, IValteri
 		return null;
 	}
 
-	public int MinutesToGift(int defaultValue)
+	public int MinutesToGift(int defaultValue = 30)
 	{
 		return GetTicketControllerValue("MinutesToGift", defaultValue);
 	}
 
-	public int TicketsToGiftTime(int defaultValue)
+	public int TicketsToGiftTime(int defaultValue = 1)
 	{
 		return GetTicketControllerValue("TicketsToGiftTime", defaultValue);
 	}
 
-	public int TicketsToGiftAd(int defaultValue)
+	public int TicketsToGiftAd(int defaultValue = 1)
 	{
 		return GetTicketControllerValue("TicketsToGiftAd", defaultValue);
 	}
 
-	public int MaxTickets(int defaultValue)
+	public int MaxTickets(int defaultValue = 5)
 	{
 		return GetTicketControllerValue("MaxTickets", defaultValue);
 	}

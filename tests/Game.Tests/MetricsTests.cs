@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BrivaRo.Metrics;
+using Core = BrivaRo.Metrics.MetricsManager;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -22,17 +23,17 @@ namespace Game.Tests
         public void EventsReachEachModuleWhoseFilterTakesTheCategory()
         {
             SceneBuilder.Build();
-            MetricsManager.Init(MetricsManager.LoggingMode.Verbose);
+            Core.Init(Core.LoggingMode.Verbose);
             RecordingModule all = new RecordingModule();
             all.SetCategoryFilter(new List<string> { "Game", "IAP" });
             RecordingModule iap = new RecordingModule();
             iap.SetCategoryFilter(new List<string> { "IAP" });
-            MetricsManager.AddModule(all);
-            MetricsManager.AddModule(iap);
+            Core.AddModule(all);
+            Core.AddModule(iap);
 
-            MetricsManager.LogEvent("Game", "run_started", null);
-            MetricsManager.LogEvent("IAP", "bought", new Dictionary<string, object>());
-            MetricsManager.LogEvent("Other", "ignored", null);
+            Core.LogEvent("Game", "run_started", null);
+            Core.LogEvent("IAP", "bought", new Dictionary<string, object>());
+            Core.LogEvent("Other", "ignored", null);
 
             Assert.Equal(new[] { "Game:run_started", "IAP:bought" }, all.Events);
             Assert.Equal(new[] { "IAP:bought" }, iap.Events);
@@ -42,9 +43,9 @@ namespace Game.Tests
         public void ApplicationPauseReachesTheModules()
         {
             SceneBuilder.Build();
-            MetricsManager.Init(MetricsManager.LoggingMode.Silent);
+            Core.Init(Core.LoggingMode.Silent);
             RecordingModule module = new RecordingModule();
-            MetricsManager.AddModule(module);
+            Core.AddModule(module);
             Engine.Frame();
 
             Engine.Background(5f);
@@ -61,11 +62,11 @@ namespace Game.Tests
             Application.logMessageReceived += record;
             try
             {
-                foreach (MetricsManager.LoggingMode mode in new[] { MetricsManager.LoggingMode.Verbose, MetricsManager.LoggingMode.ErrorsOnly, MetricsManager.LoggingMode.Silent })
+                foreach (Core.LoggingMode mode in new[] { Core.LoggingMode.Verbose, Core.LoggingMode.ErrorsOnly, Core.LoggingMode.Silent })
                 {
-                    MetricsManager.LogMode = mode;
-                    MetricsManager.Log("note " + mode);
-                    MetricsManager.LogError("fault " + mode);
+                    Core.LogMode = mode;
+                    Core.Log("note " + mode);
+                    Core.LogError("fault " + mode);
                 }
             }
             finally

@@ -3,8 +3,7 @@ using System;
 using System.Linq;
 using LevelObjectives;
 using ResourceMan;
-using ValidationUtility;
-using Data.HybridAssetDatabase;
+using static ValidationUtility;
 using Competitions.ServerData;
 
 namespace Competitions

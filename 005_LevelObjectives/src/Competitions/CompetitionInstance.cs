@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LevelObjectives;
 using SelnoRelClient;
-using FFBundleManager;
-using FFBase;
 using BrivaRo.MiniJSON;
 using BrivaRo.DesignPatterns.ServiceLocators;
 
@@ -18,6 +16,11 @@ namespace Competitions
 /// </summary>    
 public class CompetitionInstance
 {
+    /// <summary>
+    /// Code of the store item that completes every standard objective at once.
+    /// </summary>
+    public const string INSTANT_COMPLETES_ALL_STANDARD_OBJECTIVES = "INSTANT_COMPLETES_ALL_STANDARD_OBJECTIVES";
+
     /// <summary>
     /// IDelegate is implemented by CompetitionController, which is told
     /// when the Competition Instance has qualified.

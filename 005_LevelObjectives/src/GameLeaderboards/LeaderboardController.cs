@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using SelnoRelClient.FuzzyFullInspector;
 using SelnoRelClient;
 using SelnoRelClient.Leaderboards;
 using SelnoRelClient.Leaderboards.Ranked;
@@ -409,7 +408,7 @@ namespace GameLeaderboards
 			CardDefinition cardDefinition = SingletonMonoBehaviour<CardManager>.Instance.GetCardByName(trophyCardName);
 			if (cardDefinition != null)
 			{
-				SingletonMonoBehaviour<CardManager>.Instance.AddToInventory(cardDefinition);
+				SingletonMonoBehaviour<CardManager>.Instance.AddToInventory(cardDefinition, true);
 			}
 			else
 			{

@@ -121,17 +121,15 @@ namespace GameStates
         }
 
         /// <summary>
-        /// Behind the shutters, empties the UI and state stack, then pushes load and play in that
-        /// order.
+        /// Behind the shutters, empties the UI and state stack, then pushes the play state; the
+        /// competition's level is already loaded by the load job or the server sync.
         /// </summary>
         public void PlayLevel( PlayLevelState.Args playLevelArgs = null)
         {
             UI.Instance.DefaultTransition.BeginShuttersIn( () =>
             {
-                UIScreenBase.ClearStack( transition: false );
+                UIScreenBase.ClearStack( _CloseMenu: false );
                 GameController.Instance.PopAllStates();
-                // push respective load and play states
-                GameController.Instance.PushLoadLevelState();
                 GameController.Instance.PushPlayLevelState( playLevelArgs );
 
                 UI.Instance.m_MainFade.FadeScreen( false, Color.black, null, 0f );

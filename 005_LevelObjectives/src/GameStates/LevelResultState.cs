@@ -40,7 +40,7 @@ namespace GameStates
             // Subscribed on push and taken off in OnPop, so a later login can still send the score
             // while the results are up.
             FacebookLoginManager.Singleton.FacebookLoginComplete += HandleFacebookLoginComplete;
-            UIScreenBase.ClearStack( transition: true );
+            UIScreenBase.ClearStack( _CloseMenu: true );
             MenuBackgroundController.Instance.ShowBackground( "BackgroundLevelResults", true );
             GameController.Instance.FireOnLevelResultStateWillShow( Results );
 

@@ -6,7 +6,6 @@ namespace GameStates
     using BrivaRo.DesignPatterns.ServiceLocators;
     using LevelObjectives;
     using MessageScreens;
-    using MoonBug;
     using System.Collections.Generic;
     using UnityEngine;
 
@@ -226,7 +225,7 @@ namespace GameStates
                 // results.
                 m_ObjectivesCompleted = new List<LevelObjectiveInstance>(objectiveMgr.GetLoadedObjectives());
 
-                SingletonMonoBehaviour<GameController>.Instance.SetCameraBehaviour(CameraController.GameplayBehaviour, 0.0f);
+                SingletonMonoBehaviour<GameController>.Instance.SetCameraBehaviour(jf.axu(375765347), 0.0f);
 
                 // An objective set index of -1 means none was chosen and falls back to set 0.
                 SingletonMonoBehaviour<GameController>.Instance.AddLoadedTracklevelTracks(m_Args.ObjectiveSetIndex == -1 ? 0 : m_Args.ObjectiveSetIndex);
@@ -486,7 +485,7 @@ namespace GameStates
             SingletonMonoBehaviour<PlayerController>.Instance.Respawn();
             SingletonMonoBehaviour<PlayerController>.Instance.ResetVelocity();
             SingletonMonoBehaviour<PlayerController>.Instance.StartRunning(true);
-            SingletonMonoBehaviour<GameController>.Instance.SetCameraBehaviour(CameraController.GameplayBehaviour, 0.0f);
+            SingletonMonoBehaviour<GameController>.Instance.SetCameraBehaviour(jf.axu(375765347), 0.0f);
             SingletonMonoBehaviour<GameController>.Instance.FireOnPlayerDidRespawn();
         }
 

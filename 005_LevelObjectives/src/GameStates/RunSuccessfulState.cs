@@ -4,7 +4,6 @@ namespace GameStates
     using FFStates;
     using BrivaRo.DesignPatterns.ServiceLocators;
     using LevelObjectives;
-    using MoonBug;
     using System;
     using UnityEngine;
 
@@ -34,7 +33,7 @@ namespace GameStates
 
         public override void OnGainFocus(bool coveringStateWasDerived)
         {
-            SingletonMonoBehaviour<PlayerController>.Instance.SetTutorialCelebrationAnimation();
+            SingletonMonoBehaviour<PlayerController>.Instance.CompleteRun();
 
             var objectiveMgr = SingletonMonoBehaviour<ServiceLocator>.Instance.GetService<LevelObjectiveMgr>();
             var numCompleted = objectiveMgr.GetCompletedObjectiveCount();

@@ -60,7 +60,7 @@ namespace GameStates
 
 			// The fade must finish before the sync starts, so the loop below polls the flag set by
 			// the fade callback.
-			SingletonMonoBehaviour<UI>.Instance.m_MainFade.FadeScreen(false, Color.black, (bool successRef) =>
+			SingletonMonoBehaviour<UI>.Instance.m_MainFade.FadeScreen(false, Color.black, () =>
 			{
 				fading = false;
 			});
@@ -200,7 +200,7 @@ namespace GameStates
 			// covered screen.
 			fading = true;
 
-			SingletonMonoBehaviour<UI>.Instance.m_MainFade.FadeScreen(true, Color.black, (bool successRef) =>
+			SingletonMonoBehaviour<UI>.Instance.m_MainFade.FadeScreen(true, Color.black, () =>
 			{
 				fading = false;
 			});

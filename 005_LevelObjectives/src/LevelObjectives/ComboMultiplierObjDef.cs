@@ -20,7 +20,7 @@ namespace LevelObjectives {
 			// At least two entries are required so the target can differ by player level.
 			if (TargetMultiplier.Length <= 1)
 			{
-				throw new ValidationUtility.ValidationException("more than one target required, for player level scaling", this, null);
+				throw new ValidationException("more than one target required, for player level scaling", this, null);
 			}
 		}
 	}

@@ -20,12 +20,12 @@ namespace LevelObjectives {
 			// One target is enough here; it is then used for every player level.
 			if (TargetScore.Length <= 0)
 			{
-				throw new ValidationUtility.ValidationException("at least one score target required", this, null);
+				throw new ValidationException("at least one score target required", this, null);
 			}
 			// Both names are localised before display and so must be set.
 			if (string.IsNullOrEmpty(DisplayName) || string.IsNullOrEmpty(DisplayNameProgress))
 			{
-				throw new ValidationUtility.ValidationException("Objective names are required", this, null);
+				throw new ValidationException("Objective names are required", this, null);
 			}
 		}
 	}

@@ -29,11 +29,11 @@ namespace LevelObjectives {
 			TargetCount = TrickNames.Length;
 			if (TrickNames.Length == 0)
 			{
-				throw new ValidationUtility.ValidationException("trick list cannot be empty", this, null);
+				throw new ValidationException("trick list cannot be empty", this, null);
 			}
 			if (string.IsNullOrEmpty(DisplayName) || string.IsNullOrEmpty(DisplayNameProgress))
 			{
-				throw new ValidationUtility.ValidationException("Objective names are required", this, null);
+				throw new ValidationException("Objective names are required", this, null);
 			}
 		}
 	}

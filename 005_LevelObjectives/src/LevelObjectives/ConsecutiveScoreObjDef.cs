@@ -40,16 +40,16 @@ namespace LevelObjectives {
 			// cameras go unchecked.
 			if (TargetScores == null || TargetScores.Length <= 0)
 			{
-				throw new ValidationUtility.ValidationException("at least one score target required", this, null);
+				throw new ValidationException("at least one score target required", this, null);
 			}
 			if (string.IsNullOrEmpty(DisplayName) || string.IsNullOrEmpty(DisplayNameProgress))
 			{
-				throw new ValidationUtility.ValidationException("Objective names are required", this, null);
+				throw new ValidationException("Objective names are required", this, null);
 			}
 			// Mismatched lengths would read past the end of StageNames while formatting.
 			if (StageNames.Length != TargetScores.Length)
 			{
-				throw new ValidationUtility.ValidationException("Number of stage names must match number of target scores", this, null);
+				throw new ValidationException("Number of stage names must match number of target scores", this, null);
 			}
 		}
 	}

@@ -27,11 +27,11 @@ namespace LevelObjectives {
 			// Only exactly 0 is rejected here, so a negative count passes.
 			if (TargetCount == 0)
 			{
-				throw new ValidationUtility.ValidationException("Target count should be a value greater than 0", this, null);
+				throw new ValidationException("Target count should be a value greater than 0", this, null);
 			}
 			if (string.IsNullOrEmpty(HiddenObjectPath))
 			{
-				throw new ValidationUtility.ValidationException("You need to provide asset path for hidden object", this, null);
+				throw new ValidationException("You need to provide asset path for hidden object", this, null);
 			}
 		}
 	}

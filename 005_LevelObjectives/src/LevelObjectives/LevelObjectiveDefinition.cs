@@ -17,7 +17,7 @@ namespace LevelObjectives {
 			{
 				if (string.IsNullOrEmpty(CameraIdentifier))
 				{
-					throw new ValidationUtility.ValidationException("You should set an identifier for the camera to use", null, null);
+					throw new ValidationException("You should set an identifier for the camera to use", null, null);
 				}
 			}
 		}
@@ -27,6 +27,9 @@ namespace LevelObjectives {
 		/// </summary>
 		[Tooltip("If it is a bonus objective, it will be hidden, and not required to be completed in order to progress.")]
 		public bool IsBonusObjective;
+
+		[Tooltip("The trick card a bonus objective shows as its reward.")]
+		public TrickCardDefinition RewardCard;
 
 		[UILocalisation]
 		public string DisplayName;
@@ -48,11 +51,11 @@ namespace LevelObjectives {
 					{
 						IntroCameras[i].RunValidation();
 					}
-					catch (ValidationUtility.ValidationException cause)
+					catch (ValidationException cause)
 					{
 						// Wraps the failure with the failing index and this asset so the bad entry
 						// can be found.
-						throw new ValidationUtility.ValidationException("Intro camera list, index: " + i, this, cause);
+						throw new ValidationException("Intro camera list, index: " + i, this, cause);
 					}
 				}
 			}

@@ -25,6 +25,13 @@ namespace LevelObjectives {
 			Active = 2
 		}
 
+		/// <summary>
+		/// Progress text tokens: a text holding both shows the current value as {0} out of the
+		/// target as {1}; a text holding only the target token shows the target as {0}.
+		/// </summary>
+		protected const string CUR_VALUE_VAR = "{1}";
+		protected const string MAX_VALUE_VAR = "{0}";
+
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private eState m_state;
 
@@ -270,7 +277,7 @@ namespace LevelObjectives {
 			Delegate.OnComplete(this, wasLegacy);
 		}
 
-		protected void ReportProgressChanged(bool isLegacy)
+		protected void ReportProgressChanged(bool isLegacy = false)
 		{
 			// Legacy reports do not reveal a hidden objective.
 			if (!isLegacy && IsHidden)
@@ -278,6 +285,14 @@ namespace LevelObjectives {
 				RevealBonusObjective();
 			}
 			Delegate.OnProgressChanged(this, isLegacy);
+		}
+
+		/// <summary>
+		/// Reports the objective to the delegate again, so its message is shown once more.
+		/// </summary>
+		public void QueueBonusMessageUpdate()
+		{
+			Delegate.OnProgressChanged(this, false);
 		}
 
 		public virtual IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()

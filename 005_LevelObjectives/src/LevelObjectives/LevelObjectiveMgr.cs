@@ -622,7 +622,7 @@ namespace LevelObjectives
         /// <summary>
         /// Bonus objectives count only when includeBonus is true.
         /// </summary>
-        public int GetCompletedObjectiveCount(bool includeBonus)
+        public int GetCompletedObjectiveCount(bool includeBonus = false)
         {
             int num = 0;
             for (int i = 0; i < this.m_LoadedObjectives.Count; i++)

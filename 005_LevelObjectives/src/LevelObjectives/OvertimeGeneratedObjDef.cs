@@ -23,11 +23,11 @@ namespace LevelObjectives
             base.RunValidation();
             if (this.TargetTime <= 0)
             {
-                throw new LevelObjectiveDefinition.ValidationException("Overtime Generated Time Limit must be greater than zero", this, null);
+                throw new ValidationException("Overtime Generated Time Limit must be greater than zero", this, null);
             }
             if (string.IsNullOrEmpty(this.DisplayName) || string.IsNullOrEmpty(this.DisplayNameProgress))
             {
-                throw new LevelObjectiveDefinition.ValidationException("Overtime Generated requires display names.", this, null);
+                throw new ValidationException("Overtime Generated requires display names.", this, null);
             }
         }
     }

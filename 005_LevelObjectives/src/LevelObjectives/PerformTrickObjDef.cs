@@ -36,19 +36,19 @@ namespace LevelObjectives
 
             if (string.IsNullOrEmpty(this.TrickName) && this.SpecificTrick)
             {
-                throw new LevelObjectiveDefinition.ValidationException(string.Format("Perform Trick should specify a trick name if it's a specific trick", new object[0]), this, null);
+                throw new ValidationException(string.Format("Perform Trick should specify a trick name if it's a specific trick", new object[0]), this, null);
             }
             if (string.IsNullOrEmpty(this.TargetZone) && this.SpecificZone)
             {
-                throw new LevelObjectiveDefinition.ValidationException(string.Format("Perform Trick should specify a trick name if it's a specific trick", new object[0]), this, null);
+                throw new ValidationException(string.Format("Perform Trick should specify a trick name if it's a specific trick", new object[0]), this, null);
             }
             if (this.TargetCount <= 0)
             {
-                throw new LevelObjectiveDefinition.ValidationException(string.Format("Perform Trick Target Count must be at least 1", new object[0]), this, null);
+                throw new ValidationException(string.Format("Perform Trick Target Count must be at least 1", new object[0]), this, null);
             }
             if (string.IsNullOrEmpty(this.DisplayName) || string.IsNullOrEmpty(this.DisplayNameProgress))
             {
-                throw new LevelObjectiveDefinition.ValidationException("Perform Trick requires display names.", this, null);
+                throw new ValidationException("Perform Trick requires display names.", this, null);
             }
         }
     }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FuzzPhysics;
-using FuzzyFullInspector;
 using UnityEngine;
 
 namespace LevelObjectives
@@ -16,7 +14,7 @@ namespace LevelObjectives
         public string TrickName;
         public int TargetCount = 1;
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new ScoreEventObjInstance(this);
         }

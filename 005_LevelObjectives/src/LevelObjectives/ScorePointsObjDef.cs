@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FuzzPhysics;
 using UnityEngine;
 
 namespace LevelObjectives
@@ -13,7 +12,7 @@ namespace LevelObjectives
     {
         public long[] TargetScores;
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new ScorePointsObjInstance(this);
         }

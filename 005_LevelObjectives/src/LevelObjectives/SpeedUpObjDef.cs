@@ -12,7 +12,7 @@ namespace LevelObjectives
     {
         public int TargetCount = 1;
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new SpeedUpObjInstance(this);
         }

@@ -30,7 +30,7 @@ namespace LevelObjectives
             return HybridAssetMgr.Instance.LoadAsset<GlobalObjectiveAudioData>(m_GlobalUIDataPath);
         }
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new StarChaseObjInstance(this);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FuzzPhysics;
 using UnityEngine;
 
 namespace LevelObjectives
@@ -17,7 +16,7 @@ namespace LevelObjectives
 
         public int[] TargetLevel;
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new TrickLevelObjInstance(this);
         }

@@ -11,7 +11,7 @@ namespace LevelObjectives
     {
         public string Word;
 
-        public override ObjectiveInstance CreateInstance()
+        public override Objectives.ObjectiveInstance CreateInstance()
         {
             return new WordPickupObjInstance(this);
         }

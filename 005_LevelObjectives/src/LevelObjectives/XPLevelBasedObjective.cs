@@ -8,6 +8,8 @@ namespace LevelObjectives
     /// </summary>
     public abstract class XPLevelBasedObjective : LevelObjectiveInstance
     {
+        protected const string JSON_PLAYER_XP_LEVEL = "playerXPLevel";
+
         // Constructor
         public XPLevelBasedObjective(LevelObjectiveDefinition def) : base(def)
         {

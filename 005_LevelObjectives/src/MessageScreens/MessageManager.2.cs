@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UIComponents;
 using UnityEngine;
 using System;
 

@@ -4,8 +4,6 @@ using UnityEngine;
 #if UNITY_EDITOR
 using System;
 using System.Linq;
-using FuzzyInspector;
-using FuzzyInspectors;
 #endif
 
 [System.Serializable]

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SelnoRelClient.AdPriority;
+using AdPriority = SelnoRelClient.AdPriority.AdPriority;
 using UnityEngine;
 
 namespace BrivaRo.Adverts

@@ -1,5 +1,3 @@
-using BrivaRo.AnalyticsManager;
-using BrivaRo.Purchasing;
 using Heyzap;
 using System;
 using System.Collections;
@@ -295,7 +293,7 @@ namespace BrivaRo.Adverts
         {
             if (m_resultCallback != null)
             {
-                m_resultCallback.Invoke(AdvertDisplayResult.Complete);
+                m_resultCallback.Invoke(AdvertDisplayResult.Finished);
                 m_resultCallback = null;
             }
         }

@@ -1,7 +1,6 @@
 using System;
-using BrivaRo.debug;
 using UnityEngine;
-using ValidationUtility;
+using static ValidationUtility;
 
 namespace Competitions.ServerData {
     

@@ -1,0 +1,10 @@
+namespace BrivaRo.Random
+{
+    /// <summary>
+    /// A source of random numbers that a seed can make repeat.
+    /// </summary>
+    public interface IFenleZo
+    {
+        int NextInt();
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Adds nothing to CardLoadoutPanel.
+/// </summary>
+public class GrindCardLoadoutPanel : CardLoadoutPanel
+{
+    public GrindCardLoadoutPanel()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ITrackView
+{
+    Transform transform { get; }
+    GameObject gameObject { get; }
+}

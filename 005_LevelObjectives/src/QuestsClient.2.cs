@@ -1,0 +1,92 @@
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Quests;
+
+internal sealed partial class QuestsClient
+{
+    private sealed partial class AcceptContext
+    {
+        internal void ayh(an.ao response)
+        {
+            if (response.Status == dk.dr.VALID)
+            {
+                callback(QuestAcceptStatus.Success, response.Quest);
+            }
+            else
+            {
+                callback(AsQuestAcceptStatus(response.Status), null);
+            }
+        }
+    }
+
+    private sealed partial class ClaimMilestoneContext
+    {
+        internal void ayj(an.ap response)
+        {
+            if (response.Status == dk.dq.VALID)
+            {
+                callback(QuestClaimMilestoneStatus.Success, response.Quest, response.Milestone);
+            }
+            else
+            {
+                callback(AsQuestClaimMilestoneStatus(response.Status), null, null);
+            }
+        }
+    }
+
+    private sealed partial class FetchContext
+    {
+        internal void ayl(an.at response)
+        {
+            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            {
+                callback(ResponseStatus.Success, response.Quest);
+            }
+            else
+            {
+                callback(hx.avs(response.Status), null);
+            }
+        }
+    }
+
+    private sealed partial class QuestUiContext
+    {
+        /// <summary>
+        /// A successful screen hands back either a quest the player chose to accept or a milestone
+        /// to claim.
+        /// </summary>
+        internal void ayn(an.ar response)
+        {
+            if (response.Status != dk.dm.VALID)
+            {
+                callback(AsQuestUiResult(response.Status), null, null);
+            }
+            else if (response.Quest != null)
+            {
+                callback(QuestUiResult.UserRequestsQuestAcceptance, response.Quest, null);
+            }
+            else if (response.Milestone != null)
+            {
+                callback(QuestUiResult.UserRequestsMilestoneClaiming, null, response.Milestone);
+            }
+            else
+            {
+                callback(QuestUiResult.InternalError, null, null);
+            }
+        }
+    }
+
+    private sealed partial class FetchMatchingContext
+    {
+        internal void ayp(an.aq response)
+        {
+            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            {
+                callback(ResponseStatus.Success, response.Quests);
+            }
+            else
+            {
+                callback(hx.avs(response.Status), null);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+public enum eOutfitPower
+{
+    None,
+    MagnetTimer,
+    DoubleJumpTimer,
+    ScoreMultiplierTimer,
+    WingSuitTimer,
+    SkateboardTimer,
+    PointsDistance,
+    PointsDuckJump,
+    ManualTimer,
+    ScyllaTimer,
+    SkateboardCooldownTimer
+}

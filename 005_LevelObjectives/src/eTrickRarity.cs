@@ -1,0 +1,8 @@
+public enum eTrickRarity
+{
+    Common,
+    Uncommon,
+    Rare,
+    Epic,
+    Legendary
+}
