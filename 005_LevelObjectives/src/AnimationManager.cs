@@ -511,7 +511,7 @@ public class AnimationManager : MonoBehaviour {
 				//get the index of the suffix demarcation line "_"
 				int suffixIndex = anim.m_Name.LastIndexOf('_');
 				//set key
-				mainAnimKey = anim.m_Name.Substring(0, suffixIndex);
+				mainAnimKey = anim.m_Name.Substring(0, Mathf.Max(suffixIndex, 0));
 				//the suffix itself
 				subName = anim.m_Name.Substring(suffixIndex + 1, anim.m_Name.Length - suffixIndex - 1);
 				
@@ -678,10 +678,10 @@ public class AnimationManager : MonoBehaviour {
 	/// <returns></returns>
 	public static string[] GetAnimationNameAndSuffix( string animationName )
 	{
-		// GetAnimationNameAndSuffix has the same rule as InitializeAnimationData, and a name with
-		// no underscore throws.
+		// GetAnimationNameAndSuffix has the same rule as InitializeAnimationData; a name with no
+		// underscore is a key on its own.
 		int index = animationName.LastIndexOf('_');
-		string startKey = animationName.Substring(0, index);
+		string startKey = animationName.Substring(0, Mathf.Max(index, 0));
 		string subName = animationName.Substring(index + 1, animationName.Length - index - 1);
 
 		if ( !subName.Equals("in", StringComparison.OrdinalIgnoreCase) && !subName.Equals("out", StringComparison.OrdinalIgnoreCase) && !subName.StartsWith("_", StringComparison.OrdinalIgnoreCase) )

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class CardPackManager : SingletonMonoBehaviour<CardPackManager> {
     #region Variables and Properties
-    CardPackManagerData m_Data;
+    [SerializeField] CardPackManagerData m_Data;
     protected CardPackManagerData Data {
         get {
             return m_Data;

@@ -281,7 +281,6 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
 
             if (m_Delegate.CanPauseGame() != m_PauseContainer.activeSelf)
             {
-                m_OvertimeActive = m_Delegate.CanPauseGame();
                 m_PauseContainer.SetActive(m_Delegate.CanPauseGame());
             }
         }

@@ -58,6 +58,7 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
         BrivaRo.Adverts.SelnoRelAdManager.OnPresentSector += SectorServerCallback;
         BrivaRo.Adverts.SelnoRelAdManager.OnProcessServerFlags -= MetaDataValidationCheckCallback;
         BrivaRo.Adverts.SelnoRelAdManager.OnProcessServerFlags += MetaDataValidationCheckCallback;
+        BrivaRo.Adverts.SelnoRelAdManager.Instance.Init((SelnoRelClient.BasicSelnoRelter)SelnoRelClient.SelnoRelterManager.Instance.GetSelnoRelter(null), BuildConfig.GetData("ClientVersion"), 1);
 
         StartCoroutine(TestingAdManagerInEditor());
 

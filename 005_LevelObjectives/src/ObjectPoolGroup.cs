@@ -21,8 +21,8 @@ public class ObjectPoolGroup : MonoBehaviour
     }
 
     /// <summary>
-    /// Pools are filled one after another. Progress is reported as finished pools plus the current
-    /// pool's fraction, so it runs from 0 to the pool count, not 0 to 1.
+    /// Pools are filled one after another. Progress is finished pools plus the current pool's
+    /// fraction, over the pool count, so it runs from 0 to 1.
     /// </summary>
     public IEnumerator UpdateInstanceCounts( YieldTimer yieldTimer, Action<float> progressCallback = null)
     {
@@ -35,7 +35,7 @@ public class ObjectPoolGroup : MonoBehaviour
             var coroutine = pool.UpdateInstanceCount(yieldTimer, (float progress) => {
                 if (progressCallback != null)
                 {
-                    progressCallback( finishedAssetPools + progress );
+                    progressCallback( (finishedAssetPools + progress) / m_assetPools.Count );
                 }
             });
 

@@ -364,7 +364,7 @@ public class ThemedLayerMatrices : MonoBehaviour
 		for(var i = 0; i < allmatrices.Count; i++) {
 			var builder = allmatrices[i].BuildPoolRequirements(level, levelBubbleRadius, levelTrackBubbleOffsetZ, poolUnitDistance, yieldTimer, (percent) => {
 				if(onProgress != null) {
-					onProgress(i > 0 ? percent / i + allmatrices.Count : percent);
+					onProgress((i + percent) / allmatrices.Count);
 				}
 			});
 			// Steps of the builder run back to back inside one frame until the yield timer asks

@@ -416,7 +416,7 @@ public class TrackLayerMatrix : MonoBehaviour
 			var trackData = meta.layerPrefab.GetAllTrackData(false);
 
 			meta.ConstructAssetRequirements(trackData, level, minimumCameraPos, footerPosition);
-			meta.ConstructObjectRequirements(trackData, level, footerLength, footerPosition);
+			meta.ConstructObjectRequirements(trackData, level, minimumCameraPos, footerPosition);
 
 			foreach (var assetReqEntry in meta.assetRequirements)
 			{

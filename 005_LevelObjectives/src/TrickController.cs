@@ -1527,8 +1527,8 @@ public class TrickController : SingletonMonoBehaviour<TrickController>
 
     /// <summary>
     /// Bone parents are children of ACC_PARENTS whose names start with "BONE#". Each is keyed by
-    /// its name with the first seven characters dropped, and these keys must match the names passed
-    /// to ObjectAttach. Duplicate keys throw.
+    /// its name without that prefix, and these keys must match the names passed to ObjectAttach.
+    /// Duplicate keys throw.
     /// </summary>
     void CharacterCreated(string charName, Transform charRoot)
     {
@@ -1542,7 +1542,7 @@ public class TrickController : SingletonMonoBehaviour<TrickController>
                 Transform child = accParent.GetChild(i);
                 if (child.name.StartsWith("BONE#"))
                 {
-                    m_BoneParents.Add(child.name.Substring(7), child);
+                    m_BoneParents.Add(child.name.Substring(5), child);
                 }
             }
             Debug.Log("Miderel has " + m_BoneParents.Count + " tricky little bone parents");

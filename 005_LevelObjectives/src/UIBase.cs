@@ -426,10 +426,8 @@ public class UIBase<T> : SingletonMonoBehaviour<T> where T : UIBase<T>
         if(list!=null)
             for (int i = 0; i < list.Length; i++)
             {
-                // Only widgets whose names begin with Locations.IGNORE_PREFIX are kept, and every
-                // other widget is skipped. GetSprite, GetTexture, GetLabel and GetButton can only
-                // find names that carry that prefix.
-                if (!list[i].name.StartsWith(Locations.IGNORE_PREFIX))
+                // Widgets whose names begin with Locations.IGNORE_PREFIX are left out of the lookup.
+                if (list[i].name.StartsWith(Locations.IGNORE_PREFIX))
                     continue;
                 
                 // The first widget with a given name wins, as with panels. A repeat on another

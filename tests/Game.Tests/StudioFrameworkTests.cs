@@ -33,8 +33,9 @@ namespace Game.Tests
         public void ServiceLocatorFindsTheSceneServiceAndLooksAgainOnceItIsDestroyed()
         {
             SceneBuilder.Build();
-            LevelObjectiveMgr first = new GameObject("Objectives").AddComponent<LevelObjectiveMgr>();
+            LevelObjectiveMgr first = Object.FindObjectOfType<LevelObjectiveMgr>();
 
+            Assert.NotNull(first);
             Assert.Same(first, ServiceLocator.Instance.GetService<LevelObjectiveMgr>());
             LevelObjectiveMgr second = new GameObject("Objectives").AddComponent<LevelObjectiveMgr>();
             Object.Destroy(first.gameObject);
@@ -74,6 +75,7 @@ namespace Game.Tests
         public void ActivePickupRunsDownWithGameTimeHoldsWhilePausedThenEnds()
         {
             SceneBuilder.Build();
+            Engine.Frame();
             SparksPickup definition = ScriptableObject.CreateInstance<SparksPickup>();
             JsonUtility.FromJsonOverwrite("{\"m_UpgradeLevels\":[{\"m_Duration\":2}]}", definition);
             Pickups manager = new GameObject("PickupManager").AddComponent<Pickups>();

@@ -84,14 +84,14 @@ public class CompetitionInstance
     }
 
     /// <summary>
-    /// Objectives are deactivated before the level reference is dropped, so their progress is saved
-    /// while the level data still exists.
+    /// Objectives are unloaded, and stay marked active, before the level reference is dropped, so
+    /// their progress is saved while the level data still exists.
     /// </summary>
     public void UnloadHybridAssets()
     {
         if (AreObjectivesActive)
         {
-            DeactivateObjectives();
+            UnloadObjectives();
         }
         _trackLevel = null;
     }
@@ -113,11 +113,11 @@ public class CompetitionInstance
             _objectiveSetIndex = _trackLevel.ObjectiveSets.Length - 1;
         }
 
-        // Re-activates objectives after a hybrid asset reload if they were active when the assets
+        // Reloads objectives after a hybrid asset reload if they were active when the assets
         // were unloaded.
         if (AreObjectivesActive)
         {
-            ActivateObjectives();
+            LoadObjectives();
         }
     }
 

@@ -80,7 +80,7 @@ namespace GameStates
         /// Pops only when the client version is accepted; otherwise the update popup shows and this
         /// state stays.
         /// </summary>
-        private void OnBundleCompleted()
+        private void OnBundleCollected()
         {
             if(UI.Instance.IsRequiredClientVersion())
             {
