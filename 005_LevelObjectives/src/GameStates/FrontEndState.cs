@@ -121,8 +121,8 @@ namespace GameStates
         }
 
         /// <summary>
-        /// Behind the shutters, empties the UI and state stack, then pushes the play state; the
-        /// competition's level is already loaded by the load job or the server sync.
+        /// Behind the shutters, empties the UI and state stack, then pushes play and, on top, the
+        /// level intro; the competition's level is already loaded by the load job or the server sync.
         /// </summary>
         public void PlayLevel( PlayLevelState.Args playLevelArgs = null)
         {
@@ -131,6 +131,7 @@ namespace GameStates
                 UIScreenBase.ClearStack( _CloseMenu: false );
                 GameController.Instance.PopAllStates();
                 GameController.Instance.PushPlayLevelState( playLevelArgs );
+                GameController.Instance.PushPlayLevelIntroState();
 
                 UI.Instance.m_MainFade.FadeScreen( false, Color.black, null, 0f );
             } );
