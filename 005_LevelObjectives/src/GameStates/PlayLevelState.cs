@@ -186,6 +186,7 @@ namespace GameStates
             {
                 SingletonMonoBehaviour<CameraController>.Instance.mainCamera.enabled = true;
                 SingletonMonoBehaviour<PlayerController>.Instance.CharacterActionCallback += OnCharacterAction;
+                SingletonMonoBehaviour<GameController>.Instance.OnLevelIntroDidEnd += OnLevelIntroDidEnd;
 
                 if (m_Args.Level != SingletonMonoBehaviour<GameController>.Instance.TrackController.LoadedLevel)
                 {
@@ -273,6 +274,7 @@ namespace GameStates
                 m_Controller.TrackController.PopAllStates();
                 SingletonMonoBehaviour<TutorialPanelController>.Instance.HideAllTutorials();
                 SingletonMonoBehaviour<PlayerController>.Instance.CharacterActionCallback -= OnCharacterAction;
+                SingletonMonoBehaviour<GameController>.Instance.OnLevelIntroDidEnd -= OnLevelIntroDidEnd;
                 m_Controller.FireOnLevelDidEnd();
                 SingletonMonoBehaviour<CameraController>.Instance.mainCamera.enabled = false;
             }
@@ -476,6 +478,14 @@ namespace GameStates
 
             SingletonMonoBehaviour<GameController>.Instance.PushBailedState(OnBail);
             SingletonMonoBehaviour<GameController>.Instance.FireOnPlayerDidBail();
+        }
+
+        /// <summary>
+        /// The player, hidden through the intro, starts the run once the intro has ended.
+        /// </summary>
+        private void OnLevelIntroDidEnd()
+        {
+            SingletonMonoBehaviour<PlayerController>.Instance.StartRunning(true);
         }
 
         public void Respawn()
