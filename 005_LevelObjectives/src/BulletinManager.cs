@@ -59,7 +59,8 @@ public class BulletinManager : SingletonMonoBehaviour<BulletinManager>
 	/// 
 	public void RequestBulletins(long timeToLive = 0)
 	{
-
+		bulletinTimestamp = Time.realtimeSinceStartup;
+		RequestBulletinsDebugDocument("live");
 	}
 	// For debugging a particular document
 	public void RequestBulletinsDebugDocument(string document_name)
@@ -73,6 +74,11 @@ public class BulletinManager : SingletonMonoBehaviour<BulletinManager>
 	}
 	private void HandleBulletin(SelnoRelRequest request)
 	{
+		GetDebugBulletinsResponse response = request.selnorelResponse as GetDebugBulletinsResponse;
+		if (response != null)
+		{
+			HandleBulletins(response.Bulletins);
+		}
 	}
 
 	/// <summary>

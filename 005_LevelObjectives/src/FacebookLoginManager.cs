@@ -205,7 +205,6 @@ public class FacebookLoginManager : MonoBehaviour
         else
         {
             MoonBug.Log(M.E("OnFBConnect got valid login, call LoginToFacebookWithAuthToken"), false);
-            // The wait screen stays up on this path. CompleteFacebookLogin never hides it.
             LoginToFacebookWithAuthToken(AccessToken.CurrentAccessToken.UserId, AccessToken.CurrentAccessToken.TokenString);
         }
     }
@@ -247,8 +246,7 @@ public class FacebookLoginManager : MonoBehaviour
                 //Get new access tokens if we are already logged in
                 Debug.Log(M.E("FacebookUserId (local) is currently stored as below, login via LoginToFacebookWithAuthToken() ~ ") + facebookUserId);
 
-                // The callback is not called on this path. FacebookLoginComplete is never raised
-                // in this class, so the caller is not notified when the session is restored.
+                // The callback is not called on this path.
                 LoginToFacebookWithAuthToken(AccessToken.CurrentAccessToken.UserId, AccessToken.CurrentAccessToken.TokenString);
             }
             else
@@ -350,6 +348,12 @@ public class FacebookLoginManager : MonoBehaviour
             {
 
             });
+
+            UISingletonScreen<WaitScreen>.Instance.HideMenu();
+            if (FacebookLoginComplete != null)
+            {
+                FacebookLoginComplete(request);
+            }
         }
     }
 

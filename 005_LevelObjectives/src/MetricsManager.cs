@@ -36,6 +36,8 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 
 		InitFlurry();
 		InitUnity();
+		InitFirebase(null);
+		StartCoroutine(InitFacebook());
 	}
 
 	#region Custom
@@ -109,7 +111,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 		string key = BuildConfig.GetData("FLURRY_API_KEY");
 		Debug.Log("MetricsManager::InitFlurry()");
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		parameters.Add("ApiKey", key);
+		parameters.Add("FlurryKey", key);
 
 		// Init must run before the filter is set and the module is registered.
 		module.Init(parameters);

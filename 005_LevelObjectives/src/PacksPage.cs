@@ -121,6 +121,7 @@ public class PacksPage : StorePanelGroup
             StoreManager.instance.PurchaseAtUITransform(sender, thisStoreFrontItem, (item) =>
 	        {
                 RefreshStorePages();
+                UISingletonScreen<OpenCardPackScreen>.Instance.TryShowNextPackInQueue(false, null);
             }, null);
         });
     }

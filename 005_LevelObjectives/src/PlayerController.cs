@@ -2568,7 +2568,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
         // gives one trigger and leaves 3.
         if ( m_DistancePowerCounter > 100f )
         {
-            SingletonMonoBehaviour<OutfitPowerManager>.Instance.DistancePower();
+            SingletonMonoBehaviour<ScoreController>.Instance.AddScore( SingletonMonoBehaviour<OutfitPowerManager>.Instance.DistancePower() );
             m_DistancePowerCounter -= 100f;
         }
 
@@ -3221,7 +3221,7 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
         }
         else if ( tag == jf.axu(375661825) )
         {
-            SingletonMonoBehaviour<OutfitPowerManager>.Instance.DuckJumpPower();
+            SingletonMonoBehaviour<ScoreController>.Instance.AddScore( SingletonMonoBehaviour<OutfitPowerManager>.Instance.DuckJumpPower() );
         }
         else if ( tag == jf.axu(375663341) )
         {

@@ -133,7 +133,7 @@ public class ScoreController : SingletonMonoBehaviour<ScoreController>
             }
         }
     }
-    private ObscuredInt m_OwnedScoreMultiplier;
+    private ObscuredInt m_OwnedScoreMultiplier = -1;
     private ObscuredInt m_SessionScoreMultiplier; //sessionscore, ingame only.
     public bool SessionScoreBoostActive { get{ return m_SessionScoreMultiplier > 0; } }
     public int MaxScoreMultiplier { get {return m_MaxScoreMultiplier; } }
@@ -198,9 +198,7 @@ public class ScoreController : SingletonMonoBehaviour<ScoreController>
             Score = 0L;
             m_TotalComboScore = 0f;
             m_SessionScoreMultiplier = 0;
-            // A full reset sets the owned multiplier to 1, not -1, so the stored setting is not
-            // reloaded afterwards.
-            m_OwnedScoreMultiplier = 1;
+            m_OwnedScoreMultiplier = -1;
             m_ScoreMultiplierPickupActive = false;
             m_TotalScore.Reset();
         }
@@ -379,18 +377,14 @@ public class ScoreController : SingletonMonoBehaviour<ScoreController>
     {
         SetComboActive(true);
 
-        // Counter keys carry a "trick_" prefix; GetModifiedScore only matches names passed in that
-        // same form.
-        AddToTrickCounter("trick_" + trickName);
+        AddToTrickCounter(trickName);
 
         if (trickDefinition != null)
         {
             AddToCombo(trickDefinition);
         }
 
-        // Called without a trick name, so the repeat falloff is not applied to trick scores added
-        // here.
-        AddScore(score);
+        AddScore(score, trickName);
 
         if (m_TrickDisplay.Active)
         {

@@ -140,7 +140,7 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>
         base.ShowMenu_InvokeNextFrame();
         UpdateSettingsPanels(true);
         m_Current.Table.Reposition();
-        this.InvokeFrameFF("FrameInvoke_30_Reposition", 1);
+        this.InvokeFrameFF(() => m_Current.Table.Reposition(), 1);
     }
 
     public void ResetScroll()

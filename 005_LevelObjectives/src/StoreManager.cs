@@ -238,6 +238,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 					{
 						// Sparks purchases save the inventory before reporting success; the Kudos
 						// branch below does not.
+						global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375759943)), true, -sparksCostPackage.decryptedSparks);
 						global::SingletonMonoBehaviour<global::CardManager>.Instance.SaveInventory();
 						if (onSuccess != null)
 						{
@@ -278,6 +279,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 					{
 						global::System.Action action2 = delegate()
 						{
+							global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375729622)), true, -kudosCostPackage.decryptedKudos);
 							if (onSuccess != null)
 							{
 								onSuccess.Invoke(item);

@@ -81,12 +81,6 @@ namespace BrivaRo
 		/// </summary>
 		public void DeleteKey(string key)
 		{
-			// delete this key
-			if (m_CachedDeleteKeys.Contains(key))
-			{
-				return;
-			}
-
 			// record that it's been deleted
 			m_CachedDeleteKeys.Add(key);
 

@@ -63,12 +63,14 @@ namespace BrivaRo.Store
                 return;
             }
 
-            // On payment success, the item goes through DoItemProcess again, so an item with a
-            // single IAP cost is bought once more on each success.
+            // On payment success, the item's rewards are granted (not stored for later, so a pack is revealed).
             SuccessHandler successCallback2 = delegate (StoreItem item2)
             {
-                //Register to the watcher
-                DoItemProcess(item2, successCallback, failureCallback);
+                ProcessPurchasedItem(item2, false);
+                if (successCallback != null)
+                {
+                    successCallback(item2);
+                }
             };
 
             FailureHandler failureCallback2 = delegate (StoreItem item2)

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BrivaRo.Store;
+using Competitions;
+using GameLeaderboards;
+using GameStates;
+using Host;
+using SelnoRelClient.Store.Core;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The meta game around the runs: cards, store, tickets, competitions, leaderboards, Facebook, bulletins.</summary>
+    public class MetaGameTests
+    {
+        static StoreManagerBase Store() { return UnityEngine.Object.FindObjectOfType<StoreManagerBase>(); }
+        static CardManager Cards { get { return SingletonMonoBehaviour<CardManager>.Instance; } }
+        static User Player { get { return SingletonMonoBehaviour<User>.Instance; } }
+
+        static int Setting(string key)
+        {
+            int value;
+            Player.GetSetting(key, out value);
+            return value;
+        }
+
+        static StoreItem Item(string front, string name)
+        {
+            return Store().StoreFrontCollection.GetStoreItem(front, name);
+        }
+
+        static SceneBuilder Boot()
+        {
+            // The platform store's set-up is kept in a static, which outlives a scene in one test process.
+            typeof(UnityIAPProvider).GetMethod("SetUnityPurchasingInitialised", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { false });
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            return scene;
+        }
+
+        /// <summary>The main menu as a returning player sees it, then the store page from the nav bar.</summary>
+        static void OpenStore(SceneBuilder scene)
+        {
+            UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
+            UISingletonScreen<SwipeMainMenu>.Instance.ShowMenu();
+            Engine.Run(1f);
+            Assert.StartsWith("clicked", scene.Click("375681378Store375681395"));
+            Engine.Run(2f);
+        }
+
+        [Fact]
+        public void CardsAreUpgradedOpenedFromAPackAndLoadedOutIntoTheNextRun()
+        {
+            string prefs = System.IO.Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+            try
+            {
+                SceneBuilder scene = Boot();
+                TrickCardDefinition ollie = Cards.GetAllTrickCards().First(c => c.name == "Trick_Ollie");
+                TrickCardDefinition kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
+                Cards.AddToInventory(ollie, true, Cards.GetCardLevelInfo(ollie.TrickRarity, 0).NextUpgradeTargetCards);
+                int xpBefore = SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPPoints + 1000 * SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPLevel;
+                Cards.UpgradeCard(ollie);
+                Assert.Equal(1, Cards.InventoryUpgradeLevel(ollie));
+                Assert.NotEqual(xpBefore, SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPPoints + 1000 * SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPLevel);
+
+                // The loadout screen puts Kickflip in the air loadout's Up slot.
+                SingletonMonoBehaviour<CardLoadoutController>.Instance.AssignTrickCardToLoadoutSlot(kickflip, CardLoadoutController.LoadoutSlot.Up);
+                Assert.Equal(CardLoadoutController.LoadoutSlot.Up, SingletonMonoBehaviour<CardLoadoutController>.Instance.GetCardSlot(kickflip));
+
+                // A pack bought for Sparks on the packs page is generated, added and revealed.
+                Cards.AddToInventory(Cards.GetCardByName(Constants.kCurrencyKey_Sparks), true, 1000 - Setting(Constants.kCurrencyKey_Sparks));
+                int kickflips = Cards.UpgradeQuantity(kickflip);
+                // The pack screen's pack sprite is not wired by the scene builder (asked of the lead).
+                OpenCardPackScreen packScreen = UISingletonScreen<OpenCardPackScreen>.Instance;
+                SceneBuilder.Set(packScreen, "m_CardPackSprite", SceneBuilder.Child(scene.UIRootObject, "CardPackSprite", typeof(UISprite)).GetComponent<UISprite>());
+                OpenStore(scene);
+                Assert.StartsWith("clicked", scene.Click("BuyButton#4"));
+                Engine.Run(1f);
+                Assert.StartsWith("clicked", scene.Click("PurchaseButton"));
+                Engine.Run(1f);
+                Assert.Equal(250, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Equal(kickflips + 3, Cards.UpgradeQuantity(kickflip));
+                Assert.Contains("top screen: OpenCardPackScreen", scene.DescribeScreen());
+                Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
+                Engine.Run(3f);
+                Assert.Contains("label CardQuantityLabel: x3", scene.DescribeScreen());
+
+                PlayerPrefs.Save();
+
+                scene = Boot();
+                Assert.Equal(1, Cards.InventoryUpgradeLevel(Cards.GetAllTrickCards().First(c => c.name == "Trick_Ollie")));
+                kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
+                Assert.Equal(CardLoadoutController.LoadoutSlot.Up, SingletonMonoBehaviour<CardLoadoutController>.Instance.GetCardSlot(kickflip));
+                Assert.StartsWith("clicked", scene.Click("WelcomePlayButton"));
+                Engine.Run(8f);
+                Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
+                Assert.Contains(SingletonMonoBehaviour<TrickController>.Instance.NormalTricks, t => t.CardDefinition == kickflip && t.InputTrigger == InputController.State.Up);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
+                System.IO.File.Delete(prefs);
+            }
+        }
+
+        [Fact]
+        public void StoreShowsTodaysCardsSellsForKudosAndRefusesUnpaidMoney()
+        {
+            SceneBuilder scene = Boot();
+            Assert.Contains(Store().StoreFrontCollection.StoreFronts, f => f.Name == "PACKS");
+
+            // Today's featured cards are on show.
+            OpenStore(scene);
+            Assert.Contains("button TrickCardTemplate(Clone)#2 [", scene.DescribeScreen());
+
+            // Kudos: a bonus card.
+            Cards.AddToInventory(Cards.GetCardByName(Constants.kCurrencyKey_Kudos), true, 100 - Setting(Constants.kCurrencyKey_Kudos));
+            bool paid = false;
+            Store().Purchase(Item("BonusCards", "BuyBonusCard_Common"), i => paid = true, i => Assert.Fail("failed"));
+            Assert.True(paid);
+            Assert.Equal(95, Setting(Constants.kCurrencyKey_Kudos));
+
+            // Real money: the platform store answers unpaid, nothing is granted.
+            bool failed = false;
+            Store().Purchase(Item("Currency", "Kudos_Small"), i => Assert.Fail("paid"), i => failed = true);
+            Engine.Run(1f);
+            Assert.True(failed);
+            Assert.Equal(95, Setting(Constants.kCurrencyKey_Kudos));
+
+            bool? restored = null;
+            SingletonMonoBehaviour<IAPManager>.Instance.Provider.RestorePurchases(ok => restored = ok);
+            Engine.Run(1f);
+            Assert.True(restored);
+            Assert.Equal(95, Setting(Constants.kCurrencyKey_Kudos));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TicketsAreRegeneratedAndNoneLeftShowsThePopupThenPlaySpendsOne()
+        {
+            SceneBuilder scene = Boot();
+            int max = TicketController.MaxTickets;
+            Assert.Equal(max, TicketController.Tickets);
+
+            // The ticket display reads the time left, which starts the recharge timer.
+            TicketController.Tickets = 0;
+            Assert.True(TicketController.TimeLeft > 0);
+            Engine.Background(24 * 3600f);
+            Engine.Run(1f);
+            Assert.True(TicketController.Tickets > 0);
+
+            TicketController.Tickets = 0;
+            UISingletonScreen<NoTicketsPopup>.Instance.TicketStoreItemId = Item("Tickets", "Tickets_5").ItemId;
+            CompetitionPanel panel = scene.UIRootObject.GetComponentsInChildren<CompetitionPanel>(true).First();
+            panel.StartGame();
+            Engine.Run(1f);
+            Assert.Contains("NoTicketsPopup", scene.DescribeScreen());
+            Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
+            scene.Click("NoTicketsCloseButton");
+
+            TicketController.Tickets = 2;
+            panel.StartGame();
+            Engine.Run(8f);
+            Assert.Equal(1, TicketController.Tickets);
+            Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
+        }
+
+        [Fact]
+        public void TodaysCompetitionQualifiesThenExpiresIntoTheNextOne()
+        {
+            SceneBuilder scene = Boot();
+            CompetitionInstance today = CompetitionController.Instance.CurrentCompetition;
+            Assert.Equal(CompetitionState.Qualifying, today.State);
+            Assert.True(today.StartTimeUTC <= SelnoRelClient.SelnoRelTime.UtcNow && SelnoRelClient.SelnoRelTime.UtcNow < today.EndTimeUTC);
+            today.SetStateCompeting();
+            Assert.Equal(CompetitionState.Competing, today.State);
+
+            Engine.Background((float)(today.EndTimeUTC - SelnoRelClient.SelnoRelTime.UtcNow).TotalSeconds + 60f);
+            Engine.Run(1f);
+            Assert.True(CompetitionController.Instance.HasCurrentExpired());
+            Assert.True(CompetitionController.Instance.CheckForExpiredCompetition());
+            CompetitionInstance next = CompetitionController.Instance.CurrentCompetition;
+            Assert.NotEqual(today.LeaderboardId, next.LeaderboardId);
+            Assert.Equal(CompetitionState.Qualifying, next.State);
+        }
+
+        [Fact]
+        public void AScoreIsSubmittedRankedAndItsTrophyCardCollectedAfterTheCompetition()
+        {
+            SceneBuilder scene = Boot();
+            CompetitionInstance today = CompetitionController.Instance.CurrentCompetition;
+            LeaderboardController boards = SingletonMonoBehaviour<LeaderboardController>.Instance;
+            boards.SubmitScore(today, 5000);
+            Engine.Run(2f);
+            long best;
+            Assert.True(boards.GetLeaderboardHighScore(today.LeaderboardId, out best));
+            Assert.Equal(5000, best);
+
+            Engine.Background((float)(today.EndTimeUTC - SelnoRelClient.SelnoRelTime.UtcNow).TotalSeconds + 60f);
+            Assert.True(CompetitionController.Instance.CheckForExpiredCompetition());
+            Engine.Run(15f);
+            List<LeaderboardController.PendingReward> pending = boards.GetPendingRewardsForUser();
+            Assert.Single(pending);
+            bool collected = false;
+            boards.OnTrophyCollection += meta => collected = true;
+            boards.HandleUserCollection(pending[0]);
+            Assert.True(collected);
+            Assert.Empty(boards.GetPendingRewardsForUser());
+        }
+
+        [Fact]
+        public void FacebookLogsInSavesTheNameKeepsItOnTheNextStartAndDisconnects()
+        {
+            string prefs = System.IO.Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+            try
+            {
+                SceneBuilder scene = Boot();
+                FacebookLoginManager fb = FacebookLoginManager.Singleton;
+                bool complete = false;
+                fb.FacebookLoginComplete += r => complete = true;
+                fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                Engine.Run(2f);
+                Assert.True(complete);
+                Assert.True(fb.IsLoggedIn());
+                Assert.DoesNotContain("WaitScreen", scene.DescribeScreen());
+                string name;
+                Assert.True(Player.GetSetting(M.E("FacebookUsername"), out name));
+                PlayerPrefs.Save();
+
+                scene = Boot();
+                fb = FacebookLoginManager.Singleton;
+                Assert.True(fb.HasFacebookAccount());
+                string restoredName;
+                Assert.True(Player.GetSetting(M.E("FacebookUsername"), out restoredName));
+                Assert.Equal(name, restoredName);
+
+                // The stand-in SDK keeps no session across starts, so the settings screen signs in again before disconnecting.
+                fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                Engine.Run(2f);
+                bool? disconnected = null;
+                fb.DisconnectFacebook(SingletonMonoBehaviour<GameController>.Instance.selnoRelter, d => disconnected = d);
+                Engine.Run(2f);
+                Assert.True(disconnected);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
+                System.IO.File.Delete(prefs);
+            }
+        }
+
+        [Fact]
+        public void BulletinsAreFetchedAndAPushSaleSavedAndShown()
+        {
+            SceneBuilder scene = Boot();
+            Assert.Equal("sale-1", SingletonMonoBehaviour<PushSaleMgr>.Instance.activeSale.Identifier);
+            string saved;
+            Assert.True(Player.GetSetting("ActiveSale", out saved));
+            Assert.Single(SingletonMonoBehaviour<BulletinManager>.Instance.giftList);
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BrivaRo.DesignPatterns.ServiceLocators;
+using GameStates;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RunTests
+    {
+        private static SceneBuilder StartRun()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            scene.Click("WelcomePlayButton");
+            Engine.Run(8f);
+            return scene;
+        }
+
+
+        private static LevelObjectives.LevelObjectiveMgr Objectives
+        {
+            get { return ServiceLocator.Instance.GetService<LevelObjectives.LevelObjectiveMgr>(); }
+        }
+
+        [Fact]
+        public void RideRunsAlongTheLevelTrackBailsOnTheBarrierAndRespawns()
+        {
+            SceneBuilder scene = StartRun();
+            PlayerController player = PlayerController.Instance;
+            float start = player.DistanceUnscaled;
+            Assert.Equal(PlayerController.eState.Running, player.MiderelState);
+
+            float bailZ = 0f;
+            for (int i = 0; i < 100 && !(scene.Game.GetTopGameState() is BailState); i++)
+            {
+                Engine.Run(0.1f);
+                bailZ = player.m_MiderelTransformRoot.position.z;
+            }
+            Assert.IsType<BailState>(scene.Game.GetTopGameState());
+            Assert.Equal(PlayerController.eState.Damaged, player.MiderelState);
+            Assert.True(player.DistanceUnscaled > start + 20f);
+
+            Engine.Run(4f);
+            Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
+            Assert.Equal(PlayerController.eState.Running, player.MiderelState);
+            Assert.True(player.m_MiderelTransformRoot.position.z < bailZ);
+        }
+
+        [Fact]
+        public void TrackLaysTheLevelsLaneItemsAsNodesAlongTheSplinesWithTheirViews()
+        {
+            SceneBuilder scene = StartRun();
+            TrackBuilder builder = scene.Game.TrackController.TrackBuilder;
+
+            Assert.Equal(new[] { "Street", "StreetLong", "Street" }, builder.activeTracks.ConvertAll(n => n.name.Split(':')[0]).ToArray());
+            Assert.Contains(builder.currentNode, builder.activeTracks);
+            PickupPathTrackView[] paths = UnityEngine.Object.FindObjectsOfType<PickupPathTrackView>();
+            Assert.NotEmpty(paths);
+            Assert.All(paths, v => Assert.Contains(v.transform.position.x, new[] { -2f, 0f, 2f }));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<TrackObjectTrackView>(), v => v.transform.position.x == 5f && v.transform.position.z > 60f);
+        }
+
+        [Fact]
+        public void HoldThenSwipeStartsTheLoadoutsAirTrickAndScoresIt()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            scene.Click("WelcomePlayButton");
+            Engine.Run(7f);
+            string added = null;
+            ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added = name + " " + points;
+            Commands commands = new Commands(scene, TextWriter.Null);
+
+            commands.Run("hold 0.6");
+            commands.Run("swipe left");
+
+            Assert.Equal("Kickflip 165", added);
+            Assert.Equal(TrickData.TrickType.Air, TrickController.Instance.ActiveTrick.TrickData.Type);
+        }
+
+        [Fact]
+        public void LevelObjectivesLoadProgressFromABankedComboAndComplete()
+        {
+            SceneBuilder scene = StartRun();
+            IList<LevelObjectives.LevelObjectiveInstance> loaded = Objectives.GetLoadedObjectives();
+            Assert.Equal(new[] { "ScorePoints_B.objective", "ComboScore_B.objective" }, loaded.Select(o => o.Definition.name).ToArray());
+            Assert.Equal(0, Objectives.GetCompletedObjectiveCount());
+            int completed = 0;
+            Objectives.OnObjectiveCompleted += (o, fromUser) => completed++;
+
+            ScoreController.Instance.AddTrick("Trick_5050", 6000f, 0);
+            ScoreController.Instance.EndCombo(false);
+            Engine.Run(0.5f);
+
+            Assert.Equal(2, completed);
+            Assert.Equal(2, Objectives.GetCompletedObjectiveCount());
+            Assert.Contains("[Complete]", scene.DescribeScreen());
+        }
+
+        [Fact]
+        public void OwnedScoreMultiplierIsLoadedAndRepeatedTricksFallOff()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            User.Instance.SetSetting(LiveTitleSettings.ST_OWNED_SCORE_MULTIPLIER, 3);
+            scene.Click("WelcomePlayButton");
+            Engine.Run(8f);
+            ScoreController score = ScoreController.Instance;
+            Assert.Equal(3, score.CurrentScoreMultiplier);
+
+            int banked = 0;
+            score.WillFinaliseCombo += (length, comboScore) => banked = comboScore;
+
+            // Two of one trick in a combo: the second falls off (0.84 of 100), all times 3, times
+            // the combo length of 2.
+            score.EndCombo(false);
+            score.AddTrick("Trick_5050", 100f, 0);
+            score.AddTrick("Trick_5050", 100f, 0);
+            score.EndCombo(false);
+            Assert.InRange(banked, (100 + 84) * 3 * 2, (100 + 100) * 3 * 2 - 1);
+        }
+
+        [Fact]
+        public void PauseQuitsTheRunToResultsAndBackgroundPausesTheRun()
+        {
+            SceneBuilder scene = StartRun();
+            Engine.Background(5f);
+            Engine.Frames(2);
+            Assert.IsType<PauseState>(scene.Game.GetTopGameState());
+            scene.Click("ResumeButton");
+            Engine.Run(1f);
+            Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
+
+            Input.HostKeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Input.HostKeyUp(KeyCode.Escape);
+            Engine.Frames(2);
+            Assert.IsType<PauseState>(scene.Game.GetTopGameState());
+            Assert.StartsWith("clicked", scene.Click("ExitButton"));
+            Engine.Frames(2);
+            Assert.StartsWith("clicked", scene.Click("YesButton"));
+            Engine.Run(3f);
+            Assert.IsType<LevelResultState>(scene.Game.GetTopGameState());
+        }
+    }
+}
