@@ -340,12 +340,12 @@ namespace Host
             template.gameObject.SetActive(false);
             GameObject slinger = Child(display, "ScoreSlinger");
             ScoreSlinger slingerComponent = slinger.AddComponent<ScoreSlinger>();
-            TweenPosition sling = PlayerTween<TweenPosition>(slinger, 5, 0.5f);
+            TweenPosition sling = UITween<TweenPosition>(slinger, 5, 0.5f);
             sling.to = new Vector3(0f, 200f, 0f);
             Set(slingerComponent, "m_SlingTweens", new UITweener[] { sling });
             Set(slingerComponent, "m_label", slinger.AddComponent<UILabel>());
             UILabel multiplier = Child(inProgress, "ComboMultiplier").AddComponent<UILabel>();
-            TweenScale ping = PlayerTween<TweenScale>(multiplier.gameObject, 0, 0.2f);
+            TweenScale ping = UITween<TweenScale>(multiplier.gameObject, 0, 0.2f);
             ping.from = Vector3.one * 1.3f;
             Set(fancy, "m_ToggleObject", toggle);
             Set(fancy, "m_InProgressGroup", inProgress);
@@ -363,7 +363,7 @@ namespace Host
             Set(fancy, "m_Speed", 100f);
             Set(fancy, "m_LabelRoot", labelRoot.transform);
             Set(fancy, "m_Template", template);
-            Set(fancy, "m_TweenController", PlayerTweenGroups(display, "MultiPing"));
+            Set(fancy, "m_TweenController", UITweenGroups(display, 0, "MultiPing"));
 
             Set(score, "m_SignatureController", SignatureTricks);
             Set(score, "m_TrickDisplay", fancy);
@@ -392,31 +392,6 @@ namespace Host
             audio.scoreThreshold = threshold;
             audio.audio = PlayerSound(clip, 0.5f);
             return audio;
-        }
-
-        /// <summary>Tween groups named in order from index 0.</summary>
-        private static TweenGroupController PlayerTweenGroups(GameObject go, params string[] names)
-        {
-            TweenGroupController controller = go.AddComponent<TweenGroupController>();
-            TweenGroupController.TweenGroup[] groups = new TweenGroupController.TweenGroup[names.Length];
-            for (int i = 0; i < names.Length; i++)
-            {
-                groups[i] = new TweenGroupController.TweenGroup();
-                groups[i].TweenGroupName = names[i];
-                groups[i].TweenGroupIndex = i;
-            }
-            Set(controller, "_tweenGroups", groups);
-            return controller;
-        }
-
-        /// <summary>A tween of a group, idle until the group plays.</summary>
-        private static T PlayerTween<T>(GameObject go, int group, float duration) where T : UITweener
-        {
-            T tween = go.AddComponent<T>();
-            tween.tweenGroup = group;
-            tween.duration = duration;
-            tween.enabled = false;
-            return tween;
         }
 
         // ---- pickups ----
