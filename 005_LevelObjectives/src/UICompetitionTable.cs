@@ -517,9 +517,10 @@ public partial class UICompetitionTable : MonoBehaviour
                 m_LastTimedTileIndex = m_BonusTileLookupIndex + 1;
                 m_BonusTileLookupIndex++;
                 m_WaitTime = WAIT_TIME;
-                // Each unlock uses up one card. Once the queue is empty, the method returns before
-                // reaching this loop.
+                // Each unlock uses up one card. Once the queue is empty, the banner follows after
+                // the wait.
                 m_BonusCards.Dequeue();
+                m_WaitingNotification = m_BonusCards.Count <= 0;
 
                 break;
             }

@@ -87,7 +87,7 @@ namespace Game.Tests
         {
             SceneBuilder scene = StartRun();
             IList<LevelObjectives.LevelObjectiveInstance> loaded = Objectives.GetLoadedObjectives();
-            Assert.Equal(new[] { "ScorePoints_B.objective", "ComboScore_B.objective" }, loaded.Select(o => o.Definition.name).ToArray());
+            Assert.Equal(new[] { "ScorePoints_B.objective", "ComboScore_B.objective", "BonusScore_B.objective" }, loaded.Select(o => o.Definition.name).ToArray());
             Assert.Equal(0, Objectives.GetCompletedObjectiveCount());
             int completed = 0;
             Objectives.OnObjectiveCompleted += (o, fromUser) => completed++;
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PauseQuitsTheRunToResultsAndBackgroundPausesTheRun()
+        public void PauseQuitsTheRunToResultsThenTheMainMenuAndBackgroundPausesTheRun()
         {
             SceneBuilder scene = StartRun();
             Engine.Background(5f);
@@ -145,6 +145,13 @@ namespace Game.Tests
             Assert.StartsWith("clicked", scene.Click("YesButton"));
             Engine.Run(3f);
             Assert.IsType<LevelResultState>(scene.Game.GetTopGameState());
+
+            // The bonus tile is revealed and its banner ends the table's flow before Continue leaves.
+            Engine.Run(2f);
+            scene.Click("ResultsContinueButton");
+            Engine.Run(6f);
+            Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
+            Assert.Contains("top screen: SwipeMainMenu", scene.DescribeScreen());
         }
     }
 }

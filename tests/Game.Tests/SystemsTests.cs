@@ -40,7 +40,7 @@ namespace Game.Tests
         public void OnboardingTutorialsRunAndAreSavedWhileTheLevelStartTutorialShowsOnce()
         {
             SceneBuilder scene = Boot();
-            TrackLevelData level = Resources.Load<TrackLevelData>("ThemeData_Client/Data/Levels/Level_B");
+            TrackLevelData level = Competitions.CompetitionController.Instance.CurrentCompetition.TrackLevel;
             level.EnableContextualTutorialTriggers = true;
             try
             {
