@@ -150,6 +150,12 @@ namespace Host
             barrier.AddComponent<TrackObjectCollision>().metricDeathName = "Barrier";
             TrackBox(barrier, new Vector3(1.8f, 1f, 0.5f), new Vector3(0f, 0.5f, 0f));
 
+            TrackModelChild(TrackPrefab("Base/Models/Rail", 0).AddComponent<TrackObjectModel>().gameObject, "Mesh", "Rail");
+            GameObject rail = TrackPrefab("Base/Models/Rail_Collision", kTrackLayerTrack);
+            rail.tag = jf.axu(375661723);
+            rail.AddComponent<TrackObjectCollision>().metricDeathName = "Rail";
+            TrackBox(rail, new Vector3(0.3f, 0.6f, 20f), new Vector3(0f, 0.3f, 10f));
+
             TrackModelChild(TrackPrefab("Base/Models/Lamp", 0).AddComponent<TrackObjectModel>().gameObject, "Mesh", "Lamp");
             TrackModelChild(TrackPrefab("Base/Models/Road", 0).AddComponent<TrackObjectModel>().gameObject, "Mesh", "Road");
             GameObject road = TrackPrefab("Base/Models/Road_Collision", kTrackLayerTrack);
@@ -198,6 +204,7 @@ namespace Host
             TrackStart(start, "lane_1", 4f);
             TrackRespawn(start, 2f);
             TrackPickups(start, "lane_1", 20f, "Models/SparkPickup.prefab", 30f, 5f);
+            TrackObstacle(start, "lane_1", 30f, "Models/Rail.prefab", "Models/Rail_Collision.prefab");
 
             GameObject sparks = TrackLayerPrefab("Base/LaneItems/Sparks.laneitem", street, 60);
             TrackRespawn(sparks, 2f);

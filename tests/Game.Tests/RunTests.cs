@@ -83,6 +83,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void JumpOntoTheRailGrindsAndASwipeSwitchesToTheLoadoutsGrindTrick()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            scene.Click("WelcomePlayButton");
+            Engine.Run(4f);
+            List<string> added = new List<string>();
+            ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added.Add(name);
+            Commands commands = new Commands(scene, TextWriter.Null);
+
+            commands.Run("tap");
+            Engine.Run(2f);
+            Assert.Equal(new[] { "5050" }, added);
+            commands.Run("swipe left");
+            Engine.Run(2.5f);
+            Assert.Equal(new[] { "5050", "Nose Grind" }, added);
+            Assert.True(ScoreController.Instance.Score > 0);
+        }
+
+        [Fact]
         public void LevelObjectivesLoadProgressFromABankedComboAndComplete()
         {
             SceneBuilder scene = StartRun();
@@ -122,6 +142,26 @@ namespace Game.Tests
             score.AddTrick("Trick_5050", 100f, 0);
             score.EndCombo(false);
             Assert.InRange(banked, (100 + 84) * 3 * 2, (100 + 100) * 3 * 2 - 1);
+        }
+
+        [Fact]
+        public void OwnedPerkCardsAreActiveInTheNextRun()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            foreach (string perk in new[] { "Perk_SpeedOfLight", "Perk_SparkHunter" })
+            {
+                CardManager.Instance.AddToInventory(CardManager.Instance.GetCardByName(perk), true);
+            }
+            scene.Click("WelcomePlayButton");
+            Engine.Run(8f);
+
+            PerkController perks = PerkController.Instance;
+            Assert.Equal(5, perks.GetScoreBonus(typeof(Perk_SparkHunter)));
+            float boosted = PlayerController.Instance.TargetVelocity;
+            perks.SetActivePerks(new CardDefinition[0]);
+            Engine.Frame();
+            Assert.Equal(1.05f, boosted / PlayerController.Instance.TargetVelocity, 3);
         }
 
         [Fact]

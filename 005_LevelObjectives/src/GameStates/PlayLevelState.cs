@@ -215,6 +215,7 @@ namespace GameStates
                 SingletonMonoBehaviour<ScoreController>.Instance.Reset(true, true);
                 SingletonMonoBehaviour<TrickController>.Instance.Reset(false);
                 SingletonMonoBehaviour<CardLoadoutController>.Instance.InitialiseTrickControllerLoadout();
+                SingletonMonoBehaviour<PerkController>.Instance.SetActivePerks(SingletonMonoBehaviour<CardManager>.Instance.GetAllInventoryCardsInCategory(CardDefinition.CardCategory.Perk));
                 SingletonMonoBehaviour<TrickController>.Instance.CheckForTrickCards();
 
                 var objectiveMgr = SingletonMonoBehaviour<ServiceLocator>.Instance.GetService<LevelObjectiveMgr>();
