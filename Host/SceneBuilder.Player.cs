@@ -713,8 +713,7 @@ namespace Host
             PlayerFollowCamera(rig, "KickerFlyOff", 4f, 8f);
             PlayerFollowCamera(rig, "camZoomBalance", 2f, 3f);
             PlayerFollowCamera(rig, "camZoomBalanceEnd", 3f, 5f);
-            CameraBehaviourPanAround cinematic = PlayerCamera<CameraBehaviourPanAround>(rig, "Cinematic");
-            cinematic.m_Speed = 0.5f;
+            PlayerCamera<CameraBehaviourLevelIntro>(rig, "Cinematic");
         }
 
         private static T PlayerCamera<T>(GameObject rig, string name) where T : CameraBehaviour

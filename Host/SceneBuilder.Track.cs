@@ -205,6 +205,7 @@ namespace Host
             TrackRespawn(start, 2f);
             TrackPickups(start, "lane_1", 20f, "Models/SparkPickup.prefab", 30f, 5f);
             TrackObstacle(start, "lane_1", 30f, "Models/Rail.prefab", "Models/Rail_Collision.prefab");
+            TrackIntroCamera(start, "FreeRunIntro", 25f);
 
             GameObject sparks = TrackLayerPrefab("Base/LaneItems/Sparks.laneitem", street, 60);
             TrackRespawn(sparks, 2f);
@@ -220,6 +221,7 @@ namespace Host
             TrackObstacle(barriers, "lane_0", 20f, "Models/Barrier.prefab", "Models/Barrier_Collision.prefab");
             TrackObstacle(barriers, "lane_2", 40f, "Models/Barrier.prefab", "Models/Barrier_Collision.prefab");
             TrackObstacle(barriers, "lane_0", 52f, "Models/HiddenObject.prefab", null);
+            TrackObstacle(barriers, "lane_1", 15f, "Models/Rail.prefab", "Models/Rail_Collision.prefab");
 
             GameObject longRun = TrackLayerPrefab("Base/LaneItems/LongRun.laneitem", streetLong, 90);
             TrackRespawn(longRun, 2f);
@@ -300,6 +302,13 @@ namespace Host
         private static void TrackStart(GameObject layer, string lane, float distance)
         {
             TrackObject<StartObjectData>(layer, "Start", lane, distance).ForwardsDirection = true;
+        }
+
+        private static void TrackIntroCamera(GameObject layer, string identifier, float distance)
+        {
+            CameraTrackObjectData data = TrackObject<CameraTrackObjectData>(layer, identifier, "alignment_0", distance);
+            data.CameraIdentifier = identifier;
+            data.splineOffsetPos = new Vector2(kTrackLaneWidth, 3f);
         }
 
         private static void TrackRespawn(GameObject layer, float distance)

@@ -25,6 +25,10 @@ namespace Game.Tests
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
             Assert.StartsWith("clicked", scene.Click("WelcomePlayButton"));
+            Engine.Run(2f);
+            Assert.Contains("top screen: CameraObjectiveIntroScreen", scene.DescribeScreen());
+            Engine.Run(2f);
+            Assert.Contains("ObjectiveLabel: Score 1500 in one combo", scene.DescribeScreen());
             Engine.Run(8f);
 
             Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());

@@ -60,7 +60,7 @@ namespace Game.Tests
             Engine.Run(12f);
             Assert.Equal("top screen: WelcomeScreen", TopScreen(scene));
             scene.Click("WelcomePlayButton");
-            Engine.Run(8f);
+            Engine.Run(12f);
             Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
             inRun?.Invoke(scene);
             Press(KeyCode.Escape);

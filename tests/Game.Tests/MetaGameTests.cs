@@ -95,7 +95,7 @@ namespace Game.Tests
                 kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
                 Assert.Equal(CardLoadoutController.LoadoutSlot.Up, SingletonMonoBehaviour<CardLoadoutController>.Instance.GetCardSlot(kickflip));
                 Assert.StartsWith("clicked", scene.Click("WelcomePlayButton"));
-                Engine.Run(8f);
+                Engine.Run(12f);
                 Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
                 Assert.Contains(SingletonMonoBehaviour<TrickController>.Instance.NormalTricks, t => t.CardDefinition == kickflip && t.InputTrigger == InputController.State.Up);
                 Assert.Empty(Engine.Exceptions);

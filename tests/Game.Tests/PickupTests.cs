@@ -14,7 +14,7 @@ namespace Game.Tests
             Engine.Run(12f);
             CompetitionController.Instance.CurrentCompetition.SetStateCompeting();
             scene.Click("WelcomePlayButton");
-            Engine.Run(20f);
+            Engine.Run(24f);
 
             string screen = scene.DescribeScreen();
             int at = screen.IndexOf("label SparksLabel: ") + "label SparksLabel: ".Length;

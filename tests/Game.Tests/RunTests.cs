@@ -16,7 +16,7 @@ namespace Game.Tests
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
             scene.Click("WelcomePlayButton");
-            Engine.Run(8f);
+            Engine.Run(12f);
             return scene;
         }
 
@@ -70,7 +70,7 @@ namespace Game.Tests
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
             scene.Click("WelcomePlayButton");
-            Engine.Run(7f);
+            Engine.Run(11f);
             string added = null;
             ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added = name + " " + points;
             Commands commands = new Commands(scene, TextWriter.Null);
@@ -88,7 +88,7 @@ namespace Game.Tests
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
             scene.Click("WelcomePlayButton");
-            Engine.Run(4f);
+            Engine.Run(8f);
             List<string> added = new List<string>();
             ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added.Add(name);
             Commands commands = new Commands(scene, TextWriter.Null);
@@ -128,7 +128,7 @@ namespace Game.Tests
             Engine.Run(12f);
             User.Instance.SetSetting(LiveTitleSettings.ST_OWNED_SCORE_MULTIPLIER, 3);
             scene.Click("WelcomePlayButton");
-            Engine.Run(8f);
+            Engine.Run(12f);
             ScoreController score = ScoreController.Instance;
             Assert.Equal(3, score.CurrentScoreMultiplier);
 
@@ -154,7 +154,7 @@ namespace Game.Tests
                 CardManager.Instance.AddToInventory(CardManager.Instance.GetCardByName(perk), true);
             }
             scene.Click("WelcomePlayButton");
-            Engine.Run(8f);
+            Engine.Run(12f);
 
             PerkController perks = PerkController.Instance;
             Assert.Equal(5, perks.GetScoreBonus(typeof(Perk_SparkHunter)));

@@ -45,7 +45,7 @@ namespace Game.Tests
             try
             {
                 scene.Click("WelcomePlayButton");
-                Engine.Run(8f);
+                Engine.Run(12f);
             }
             finally
             {
@@ -182,7 +182,7 @@ namespace Game.Tests
         {
             SceneBuilder scene = Boot();
             scene.Click("WelcomePlayButton");
-            Engine.Run(8f);
+            Engine.Run(12f);
 
             Assert.Equal("Miderel", scene.Characters.CharacterName);
             Assert.Equal("Character_Default", scene.Characters.CurrentOutfit["Character"]);
