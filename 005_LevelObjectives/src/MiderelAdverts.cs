@@ -58,7 +58,7 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
         BrivaRo.Adverts.SelnoRelAdManager.OnPresentSector += SectorServerCallback;
         BrivaRo.Adverts.SelnoRelAdManager.OnProcessServerFlags -= MetaDataValidationCheckCallback;
         BrivaRo.Adverts.SelnoRelAdManager.OnProcessServerFlags += MetaDataValidationCheckCallback;
-        BrivaRo.Adverts.SelnoRelAdManager.Instance.Init((SelnoRelClient.BasicSelnoRelter)SelnoRelClient.SelnoRelterManager.Instance.GetSelnoRelter(null), BuildConfig.GetData("ClientVersion"), 1);
+        BrivaRo.Adverts.SelnoRelAdManager.Instance.Init((SelnoRelClient.BasicSelnoRelter)SelnoRelClient.SelnoRelterManager.Instance.GetSelnoRelter(null), Application.version, 1);
 
         StartCoroutine(TestingAdManagerInEditor());
 
@@ -137,13 +137,17 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
     {
         Dictionary<string, object> initialisationData = new Dictionary<string, object>();
 
-        // Only the plugin named "test" gets the isGameActive entry; every other plugin is
-        // initialised with empty data.
+        // Only the plugin named "test" gets the isGameActive entry; every other plugin gets its
+        // publisher key from the build config.
         string pluginName = pluginInstance.getName().ToLower();
         if (pluginName.Equals("test"))
         {
             // Test manager will need the active state notation.
             initialisationData.Add("isGameActive", BuildConfig.GetData("isGameActive"));
+        }
+        else
+        {
+            initialisationData.Add(jf.axu(0x166516F3), BuildConfig.GetData(jf.axu(0x166516F3)));
         }
 
         pluginInstance.init(initialisationData, sectorList);

@@ -170,6 +170,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheServersAdvertSectorsPassTheirBlacklistsAndStartTheProvider()
+        {
+            Boot();
+            BrivaRo.Adverts.FFHeyZap provider = BrivaRo.Adverts.FFHeyZap.Instance;
+            Assert.NotNull(provider);
+            Assert.True(provider.isEnabled());
+        }
+
+        [Fact]
         public void TodaysCompetitionQualifiesThenExpiresIntoTheNextOne()
         {
             SceneBuilder scene = Boot();
