@@ -195,6 +195,7 @@ namespace Host
             {
                 ManagersMessageType("UpdateAvailablePopupData", "UpdateAvailablePopup", true),
                 ManagersMessageType(TrophyCollectPopup.kMessageTypeName, "TrophyCollectPopup", false),
+                ManagersMessageType("ActiveSale", "NewContent", false),
             };
         }
 

@@ -272,6 +272,16 @@ namespace Game.Tests
             string saved;
             Assert.True(Player.GetSetting("ActiveSale", out saved));
             Assert.Single(SingletonMonoBehaviour<BulletinManager>.Instance.giftList);
+
+            // The server's message rules hold the sale back on a first visit to the competition
+            // page; the loadout page shows it.
+            UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
+            UISingletonScreen<SwipeMainMenu>.Instance.ShowMenu();
+            Engine.Run(2f);
+            Assert.DoesNotContain("panel NewContent", scene.DescribeScreen());
+            Assert.StartsWith("clicked", scene.Click("375681378AirLoadout375681395"));
+            Engine.Run(3f);
+            Assert.Contains("top screen: NewContent", scene.DescribeScreen());
         }
     }
 }
