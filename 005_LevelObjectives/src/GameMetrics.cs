@@ -400,8 +400,8 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
         int sparksSpent = 0;
         int kudosSpent = 0;
         int runCount = 0;
-        User.Instance.GetSetting(UserSettingID.KudosSpender_KudosSpent, out sparksSpent);
-        User.Instance.GetSetting(UserSettingID.SparkSpender_SparksSpent, out kudosSpent);
+        User.Instance.GetSetting(UserSettingID.SparkSpender_SparksSpent, out sparksSpent);
+        User.Instance.GetSetting(UserSettingID.KudosSpender_KudosSpent, out kudosSpent);
         User.Instance.GetSetting(UserSettingID.Runcount_Current, out runCount);
 
         // Tutorial competitions skip the loadout event, but the counters below are still reset.

@@ -127,6 +127,12 @@ namespace Game.Tests
                 Boot();
                 XPManager.Instance.CurrentXPLevel.IncrementXPPoints(100);
                 XPManager.Instance.CurrentXPLevel.IncrementLevel();
+                // The competition's end reports what was spent in it.
+                User.Instance.SetSetting(UserSettingID.SparkSpender_SparksSpent, 750);
+                User.Instance.SetSetting(UserSettingID.KudosSpender_KudosSpent, 5);
+                Competitions.CompetitionInstance today = Competitions.CompetitionController.Instance.CurrentCompetition;
+                Engine.Background((float)(today.EndTimeUTC - SelnoRelClient.SelnoRelTime.UtcNow).TotalSeconds + 60f);
+                Competitions.CompetitionController.Instance.CheckForExpiredCompetition();
             }
             finally
             {
@@ -140,6 +146,7 @@ namespace Game.Tests
             Assert.Contains("[Firebase] analytics collection enabled", text);
             Assert.Contains("[Flurry] event xp_level_increased {\"newXPLevel\":\"2\"", text);
             Assert.Contains("[Analytics] event xp_level_increased", text);
+            Assert.Contains("\"sparksExpendedThisRun\":\"750\",\"kudosExpendedThisRun\":\"5\"", text);
         }
 
         [Fact]
