@@ -260,7 +260,8 @@ namespace Host
             entries.Add(ManagersTutorial(go, "TutorialPerfectLanding", false, ManagersStateStep("PlayLevelState")));
             entries.Add(ManagersTutorial(go, "TutorialOvertime", false, ManagersStateStep("RunSuccessfulState")));
             entries.Add(ManagersTutorial(go, "TutorialRunEnd", false, ManagersStateStep("LevelResultState")));
-            entries.Add(ManagersTutorial(go, "TutorialOnboardingComplete", false, ManagersStateStep("LevelResultState"), ManagersStateStep("FrontEndState")));
+            entries.Add(ManagersTutorial(go, "TutorialOnboardingComplete", false, ManagersStateStep("LevelResultState"), ManagersStateStep("FrontEndState"),
+                ManagersPrefStep("keyHasRunTutorials}%1lb=eUYn1>f25k11fq")));
             Set(TutorialManager, "m_Entries", entries.ToArray());
             Set(Game, "m_UITutorialMgr", TutorialManager);
         }
@@ -291,6 +292,18 @@ namespace Host
                 TutSetFlag step = go.AddComponent<TutSetFlag>();
                 Set(step, "m_Flag", flag);
                 Set(step, "m_Value", value);
+                return step;
+            };
+        }
+
+        /// <summary>A step that sets a saved flag: the onboarding's last step marks the tutorials as run.</summary>
+        private static Func<GameObject, TutorialState> ManagersPrefStep(string key)
+        {
+            return go =>
+            {
+                TutSetPlayerPrefBool step = go.AddComponent<TutSetPlayerPrefBool>();
+                Set(step, "m_PrefKey", key);
+                Set(step, "m_PrefValue", true);
                 return step;
             };
         }

@@ -192,6 +192,7 @@ namespace Game.Tests
             Engine.Run(6f);
             Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
             Assert.Contains("top screen: SwipeMainMenu", scene.DescribeScreen());
+            Assert.True(scene.Game.IsFTUXComplete());
         }
     }
 }
