@@ -362,6 +362,7 @@ public class FeaturedPage : StorePanelGroup
         {
             // The count is keyed by slot index, not by card, so it follows the slot.
             SingletonMonoBehaviour<User>.Instance.IncrementSetting("FeaturedCardCount_" + index, count);
+            SingletonMonoBehaviour<CardManager>.Instance.AddToInventory(cardDefinition, true, count);
             InitialiseFeaturedCard(cardDefinition);
 
             OnFeaturedCardPurchase(cardDefinition, true);

@@ -283,5 +283,30 @@ namespace Game.Tests
             Engine.Run(3f);
             Assert.Contains("top screen: NewContent", scene.DescribeScreen());
         }
+
+        [Fact]
+        public void FeaturedCardsAreSoldThroughTheirPurchaseScreen()
+        {
+            SceneBuilder scene = Boot();
+            OpenStore(scene);
+            Cards.AddToInventory(Cards.GetCardByName(Constants.kCurrencyKey_Kudos), true, 100 - Setting(Constants.kCurrencyKey_Kudos));
+
+            // The first featured tile's buy button opens the purchase screen for that card.
+            Assert.StartsWith("clicked", scene.Click("BuyButton"));
+            Engine.Run(1f);
+            string screen = scene.DescribeScreen();
+            Assert.Contains("panel FeaturedCardPurchase", screen);
+            int at = screen.IndexOf("label FeaturedCardTitle: ") + "label FeaturedCardTitle: ".Length;
+            CardDefinition card = Cards.GetCardByName(screen.Substring(at, screen.IndexOf('\n', at) - at));
+            int owned = Cards.UpgradeQuantity(card);
+            Assert.StartsWith("clicked", scene.Click("FeaturedBuyOneButton"));
+            Engine.Run(1f);
+            Assert.Equal(95, Setting(Constants.kCurrencyKey_Kudos));
+            // The card and the slot's count are added once the success message is closed.
+            Assert.StartsWith("clicked", scene.Click("TickButton"));
+            Engine.Run(1f);
+            Assert.Equal(1, Setting("FeaturedCardCount_0"));
+            Assert.Equal(owned + 1, Cards.UpgradeQuantity(card));
+        }
     }
 }
