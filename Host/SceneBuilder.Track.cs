@@ -121,7 +121,8 @@ namespace Host
 
         /// <summary>
         /// The models the track objects take from the asset pools: pickups, a hidden object, a
-        /// barrier, a lamp, a piece of road with its floor, and the City theme's own barrier.
+        /// barrier, a lamp, a piece of road with its floor, the City theme's own barrier and the
+        /// slow-motion jump tutorial's trigger.
         /// </summary>
         private static void TrackModels()
         {
@@ -161,6 +162,20 @@ namespace Host
             GameObject road = TrackPrefab("Base/Models/Road_Collision", kTrackLayerTrack);
             road.AddComponent<TrackObjectCollision>().metricDeathName = "Road";
             TrackBox(road, new Vector3(3f * kTrackLaneWidth + 2f, 1f, 30f), new Vector3(0f, -0.5f, 0f));
+
+            // The in-run slow-motion jump tutorial: a trigger box 6 m long (the player must still be
+            // in it while time eases down and waits for the tap), on the zone layer the player does
+            // not cast against.
+            GameObject tutorial = TrackPrefab("Base/Models/TutorialJumpTrigger", kTrackLayerZones);
+            tutorial.AddComponent<TrackObjectModel>();
+            TrackBox(tutorial, new Vector3(kTrackLaneWidth, 3f, 6f), new Vector3(0f, 1.5f, 3f));
+            tutorial.GetComponent<BoxCollider>().isTrigger = true;
+            TutorialSlowdownTrigger trigger = tutorial.AddComponent<TutorialSlowdownTrigger>();
+            Set(trigger, "m_Requirement", TutorialSlowdownTrigger.eRequirement.JumpRelease);
+            Set(trigger, "m_InitialPanelToDisplay", "TutorialJump");
+            Set(trigger, "m_HidePanelOnComplete", true);
+            Set(trigger, "m_SuccessPanelToDisplay", "TutorialSuccess");
+            Set(trigger, "m_TutorialStageCompleteAudio", new FFPooledAudio.FFSoundMarker());
         }
 
         private static GameObject TrackPrefab(string path, int layer)
@@ -211,6 +226,7 @@ namespace Host
             TrackRespawn(sparks, 2f);
             TrackPickups(sparks, "lane_0", 8f, "Models/SparkPickup.prefab", 20f, 4f);
             TrackPickups(sparks, "lane_2", 34f, "Models/SparkPickup.prefab", 20f, 4f);
+            TrackObstacle(sparks, "lane_1", 20f, "Models/TutorialJumpTrigger.prefab", null);
             TrackPickups(sparks, "lane_1", 45f, "Models/TimeExtendPickup.prefab", 1f, 4f);
             TrackObstacle(sparks, "lane_2", 55f, "Models/HiddenObject.prefab", null);
 

@@ -235,5 +235,29 @@ namespace Game.Tests
             Assert.Throws<FenleZo128.SeedNotAcceptableException>(() => random.ReSeed(new string('0', 32)));
             Assert.Throws<FenleZo128.SeedNotAcceptableException>(() => random.ReSeed(new[] { 1, 2, 3 }));
         }
+
+        [Fact]
+        public void SlowMotionJumpTutorialOnLevelATrackWaitsForATapThenRestoresTime()
+        {
+            SceneBuilder scene = Boot();
+            Competitions.CompetitionController.Instance.SetDebugCompetition("Data/Levels/Level_A.level");
+            GameController.Instance.TrackController.StartLoadLevel(Competitions.CompetitionController.Instance.CurrentCompetition.TrackLevel, _ => { });
+            Engine.Run(2f);
+            scene.Click("WelcomePlayButton");
+            // The trigger sits 20 m into the Sparks piece, which follows the 60 m Start piece.
+            for (int i = 0; i < 900 && Time.timeScale > 0.1f; i++)
+            {
+                Engine.Frame();
+            }
+
+            Assert.InRange(Time.timeScale, 0f, 0.1f);
+            Assert.InRange(scene.Player.DistanceUnscaled, 70f, 90f);
+            Assert.Contains("panel TutorialJump ", scene.DescribeScreen());
+            new Commands(scene, System.IO.TextWriter.Null).Run("tap");
+            Engine.Run(2f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.DoesNotContain("panel TutorialJump ", scene.DescribeScreen());
+            Assert.Contains("panel TutorialSuccess ", scene.DescribeScreen());
+        }
     }
 }
