@@ -212,8 +212,8 @@ public class FeaturedCardPurchase : UISingletonScreen<FeaturedCardPurchase>
 		m_BuyManyButtonRoot.SetActive(true);
 		// The alert shows once the held count meets the next upgrade target.
 		m_UpgradeAvailableAlert.SetActive(currentLimits.NextUpgradeTargetCards <= upgradeQuantity);
-		m_UpgradeAvailableAlert.GetComponentInChildren<UITweener>().ResetToBeginning();
-		m_UpgradeAvailableAlert.GetComponentInChildren<UITweener>().PlayForward();
+		m_UpgradeAvailableAlert.GetComponentInChildren<UITweener>(true).ResetToBeginning();
+		m_UpgradeAvailableAlert.GetComponentInChildren<UITweener>(true).PlayForward();
 
 		// One more step than the target so the bar has both an empty and a full position.
 		m_CardProgressBar.numberOfSteps = currentLimits.NextUpgradeTargetCards + 1;

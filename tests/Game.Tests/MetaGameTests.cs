@@ -307,6 +307,7 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Equal(1, Setting("FeaturedCardCount_0"));
             Assert.Equal(owned + 1, Cards.UpgradeQuantity(card));
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }
