@@ -146,9 +146,12 @@ namespace Game.Tests
             int max = TicketController.MaxTickets;
             Assert.Equal(max, TicketController.Tickets);
 
-            // The ticket display reads the time left, which starts the recharge timer.
+            // The main menu's ticket display shows the count and the time to the next ticket.
             TicketController.Tickets = 0;
-            Assert.True(TicketController.TimeLeft > 0);
+            UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
+            UISingletonScreen<SwipeMainMenu>.Instance.ShowMenu();
+            Engine.Run(1f);
+            Assert.Contains("label TicketsLabel: 0/" + max + "\n  label TicketTimeLabel: 00:2", scene.DescribeScreen());
             Engine.Background(24 * 3600f);
             Engine.Run(1f);
             Assert.True(TicketController.Tickets > 0);
