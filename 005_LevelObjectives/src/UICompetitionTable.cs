@@ -385,6 +385,23 @@ public partial class UICompetitionTable : MonoBehaviour
     {
         bool m_Completed;
 
+        /// <summary>
+        /// As in QualifyingState, m_Completed marks the tables as built, once per state instance.
+        /// </summary>
+        public override void Enter(Type callingState)
+        {
+            base.Enter(callingState);
+            if(!m_Completed)
+            {
+                m_Completed = true;
+                var standardObjectives = m_Context.m_StandardObjectives.Where(o => !o.Definition.IsBonusObjective).ToList();
+                m_Context.m_ObjectiveHeaderTile.SetActive(true);
+                m_Context.m_StandardObjectivesRoot.SetActive(standardObjectives.Count > 0);
+                SetDescription(m_Context.m_LeaderboardId, m_Context.m_EventId);
+                BindToTable(m_Context.m_StandardObjectivesTable, standardObjectives, m_Context.m_ObjectiveTile, true, (int)m_Context.m_MaxObjectives);
+            }
+        }
+
         public override bool CanLeave()
         {
             return m_Completed;

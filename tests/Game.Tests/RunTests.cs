@@ -145,6 +145,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACompetingRunsResultsListTheObjectivesAndContinueReturnsToTheMenu()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            Competitions.CompetitionController.Instance.CurrentCompetition.SetStateCompeting();
+            scene.Click("WelcomePlayButton");
+            Engine.Run(12f);
+            Commands commands = new Commands(scene, TextWriter.Null);
+            commands.Run("key Escape");
+            commands.Run("click ExitButton");
+            commands.Run("click YesButton");
+            Engine.Run(4f);
+            Assert.Contains("label ObjectiveLabel: Score 5000 points", scene.DescribeScreen());
+
+            scene.Click("ResultsContinueButton");
+            Engine.Run(6f);
+            Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
+        }
+
+        [Fact]
         public void OwnedPerkCardsAreActiveInTheNextRun()
         {
             SceneBuilder scene = SceneBuilder.Build();
