@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JumpOntoTheRailGrindsAndASwipeSwitchesToTheLoadoutsGrindTrick()
+        public void JumpOntoTheRailGrindsASwipeSwitchesToTheLoadoutsGrindTrickAndTheSignatureBarFills()
         {
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
@@ -91,6 +91,8 @@ namespace Game.Tests
             Engine.Run(8f);
             List<string> added = new List<string>();
             ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added.Add(name);
+            float signature = 0f;
+            scene.SignatureTricks.OnSignatureProgressChanged += progress => signature = progress;
             Commands commands = new Commands(scene, TextWriter.Null);
 
             commands.Run("tap");
@@ -100,6 +102,7 @@ namespace Game.Tests
             Engine.Run(2.5f);
             Assert.Equal(new[] { "5050", "Nose Grind" }, added);
             Assert.True(ScoreController.Instance.Score > 0);
+            Assert.True(signature > 0f);
         }
 
         [Fact]
