@@ -147,7 +147,8 @@ public class MiderelAdverts : SingletonMonoBehaviour<MiderelAdverts>
         }
         else
         {
-            initialisationData.Add(jf.axu(0x166516F3), BuildConfig.GetData(jf.axu(0x166516F3)));
+            string publisherKey = jf.axu(0x166516F3);
+            initialisationData.Add(publisherKey, BuildConfig.GetData(publisherKey));
         }
 
         pluginInstance.init(initialisationData, sectorList);

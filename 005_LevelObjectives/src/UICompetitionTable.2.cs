@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using LevelObjectives;
 using UnityEngine;
 
@@ -41,6 +42,19 @@ public partial class UICompetitionTable
 
             header.m_HeaderGrid.Reposition();
             header.m_ScoreGrid.Reposition();
+        }
+
+        /// <summary>
+        /// Shows the objective header and binds the standard (non-bonus) objectives of
+        /// m_StandardObjectives, padded with blanks, under the competition's description.
+        /// </summary>
+        protected void BindStandardObjectives()
+        {
+            List<LevelObjectiveInstance> standardObjectives = m_Context.m_StandardObjectives.Where(o => !o.Definition.IsBonusObjective).ToList();
+            m_Context.m_ObjectiveHeaderTile.SetActive(true);
+            m_Context.m_StandardObjectivesRoot.SetActive(standardObjectives.Count > 0);
+            SetDescription(m_Context.m_LeaderboardId, m_Context.m_EventId);
+            BindToTable(m_Context.m_StandardObjectivesTable, standardObjectives, m_Context.m_ObjectiveTile, true, (int)m_Context.m_MaxObjectives);
         }
 
         /// <summary>

@@ -301,17 +301,11 @@ public partial class UICompetitionTable : MonoBehaviour
 
                 // Both lists are split out of m_StandardObjectives. m_BonusObjectives is not read
                 // here.
-                var standardObjectives = m_Context.m_StandardObjectives.Where(o => !o.Definition.IsBonusObjective).ToList();
                 var bonusObjectives = m_Context.m_StandardObjectives.Where(o => o.Definition.IsBonusObjective).ToList();
 
-                m_Context.m_ObjectiveHeaderTile.SetActive(true);
-
                 m_Context.m_BonusObjectivesRoot.SetActive(bonusObjectives.Count > 0);
-                m_Context.m_StandardObjectivesRoot.SetActive(standardObjectives.Count > 0);
 
-                SetDescription(m_Context.m_LeaderboardId, m_Context.m_EventId);
-
-                BindToTable(m_Context.m_StandardObjectivesTable, standardObjectives, m_Context.m_ObjectiveTile, true, (int)m_Context.m_MaxObjectives);
+                BindStandardObjectives();
                 BindToTable(m_Context.m_BonusObjectivesTable, bonusObjectives, m_Context.m_BonusObjectiveTile, false);
 
                 m_Context.UpdateAffordabilityLogic();
@@ -394,11 +388,7 @@ public partial class UICompetitionTable : MonoBehaviour
             if(!m_Completed)
             {
                 m_Completed = true;
-                var standardObjectives = m_Context.m_StandardObjectives.Where(o => !o.Definition.IsBonusObjective).ToList();
-                m_Context.m_ObjectiveHeaderTile.SetActive(true);
-                m_Context.m_StandardObjectivesRoot.SetActive(standardObjectives.Count > 0);
-                SetDescription(m_Context.m_LeaderboardId, m_Context.m_EventId);
-                BindToTable(m_Context.m_StandardObjectivesTable, standardObjectives, m_Context.m_ObjectiveTile, true, (int)m_Context.m_MaxObjectives);
+                BindStandardObjectives();
             }
         }
 
