@@ -16,6 +16,8 @@ namespace Host
             Clip("Audio/Clips/Whoosh", 0.8f);
             Clip("Audio/Clips/Coin1", 0.2f);
             Clip("Audio/Clips/Coin2", 0.25f);
+            Clip("Audio/Clips/Upgrade", 0.5f);
+            Clip("Audio/Clips/LevelUp", 1f);
 
             Mesh("AssetBundles/Characters/Separated/BoardMesh");
             Mesh("AssetBundles/Characters/Separated/SkaterMesh");

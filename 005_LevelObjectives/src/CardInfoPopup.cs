@@ -81,9 +81,8 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
     }
 
     /// <summary>
-    /// The callback is only stored here; the screen never calls it itself. A card instance is
-    /// spawned on each call, and HideMenu destroys it, so each Initialise should be paired with one
-    /// HideMenu.
+    /// The callback runs when the screen is closed. A card instance is spawned on each call, and
+    /// HideMenu destroys it, so each Initialise should be paired with one HideMenu.
     /// </summary>
     public void Initialise(TrickCardDefinition a_TrickCard, System.Action notifyParentOnClose)
     {
@@ -356,23 +355,30 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
             =>
             {
                 Debug.Log("Purchased Success, Do Transaction ...");
-                // The new level is the global upgrade level plus one, not the cached inventory
-                // level. A refused set leaves the labels as they were.
-                var ret = SingletonMonoBehaviour<CardManager>.Instance.TrySetCardInventoryUpgradeLevel(trickCardDef, trickCardDef.GlobalUpgradeLevel + 1);
-                if (!ret)
-                {
-                    Debug.Log("transaction Failed!");
-                    return;
-                }
+                // The upgrade spends the copies and credits the level's XP.
+                SingletonMonoBehaviour<CardManager>.Instance.UpgradeCard(trickCardDef);
+
+                // The cached level is refreshed before the label updates, so they read the new
+                // level, and the button shows only while a further upgrade is pending. The
+                // progress bar is not refreshed here.
+                m_InventoryUpgradeLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(trickCardDef);
+                m_LevelNumberLabel.text = (m_InventoryUpgradeLevel + 1).ToString();
+                m_UpgradeButton.SetActive(!IsFullyUpgraded() && IsUpgradePending());
 
                 // update point and kudos info
                 UpdatePointsInfo();
                 UpdateKudosInfo();
 
-                // The cached level is refreshed after the label updates, so those updates still
-                // read the old level. The progress bar and buttons are not refreshed here.
-                m_InventoryUpgradeLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(trickCardDef);
+                // The upgrade popup starts its coroutine, so it is shown before it is initialised;
+                // once it closes, a pending XP level-up is shown.
+                UISingletonScreen<UpgradeCardPopup>.Instance.ShowMenu();
+                UISingletonScreen<UpgradeCardPopup>.Instance.Initialise(trickCardDef, NotifyXPIfLevelledUp);
             }, null);
+    }
+
+    void PlayProgressBarSound()
+    {
+        m_UpgradeSfx.Play(null);
     }
 
     void NotifyXPIfLevelledUp()
@@ -396,6 +402,7 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
         // This destroys the card spawned in Initialise. Hiding without a prior Initialise throws
         // on the null instance.
         Destroy(m_TrickCardInstance.gameObject);
+        m_NotifyParentOnClose();
     }
 
     /// <summary>

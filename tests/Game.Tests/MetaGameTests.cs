@@ -50,21 +50,106 @@ namespace Game.Tests
             Engine.Run(2f);
         }
 
+        /// <summary>The card's loadout slot is tapped, then its upgrade button, which opens the card's info popup.</summary>
+        static void OpenCardInfo(SceneBuilder scene, CardDefinition card)
+        {
+            CardContainer slot = scene.UIRootObject.GetComponentsInChildren<CardContainer>().First(c => c.CardDefinition == card);
+            slot.TappedCard();
+            slot.TappedUpgrade();
+            Engine.Run(1f);
+        }
+
         [Fact]
-        public void CardsAreUpgradedOpenedFromAPackAndLoadedOutIntoTheNextRun()
+        public void CardsUpgradedFromTheirInfoPopupSpendCopiesAndCostAndTheirXPLevelsUpAndIsKept()
         {
             string prefs = System.IO.Path.GetTempFileName();
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
             try
             {
                 SceneBuilder scene = Boot();
+                UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
+                UISingletonScreen<SwipeMainMenu>.Instance.ShowMenu();
+                Engine.Run(1f);
+                XPLevelModel xp = XPManager.Instance.CurrentXPLevel;
                 TrickCardDefinition ollie = Cards.GetAllTrickCards().First(c => c.name == "Trick_Ollie");
                 TrickCardDefinition kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
-                Cards.AddToInventory(ollie, true, Cards.GetCardLevelInfo(ollie.TrickRarity, 0).NextUpgradeTargetCards);
-                int xpBefore = SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPPoints + 1000 * SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPLevel;
-                Cards.UpgradeCard(ollie);
+                Cards.AddToInventory(ollie, true, 1);
+                Cards.AddToInventory(kickflip, true, 1);
+                int sparks = Setting(Constants.kCurrencyKey_Sparks);
+
+                // The common Ollie gives 10 XP of the 20 the next level needs.
+                OpenCardInfo(scene, ollie);
+                Assert.Contains("label XPReward: 10XP", scene.DescribeScreen());
+                Assert.StartsWith("clicked", scene.Click("UpgradeButton"));
+                Engine.Run(1f);
+                Assert.Contains("top screen: UpgradeCardPopup", scene.DescribeScreen());
                 Assert.Equal(1, Cards.InventoryUpgradeLevel(ollie));
-                Assert.NotEqual(xpBefore, SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPPoints + 1000 * SingletonMonoBehaviour<XPManager>.Instance.CurrentXPLevel.XPLevel);
+                Assert.Equal(0, Cards.UpgradeQuantity(ollie));
+                Assert.Equal(sparks - 100, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Equal(10, xp.XPPoints);
+                Engine.Run(12f);
+                Assert.Contains("top screen: CardInfoPopup", scene.DescribeScreen());
+                Assert.Equal(1, xp.XPLevel);
+                Assert.StartsWith("clicked", scene.Click("CardInfoCloseButton"));
+
+                // The uncommon Kickflip's 15 XP reach level 2; the popup closed by two taps shows the level-up with 5 XP carried over.
+                OpenCardInfo(scene, kickflip);
+                Assert.StartsWith("clicked", scene.Click("UpgradeButton"));
+                Engine.Run(1f);
+                Assert.StartsWith("clicked", scene.Click("UpgradeSkipButton"));
+                Assert.StartsWith("clicked", scene.Click("UpgradeSkipButton"));
+                Engine.Frames(2);
+                Assert.Contains("top screen: LevelUpPopup", scene.DescribeScreen());
+                Assert.Equal(2, xp.XPLevel);
+                Assert.Equal(5, xp.XPPoints);
+                Assert.Equal(1, Cards.InventoryUpgradeLevel(kickflip));
+                Assert.Equal(sparks - 200, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Empty(Engine.Exceptions);
+                PlayerPrefs.Save();
+
+                Boot();
+                xp = XPManager.Instance.CurrentXPLevel;
+                Assert.Equal(2, xp.XPLevel);
+                Assert.Equal(5, xp.XPPoints);
+                Assert.Equal(1, Cards.InventoryUpgradeLevel(Cards.GetCardByName("Trick_Kickflip")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
+                System.IO.File.Delete(prefs);
+            }
+        }
+
+        [Fact]
+        public void AnUpgradeThePlayerCantAffordLeavesTheCardAndXPAsTheyWere()
+        {
+            SceneBuilder scene = Boot();
+            UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
+            UISingletonScreen<SwipeMainMenu>.Instance.ShowMenu();
+            Engine.Run(1f);
+            TrickCardDefinition ollie = Cards.GetAllTrickCards().First(c => c.name == "Trick_Ollie");
+            Cards.AddToInventory(ollie, true, 1);
+            Cards.AddToInventory(Cards.GetCardByName(Constants.kCurrencyKey_Sparks), true, 50 - Setting(Constants.kCurrencyKey_Sparks));
+
+            OpenCardInfo(scene, ollie);
+            Assert.StartsWith("clicked", scene.Click("UpgradeButton"));
+            Engine.Run(1f);
+            Assert.Contains("top screen: CantAffordSparks", scene.DescribeScreen());
+            Assert.Equal(0, Cards.InventoryUpgradeLevel(ollie));
+            Assert.Equal(2, Cards.UpgradeQuantity(ollie));
+            Assert.Equal(50, Setting(Constants.kCurrencyKey_Sparks));
+            Assert.Equal(0, XPManager.Instance.CurrentXPLevel.XPPoints);
+        }
+
+        [Fact]
+        public void CardsAreOpenedFromAPackAndLoadedOutIntoTheNextRun()
+        {
+            string prefs = System.IO.Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+            try
+            {
+                SceneBuilder scene = Boot();
+                TrickCardDefinition kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
 
                 // The loadout screen puts Kickflip in the air loadout's Up slot.
                 SingletonMonoBehaviour<CardLoadoutController>.Instance.AssignTrickCardToLoadoutSlot(kickflip, CardLoadoutController.LoadoutSlot.Up);
@@ -91,7 +176,6 @@ namespace Game.Tests
                 PlayerPrefs.Save();
 
                 scene = Boot();
-                Assert.Equal(1, Cards.InventoryUpgradeLevel(Cards.GetAllTrickCards().First(c => c.name == "Trick_Ollie")));
                 kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
                 Assert.Equal(CardLoadoutController.LoadoutSlot.Up, SingletonMonoBehaviour<CardLoadoutController>.Instance.GetCardSlot(kickflip));
                 Assert.StartsWith("clicked", scene.Click("WelcomePlayButton"));

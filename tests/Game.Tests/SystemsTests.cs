@@ -21,7 +21,7 @@ namespace Game.Tests
             SceneBuilder scene = Boot();
             XPLevelModel xp = XPManager.Instance.CurrentXPLevel;
 
-            Assert.True(xp.IncrementXPPoints(370));
+            Assert.True(xp.IncrementXPPoints(290));
             xp.IncrementLevel();
             UISingletonScreen<LevelUpPopup>.Instance.ShowMenu();
             Engine.Frame();
