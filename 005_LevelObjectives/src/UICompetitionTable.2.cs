@@ -10,6 +10,11 @@ public partial class UICompetitionTable
     /// </summary>
     const string kq_FrameUpdate = "Update";
 
+    /// <summary>
+    /// The tiles still playing the reward of an objective completed in this run.
+    /// </summary>
+    int m_RewardsPlaying;
+
     partial class TableState
     {
         /// <summary>
@@ -59,8 +64,8 @@ public partial class UICompetitionTable
 
         /// <summary>
         /// Replaces the table's tiles with one tile per objective. Objectives completed or revealed
-        /// in this run are shown as such, and a completed one keeps its reward to play. With
-        /// fillWithBlanks set, blank tiles pad the table up to maxTiles.
+        /// in this run are shown as such, and a completed one plays its reward, which is given when
+        /// the tile has played. With fillWithBlanks set, blank tiles pad the table up to maxTiles.
         /// </summary>
         protected void BindToTable(UIGrid table, IList<LevelObjectiveInstance> objectives, ObjectiveTileDemo tilePrefab, bool fillWithBlanks, int maxTiles = 0)
         {
@@ -75,6 +80,11 @@ public partial class UICompetitionTable
                 Generic.ObjectAttach(tile.transform, table.transform);
                 tile.gameObject.SetActive(true);
                 tile.Initialise(objective, true, inThisRun, inThisRun && objective.IsComplete);
+                if(tile.Completed)
+                {
+                    m_Context.m_RewardsPlaying++;
+                    tile.Animate(CollectRewards);
+                }
             }
 
             if(fillWithBlanks)
@@ -88,6 +98,15 @@ public partial class UICompetitionTable
             }
 
             table.Reposition();
+        }
+
+        void CollectRewards(ObjectiveTileDemo tile)
+        {
+            for(int i = 0; i < tile.Objective.RewardList.Length; i++)
+            {
+                tile.Objective.RewardList[i].CollectReward();
+            }
+            m_Context.m_RewardsPlaying--;
         }
     }
 }

@@ -389,6 +389,12 @@ public partial class UICompetitionTable : MonoBehaviour
             {
                 m_Completed = true;
                 BindStandardObjectives();
+
+                // A competing table shows the competition's leaderboard under its objectives.
+                m_Context.m_LeaderboardLayoutRoot.SetActive(true);
+                UILeaderboardController leaderboard = UnityEngine.Object.Instantiate(m_Context.m_LeaderboardPrefab);
+                Generic.ObjectAttach(leaderboard.transform, m_Context.m_LeaderboardNode.transform);
+                leaderboard.Initialise(m_Context.m_LeaderboardSettings);
             }
         }
 
@@ -535,9 +541,6 @@ public partial class UICompetitionTable : MonoBehaviour
 
         void OnAnimationFinished()
         {
-            // Clearing m_showingTiles also changes the path QualifyingState.Enter takes when it is
-            // re-entered.
-            m_Context.m_showingTiles = false;
             m_Context.PopState();
         }
 
@@ -552,11 +555,21 @@ public partial class UICompetitionTable : MonoBehaviour
         bool m_Completed;
 
         /// <summary>
-        /// This state never allows the screen to be left.
+        /// Once the tiles completed in this run have played and given their rewards, the state
+        /// hands back to the qualifying state, which moves on to the competing table.
         /// </summary>
+        public override void FrameUpdate()
+        {
+            if(!m_Completed && m_Context.m_RewardsPlaying <= 0)
+            {
+                m_Completed = true;
+                m_Context.PopState();
+            }
+        }
+
         public override bool CanLeave()
         {
-            return false;
+            return m_Completed;
         }
     }
 

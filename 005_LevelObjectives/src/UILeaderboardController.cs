@@ -44,13 +44,68 @@ public partial class UILeaderboardController : MonoBehaviour
 		public NotLoggedInState(UILeaderboardController parent) : base(parent)
 		{
 		}
+
+		public override void OnEnterState()
+		{
+			Parent.SetLayout(eLayout.NotLoggedIn);
+		}
+
+		/// <summary>
+		/// A login from the layout's button moves on to looking for the score.
+		/// </summary>
+		public override void Update()
+		{
+			if (FacebookLoginManager.Singleton.IsLoggedIn())
+			{
+				Parent.SetState(new GettingLeaderboardResultsState(Parent));
+			}
+		}
 	}
 	private sealed class GettingLeaderboardResultsState : State
 	{
+		const float kTimeoutSeconds = 10.0f;
+
 		float m_Duration = 0.0f;
 
 		public GettingLeaderboardResultsState(UILeaderboardController parent) : base(parent)
 		{
+		}
+
+		public override void OnEnterState()
+		{
+			Parent.SetLayout(eLayout.Loading);
+			SelnoRelClient.SelnoRelterManager.Instance.GetSelnoRelter().Send(new SelnoRelClient.Valteria.Leaderboard.GetLeaderboard()
+			{
+				CompetitionIdentifier = Parent.GetCompetition().LeaderboardId,
+				selnorelRequestCompleteCallback = OnGetLeaderboard
+			}, new SelnoRelClient.BasicSelnoRelter.Options { errorMode = SelnoRelClient.BasicSelnoRelter.ErrorMode.ReturnError, networkErrorAsSelnoRelError = true });
+		}
+
+		void OnGetLeaderboard(SelnoRelClient.SelnoRelRequest request)
+		{
+			// The screen may have been closed, or have moved on, while the request was out.
+			if (Parent == null || Parent.m_State != this)
+			{
+				return;
+			}
+			if (request.selnorelError != null)
+			{
+				Parent.SetLayout(eLayout.NoInternet);
+				return;
+			}
+			Parent.SetState(new LeaderboardFoundState((SelnoRelClient.Valteria.Leaderboard.GetLeaderboardResponse)request.selnorelResponse, Parent));
+		}
+
+		/// <summary>
+		/// A server that takes longer than the timeout to answer is shown as no connection.
+		/// </summary>
+		public override void Update()
+		{
+			m_Duration += Time.unscaledDeltaTime;
+			if (m_Duration > kTimeoutSeconds)
+			{
+				Parent.SetLayout(eLayout.NoInternet);
+			}
 		}
 	}
 	private sealed class LeaderboardFoundState : State
@@ -60,6 +115,20 @@ public partial class UILeaderboardController : MonoBehaviour
 		public LeaderboardFoundState(SelnoRelClient.Valteria.Leaderboard.GetLeaderboardResponse response, UILeaderboardController parent) : base(parent)
 		{
 			m_LeaderboardResponse = response;
+		}
+
+		/// <summary>
+		/// A leaderboard with no ranks has nothing to show.
+		/// </summary>
+		public override void OnEnterState()
+		{
+			if (m_LeaderboardResponse.Ranks == null || m_LeaderboardResponse.Ranks.Length == 0)
+			{
+				Parent.SetLayout(eLayout.LeaderboardUnavailable);
+				return;
+			}
+			Parent.SetLayout(eLayout.Leaderboard);
+			Parent.OnGetLeaderboardResponse(m_LeaderboardResponse);
 		}
 	}
 	private sealed class SubmittingResultsState : State
@@ -182,7 +251,6 @@ public partial class UILeaderboardController : MonoBehaviour
 	public void Initialise(Args args)
 	{
 		m_Args = args;
-		// Login is checked only here, so logging in later does not change the state on its own.
 		if (FacebookLoginManager.Singleton.IsLoggedIn())
 		{
 			SetState(new GettingLeaderboardResultsState(this));

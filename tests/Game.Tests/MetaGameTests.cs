@@ -284,28 +284,112 @@ namespace Game.Tests
             Assert.Equal(CompetitionState.Qualifying, next.State);
         }
 
+        /// <summary>A run from the welcome screen that banks the given combo score, ended from the pause menu; the results page left up.</summary>
+        static void RunToResults(SceneBuilder scene, float comboScore)
+        {
+            Assert.StartsWith("clicked", scene.Click(UISingletonScreen<WelcomeScreen>.Instance.IsScreenActive ? "WelcomePlayButton" : "PlayButton"));
+            Engine.Run(12f);
+            ScoreController.Instance.AddTrick("Trick_5050", comboScore, 0);
+            ScoreController.Instance.EndCombo(false);
+            Commands commands = new Commands(scene, System.IO.TextWriter.Null);
+            commands.Run("key Escape");
+            commands.Run("click ExitButton");
+            commands.Run("click YesButton");
+            Engine.Run(10f);
+        }
+
         [Fact]
-        public void AScoreIsSubmittedRankedAndItsTrophyCardCollectedAfterTheCompetition()
+        public void AQualifyingRunThatCompletesTheObjectivesGivesTheirRewardsAndTheCompetitionIsCompeting()
+        {
+            string prefs = System.IO.Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+            try
+            {
+                SceneBuilder scene = Boot();
+                Assert.Equal(CompetitionState.Qualifying, CompetitionController.Instance.CurrentCompetition.State);
+                int sparks = Setting(Constants.kCurrencyKey_Sparks);
+                Func<int> commonCards = () => Cards.GetAllTrickCards().Where(c => c.TrickRarity == eTrickRarity.Common).Sum(c => Cards.UpgradeQuantity(c));
+                int commons = commonCards();
+
+                RunToResults(scene, 6000f);
+                string results = scene.DescribeScreen();
+                Assert.Contains("top screen: ObjectiveResultsPage", results);
+                // Level B's objectives give 100 Sparks and a common card.
+                Assert.Equal(sparks + 100, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Equal(commons + 1, commonCards());
+                Assert.Equal(CompetitionState.Competing, CompetitionController.Instance.CurrentCompetition.State);
+                // The competing table's leaderboard asks a player who is not signed in to log in.
+                Assert.Contains("button LeaderboardLoginButton [Login]", results);
+                Assert.StartsWith("clicked", scene.Click("ResultsContinueButton"));
+                Engine.Run(6f);
+                Assert.Equal(sparks + 100, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Empty(Engine.Exceptions);
+                PlayerPrefs.Save();
+
+                Boot();
+                Assert.Equal(CompetitionState.Competing, CompetitionController.Instance.CurrentCompetition.State);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
+                System.IO.File.Delete(prefs);
+            }
+        }
+
+        [Fact]
+        public void ASignedInCompetingRunsScoreIsRankedAmongTheOthersAndItsTrophyCollectedAfterTheEnd()
         {
             SceneBuilder scene = Boot();
             CompetitionInstance today = CompetitionController.Instance.CurrentCompetition;
-            LeaderboardController boards = SingletonMonoBehaviour<LeaderboardController>.Instance;
-            boards.SubmitScore(today, 5000);
+            today.SetStateCompeting();
+            FacebookLoginManager.Singleton.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
             Engine.Run(2f);
-            long best;
-            Assert.True(boards.GetLeaderboardHighScore(today.LeaderboardId, out best));
-            Assert.Equal(5000, best);
 
+            // Offline, the leaderboard of the pause menu says so.
+            Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", "1");
+            try
+            {
+                Assert.StartsWith("clicked", scene.Click("WelcomePlayButton"));
+                Engine.Run(12f);
+                new Commands(scene, System.IO.TextWriter.Null).Run("key Escape");
+                Engine.Run(1f);
+                Assert.Contains("label LeaderboardNoInternetLabel: No internet connection.", scene.DescribeScreen());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", null);
+            }
+            Assert.StartsWith("clicked", scene.Click("ExitButton"));
+            Assert.StartsWith("clicked", scene.Click("YesButton"));
+            Engine.Run(6f);
+            Assert.StartsWith("clicked", scene.Click("ResultsContinueButton"));
+            Engine.Run(8f);
+
+            // The next run's score is submitted with its results and ranked among the server's players.
+            RunToResults(scene, 3000f);
+            long best;
+            Assert.True(SingletonMonoBehaviour<LeaderboardController>.Instance.GetLeaderboardHighScore(today.LeaderboardId, out best));
+            Assert.True(best >= 3000);
+            string results = scene.DescribeScreen();
+            Assert.Contains("label PlayerName: Ace", results);
+            Assert.Contains("label PlayerName: " + FacebookLoginManager.Singleton.facebookUsername + "\n  label PlayerScore: " + UI.FormatScore(best), results);
+            Assert.StartsWith("clicked", scene.Click("ResultsContinueButton"));
+            Engine.Run(8f);
+
+            // Past the competition's end the sync collects the rank; the trophy is collected on the main menu.
             Engine.Background((float)(today.EndTimeUTC - SelnoRelClient.SelnoRelTime.UtcNow).TotalSeconds + 60f);
-            Assert.True(CompetitionController.Instance.CheckForExpiredCompetition());
-            Engine.Run(15f);
-            List<LeaderboardController.PendingReward> pending = boards.GetPendingRewardsForUser();
-            Assert.Single(pending);
-            bool collected = false;
-            boards.OnTrophyCollection += meta => collected = true;
-            boards.HandleUserCollection(pending[0]);
-            Assert.True(collected);
-            Assert.Empty(boards.GetPendingRewardsForUser());
+            Engine.Run(20f);
+            scene.Click("ContinueButton");
+            Engine.Run(6f);
+            Assert.Contains("top screen: TrophyCollectPopup", scene.DescribeScreen());
+            LeaderboardController.ILeaderboardMeta meta = SingletonMonoBehaviour<LeaderboardController>.Instance.GetLeaderboardMeta(today.LeaderboardId);
+            CardDefinition trophy = Cards.GetCardByName(Cards.GetTrophyCardNameByRank(meta.TrophyRank));
+            Assert.False(Cards.IsOwned(trophy));
+            Assert.StartsWith("clicked", scene.Click("CollectButton"));
+            Assert.True(Cards.IsOwned(trophy));
+            Assert.NotEqual(today.LeaderboardId, CompetitionController.Instance.CurrentCompetition.LeaderboardId);
+            Assert.Equal(CompetitionState.Qualifying, CompetitionController.Instance.CurrentCompetition.State);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
