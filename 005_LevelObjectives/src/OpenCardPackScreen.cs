@@ -102,7 +102,7 @@ public class OpenCardPackScreen : UISingletonScreen<OpenCardPackScreen>
 
 			CardTemplate tmpCardTemplate = SingletonMonoBehaviour<CardManager>.Instance.InstantiateCardTemplate(SingletonMonoBehaviour<CardManager>.Instance.FindCardByStoreItemId(nextPack.StoreItem.ItemId), true);
 			Generic.ObjectAttach(tmpCardTemplate.transform, m_CardPackSprite.transform);
-			m_CardPackSprite.spriteName = tmpCardTemplate.GetComponentInChildren<UISprite>().spriteName;
+			m_CardPackSprite.spriteName = tmpCardTemplate.GetComponentInChildren<UISprite>(true).spriteName;
 			tmpCardTemplate.gameObject.SetActive(false);
 
 			// move all the currency cards to the front

@@ -156,22 +156,28 @@ namespace Game.Tests
                 Assert.Equal(CardLoadoutController.LoadoutSlot.Up, SingletonMonoBehaviour<CardLoadoutController>.Instance.GetCardSlot(kickflip));
 
                 // A pack bought for Sparks on the packs page is generated, added and revealed.
-                Cards.AddToInventory(Cards.GetCardByName(Constants.kCurrencyKey_Sparks), true, 1000 - Setting(Constants.kCurrencyKey_Sparks));
                 int kickflips = Cards.UpgradeQuantity(kickflip);
-                // The pack screen's pack sprite is not wired by the scene builder (asked of the lead).
-                OpenCardPackScreen packScreen = UISingletonScreen<OpenCardPackScreen>.Instance;
-                SceneBuilder.Set(packScreen, "m_CardPackSprite", SceneBuilder.Child(scene.UIRootObject, "CardPackSprite", typeof(UISprite)).GetComponent<UISprite>());
                 OpenStore(scene);
+                Assert.StartsWith("clicked", scene.Click("BuyButton#3"));
+                Engine.Run(1f);
+                Assert.StartsWith("clicked", scene.Click("PurchaseButton"));
+                Engine.Run(1f);
+                Assert.Equal(100, Setting(Constants.kCurrencyKey_Sparks));
+                Assert.Equal(kickflips + 1, Cards.UpgradeQuantity(kickflip));
+                Assert.Contains("top screen: OpenCardPackScreen", scene.DescribeScreen());
+                Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
+                Engine.Run(3f);
+                Assert.Contains("label CardQuantityLabel: x1", scene.DescribeScreen());
+                // The dearer pack is more than the Sparks left.
+                Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
+                Engine.Run(1f);
+                Assert.StartsWith("clicked", scene.Click("CardPackDoneButton"));
                 Assert.StartsWith("clicked", scene.Click("BuyButton#4"));
                 Engine.Run(1f);
                 Assert.StartsWith("clicked", scene.Click("PurchaseButton"));
                 Engine.Run(1f);
-                Assert.Equal(250, Setting(Constants.kCurrencyKey_Sparks));
-                Assert.Equal(kickflips + 3, Cards.UpgradeQuantity(kickflip));
-                Assert.Contains("top screen: OpenCardPackScreen", scene.DescribeScreen());
-                Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
-                Engine.Run(3f);
-                Assert.Contains("label CardQuantityLabel: x3", scene.DescribeScreen());
+                Assert.Contains("top screen: CantAffordSparks", scene.DescribeScreen());
+                Assert.Equal(100, Setting(Constants.kCurrencyKey_Sparks));
 
                 PlayerPrefs.Save();
 
