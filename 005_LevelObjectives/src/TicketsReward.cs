@@ -27,9 +27,9 @@ public class TicketsReward : SingleCardRewardPackageBase
 	/// </summary>
 	public override void Encrypt()
 	{
-		// A new key is made on every call. Quantity must already be encoded with the key Decrypt
-		// will use, or DecryptedQuantity comes out wrong.
+		int quantity = DecryptedQuantity;
 		mQEnrcyptionKey = StoreDataEncrypter.RandomKey_Int();
+		Quantity = StoreDataEncrypter.Encrypt(quantity, mQEnrcyptionKey);
 	}
 
 	// -------------------------------------------------------------------------------

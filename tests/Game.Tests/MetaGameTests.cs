@@ -253,6 +253,11 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Contains("NoTicketsPopup", scene.DescribeScreen());
             Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
+            // The refill bought for Sparks grants the store item's five tickets.
+            int bought = Setting(jf.axu(375761413));
+            Assert.StartsWith("clicked", scene.Click("BuyAllTicketsButton"));
+            Engine.Run(1f);
+            Assert.Equal(bought + 5, Setting(jf.axu(375761413)));
             scene.Click("NoTicketsCloseButton");
 
             TicketController.Tickets = 2;
