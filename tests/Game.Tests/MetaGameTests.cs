@@ -405,6 +405,7 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Equal(1, Setting("FeaturedCardCount_0"));
             Assert.Equal(owned + 1, Cards.UpgradeQuantity(card));
+            Assert.Single(Cards.GetInventoryTrickCards(), c => c.Name == card.Name);
             Assert.Empty(Engine.Exceptions);
         }
     }
