@@ -75,7 +75,7 @@ namespace Host
                     m_Out.Write(m_Scene.DescribeState());
                     break;
                 case "background":
-                    Engine.Background(Seconds(arg, 1f));
+                    Engine.Background(Seconds(arg, 1f), true);
                     Engine.Frames(2);
                     m_Out.WriteLine("back from " + arg + "s in the background");
                     break;

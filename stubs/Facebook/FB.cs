@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's FB: signs in one local user named by FACEBOOK_USER and answers Graph calls for that user; prints each call.
+// Stand-in for the Facebook SDK's FB: signs in one local user named by FACEBOOK_USER, keeps the login across starts until LogOut, and answers Graph calls for that user; prints each call.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -10,6 +10,7 @@ namespace Facebook.Unity
     {
         const string kUserVariable = "FACEBOOK_USER";
         const string kDefaultUser = "Local Player";
+        const string kSessionKey = "FacebookStandIn.User";
 
         static bool s_IsInitialized;
 
@@ -36,6 +37,13 @@ namespace Facebook.Unity
         {
             Print("Init");
             s_IsInitialized = true;
+            // The SDK keeps its login on the device, so the user signed in last start is signed in again.
+            string saved = PlayerPrefs.GetString(kSessionKey);
+            if (saved.Length > 0)
+            {
+                SignIn(saved);
+                Print("Init: still signed in as " + saved + " (" + AccessToken.CurrentAccessToken.UserId + ")");
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -57,8 +65,9 @@ namespace Facebook.Unity
                 Deliver(callback, new LoginResult(result, null, true));
                 return;
             }
-            string userId = UserIdFor(name);
-            AccessToken.CurrentAccessToken = new AccessToken("local-" + Hash("token:" + name).ToString("x16"), userId, DateTime.UtcNow.AddDays(60));
+            SignIn(name);
+            PlayerPrefs.SetString(kSessionKey, name);
+            string userId = AccessToken.CurrentAccessToken.UserId;
             Print("LogInWithReadPermissions " + Join(permissions) + ": signed in as " + name + " (" + userId + ")");
             result["user_id"] = userId;
             result["access_token"] = AccessToken.CurrentAccessToken.TokenString;
@@ -70,6 +79,7 @@ namespace Facebook.Unity
         {
             Print("LogOut");
             AccessToken.CurrentAccessToken = null;
+            PlayerPrefs.DeleteKey(kSessionKey);
         }
 
         /// <summary>
@@ -145,6 +155,11 @@ namespace Facebook.Unity
                 string name = Environment.GetEnvironmentVariable(kUserVariable);
                 return name ?? kDefaultUser;
             }
+        }
+
+        static void SignIn(string name)
+        {
+            AccessToken.CurrentAccessToken = new AccessToken("local-" + Hash("token:" + name).ToString("x16"), UserIdFor(name), DateTime.UtcNow.AddDays(60));
         }
 
         /// <summary>A numeric id that stays the same for the same name, run after run.</summary>

@@ -281,5 +281,46 @@ namespace Game.Tests
             Assert.Equal(level, PerformanceDetector.Instance.performanceLevel);
             Assert.Equal(quality, QualitySettings.GetQualityLevel());
         }
+
+        // ---- 2 and 10: re-syncs ----
+
+        [Fact]
+        public void HostsBackgroundIsARealAbsenceThatFlagsASyncOnlyPastTheLimit()
+        {
+            SceneBuilder scene = SceneBuilder.Build();
+            Engine.Run(12f);
+            SceneBuilder.Set(scene.Game, "m_ServerSyncMinAppBackgroundTime", 2);
+            Commands commands = new Commands(scene, TextWriter.Null);
+
+            commands.Run("background 1");
+            Assert.False(scene.Game.IsServerSyncPending);
+            commands.Run("background 2.5");
+            Assert.True(scene.Game.IsServerSyncPending);
+        }
+
+        [Fact]
+        public void TheServersForcedSyncRunsOnceFromTheMainMenuThenItStopsAskingForIt()
+        {
+            WithSaveFile(() =>
+            {
+                SceneBuilder scene = RestartAfterFirstRun();
+                Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", "forcesync");
+                try
+                {
+                    Engine.Run(3f);
+                    Assert.IsType<ServerSyncState>(scene.Game.GetTopGameState());
+                    Engine.Run(10f);
+                    for (int i = 0; i < 20; i++)
+                    {
+                        Engine.Run(1f);
+                        Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", null);
+                }
+            });
+        }
     }
 }

@@ -334,15 +334,17 @@ namespace Game.Tests
                 string restoredName;
                 Assert.True(Player.GetSetting(M.E("FacebookUsername"), out restoredName));
                 Assert.Equal(name, restoredName);
+                Assert.True(fb.IsLoggedIn());
 
-                // The stand-in SDK keeps no session across starts, so the settings screen signs in again before disconnecting.
-                fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
-                Engine.Run(2f);
                 bool? disconnected = null;
                 fb.DisconnectFacebook(SingletonMonoBehaviour<GameController>.Instance.selnoRelter, d => disconnected = d);
                 Engine.Run(2f);
                 Assert.True(disconnected);
                 Assert.Empty(Engine.Exceptions);
+                PlayerPrefs.Save();
+
+                Boot();
+                Assert.False(FacebookLoginManager.Singleton.IsLoggedIn());
             }
             finally
             {

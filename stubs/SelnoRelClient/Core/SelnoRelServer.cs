@@ -59,6 +59,7 @@ namespace SelnoRelClient
         {
             s_ClockStart = ReadClockStart();
             s_Generation++;
+            ClientSynced = false;
             s_Accounts = new AccountService();
             s_Leaderboards = new LeaderboardService(s_Accounts);
         }
@@ -84,7 +85,10 @@ namespace SelnoRelClient
             get { return Environment.GetEnvironmentVariable(kOfflineSetting) == "1" || Application.internetReachability == NetworkReachability.NotReachable; }
         }
 
-        /// <summary>SELNOREL_MAINTENANCE: pending, active or forcesync.</summary>
+        /// <summary>Whether the client has synced since the server asked it for ForceSync.</summary>
+        internal static bool ClientSynced { get; set; }
+
+        /// <summary>SELNOREL_MAINTENANCE: pending, active or forcesync (asked for until the client has synced).</summary>
         internal static SelnoRelWWWSpool.eMaintenanceStatus Maintenance
         {
             get
@@ -97,7 +101,7 @@ namespace SelnoRelClient
                     case "active":
                         return SelnoRelWWWSpool.eMaintenanceStatus.Maintenance;
                     case "forcesync":
-                        return SelnoRelWWWSpool.eMaintenanceStatus.ForceSync;
+                        return ClientSynced ? SelnoRelWWWSpool.eMaintenanceStatus.None : SelnoRelWWWSpool.eMaintenanceStatus.ForceSync;
                     default:
                         return SelnoRelWWWSpool.eMaintenanceStatus.None;
                 }

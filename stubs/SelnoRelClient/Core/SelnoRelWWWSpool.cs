@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using SelnoRelClient.Server;
+using SelnoRelClient.StaticDataAPI.StaticDataCacheManager;
 using UnityEngine;
 
 namespace SelnoRelClient
@@ -23,6 +24,7 @@ namespace SelnoRelClient
             public BasicSelnoRelter.Options options;
             public int frame;
             public bool shownWaiting;
+            public bool afterForceSync;
         }
 
         public static string MaintenancePendingMessage = "The server goes into maintenance soon.";
@@ -44,7 +46,7 @@ namespace SelnoRelClient
         internal static void Enqueue(BasicSelnoRelter selnoRelter, SelnoRelRequest[] requests, BasicSelnoRelter.Options options)
         {
             SelnoRelServer.Ensure();
-            s_Pending.Add(new Batch { selnoRelter = selnoRelter, requests = requests, options = options, frame = Time.frameCount });
+            s_Pending.Add(new Batch { selnoRelter = selnoRelter, requests = requests, options = options, frame = Time.frameCount, afterForceSync = s_MaintenanceStatus == eMaintenanceStatus.ForceSync });
         }
 
         /// <summary>Each frame: answers the requests sent on earlier frames, or keeps them while there is no connection or the server is in maintenance.</summary>
@@ -93,6 +95,11 @@ namespace SelnoRelClient
                 {
                     SelnoRelError error;
                     SelnoRelResponse response = Deliver(batch.selnoRelter, request, out error);
+                    // Static data fetched once the server asked for ForceSync is the client's sync.
+                    if (batch.afterForceSync && request is GetSectorDocument && response != null)
+                    {
+                        SelnoRelServer.ClientSynced = true;
+                    }
                     if (error != null && batch.options.errorMode == BasicSelnoRelter.ErrorMode.DisplayMessageAndReconnect)
                     {
                         Debug.LogWarning("SelnoRel: " + error.message);

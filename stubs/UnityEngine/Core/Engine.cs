@@ -96,11 +96,15 @@ namespace UnityEngine
             Broadcast("OnApplicationPause", paused);
         }
 
-        /// <summary>Sends the app to the background for that long: focus and pause messages, unscaled time runs, no frames.</summary>
-        public static void Background(float seconds)
+        /// <summary>Sends the app to the background for that long: focus and pause messages, unscaled time runs, no frames; with realTime it also waits that long, so the device clock moves.</summary>
+        public static void Background(float seconds, bool realTime = false)
         {
             ApplicationFocus(false);
             ApplicationPause(true);
+            if (realTime)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            }
             Time.s_UnscaledTime += seconds;
             ApplicationPause(false);
             ApplicationFocus(true);
