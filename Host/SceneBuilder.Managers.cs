@@ -70,12 +70,17 @@ namespace Host
 
             ManagersBuildAudio(root);
             Child(root, "MiderelAdverts", typeof(MiderelAdverts));
-            ManagersAdd<FFAchievementManager>(root, "FFAchievementManager", "m_AchievementData", new FFAchievementData[]
+            FFAchievementManager achievements = ManagersAdd<FFAchievementManager>(root, "FFAchievementManager", "m_AchievementData", new FFAchievementData[]
             {
                 Resources.Load<FFAchievementData>("Data/Achievements/ReachLevel5"),
                 Resources.Load<FFAchievementData>("Data/Achievements/FTUXComplete"),
                 Resources.Load<FFAchievementData>("Data/Achievements/Kickflip10"),
             });
+            // The platform leaderboard the results report the run's score to.
+            achievements.m_Leaderboards = new FFAchievementManager.FLeaderboard[]
+            {
+                new FFAchievementManager.FLeaderboard() { m_ID = "leaderboard_endless_score", m_Type = SelnoRelClient.MiderelTrollRace2.LeaderboardOverride.LeaderboardType.EndlessScore },
+            };
 
             ManagersBuildStore(root);
             Child(root, "MetricsManager", typeof(MetricsManager));

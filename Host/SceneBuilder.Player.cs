@@ -52,7 +52,7 @@ namespace Host
             PlayerBuildEffects();
         }
 
-        /// <summary>The player's figures for the state command: state, place, speed, distance, trick.</summary>
+        /// <summary>The player's figures for the state command: state, place, speed, distance, trick, zones.</summary>
         public string PlayerDescribeState()
         {
             if (Player == null)
@@ -60,9 +60,10 @@ namespace Host
                 return "";
             }
             TrickController.TrickDef trick = Tricks.ActiveTrick;
+            List<string> zones = (List<string>)typeof(TrackLevelZoneDetector).GetField("m_WorkingList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Player.ZoneDetector);
             return "player " + Player.MiderelState + " at " + Player.m_MiderelTransform.position + (Player.OnGround ? " on the ground" : " in the air")
                 + ", speed " + Player.CurrentVelocity.ToString("0.0") + ", distance " + Player.DistanceUnscaled.ToString("0")
-                + ", sparks " + UI.Instance.m_Sparks + (trick != null ? ", trick " + trick.CardDefinition.name : "")
+                + ", sparks " + UI.Instance.m_Sparks + (trick != null ? ", trick " + trick.CardDefinition.name : "") + (zones.Count > 0 ? ", zone " + string.Join(", ", zones) : "")
                 + ", camera " + (Cameras.CurrentBehaviour != null ? Cameras.CurrentBehaviour.name : "none") + "\n";
         }
 

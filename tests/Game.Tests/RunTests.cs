@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JumpOntoTheRailGrindsASwipeSwitchesToTheLoadoutsGrindTrickAndTheSignatureBarFills()
+        public void JumpOntoTheRailGrindsASwipeSwitchesToTheLoadoutsGrindTrickFillingTheSignatureBarAndTheSignatureTrickEmptiesIt()
         {
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
@@ -91,18 +91,28 @@ namespace Game.Tests
             Engine.Run(8f);
             List<string> added = new List<string>();
             ScoreController.Instance.OnTrickAdded += (name, points, style, card) => added.Add(name);
-            float signature = 0f;
-            scene.SignatureTricks.OnSignatureProgressChanged += progress => signature = progress;
+            bool completed = false;
+            scene.SignatureTricks.OnSignatureCompleted += () => completed = true;
             Commands commands = new Commands(scene, TextWriter.Null);
 
             commands.Run("tap");
             Engine.Run(2f);
             Assert.Equal(new[] { "5050" }, added);
+            // The signature card (the grind loadout's Right) fails until the bar is full.
+            commands.Run("swipe right");
+            Assert.Equal("Trick_5050", TrickController.Instance.ActiveTrick.CardDefinition.Name);
             commands.Run("swipe left");
-            Engine.Run(2.5f);
+            Engine.Run(0.5f);
             Assert.Equal(new[] { "5050", "Nose Grind" }, added);
+            Assert.Contains("bar SignatureBar: 1.00", scene.DescribeScreen());
+
+            commands.Run("swipe right");
+            Assert.Equal("Trick_BacksideTailslide", TrickController.Instance.ActiveTrick.CardDefinition.Name);
+            Assert.True(completed);
+            Assert.Contains("bar SignatureBar: 0.00", scene.DescribeScreen());
+            Engine.Run(2.5f);
+            Assert.Equal(new[] { "5050", "Nose Grind", "Backside Tailslide" }, added);
             Assert.True(ScoreController.Instance.Score > 0);
-            Assert.True(signature > 0f);
         }
 
         [Fact]
@@ -216,6 +226,29 @@ namespace Game.Tests
             Assert.IsType<FrontEndState>(scene.Game.GetTopGameState());
             Assert.Contains("top screen: SwipeMainMenu", scene.DescribeScreen());
             Assert.True(scene.Game.IsFTUXComplete());
+        }
+
+        [Fact]
+        public void ThePlayerIsInTheTracksZoneAndARunEndedThereLeavesItWithNoStrayExit()
+        {
+            SceneBuilder scene = StartRun();
+            // The Plaza zone covers the StreetLong piece, 60 m to 150 m.
+            Engine.Run(1.5f);
+            Assert.True(scene.Player.ZoneDetector.IsZoneActive("Plaza"));
+
+            List<string> errors = new List<string>();
+            Application.LogCallback record = (message, trace, type) => errors.Add(message);
+            Application.logMessageReceived += record;
+            Commands commands = new Commands(scene, TextWriter.Null);
+            commands.Run("key Escape");
+            commands.Run("click ExitButton");
+            commands.Run("click YesButton");
+            Engine.Run(4f);
+            Application.logMessageReceived -= record;
+
+            Assert.IsType<LevelResultState>(scene.Game.GetTopGameState());
+            Assert.False(scene.Player.ZoneDetector.IsZoneActive("Plaza"));
+            Assert.DoesNotContain(errors, e => e.StartsWith("Zone collider"));
         }
     }
 }

@@ -259,5 +259,34 @@ namespace Game.Tests
             Assert.DoesNotContain("panel TutorialJump ", scene.DescribeScreen());
             Assert.Contains("panel TutorialSuccess ", scene.DescribeScreen());
         }
+
+        [Fact]
+        public void ASignedInPlayersRunScoreReachesThePlatformLeaderboardFromTheResults()
+        {
+            SceneBuilder scene = Boot();
+            FFAchievements.FFAchievementManager.Instance.SignIn(ok => { });
+            scene.Click("WelcomePlayButton");
+            Engine.Run(12f);
+            ScoreController.Instance.AddTrick("Trick_5050", 300f, 0);
+            ScoreController.Instance.EndCombo(false);
+            Engine.Run(0.5f);
+            Commands commands = new Commands(scene, System.IO.TextWriter.Null);
+            commands.Run("key Escape");
+            commands.Run("click ExitButton");
+            System.IO.TextWriter console = System.Console.Out;
+            System.IO.StringWriter printed = new System.IO.StringWriter();
+            System.Console.SetOut(printed);
+            try
+            {
+                commands.Run("click YesButton");
+                Engine.Run(2f);
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            Assert.Contains("[Social] score " + ScoreController.Instance.Score + " on leaderboard_endless_score", printed.ToString());
+        }
     }
 }

@@ -98,7 +98,8 @@ namespace UnityEngine
             foreach (Pair pair in previous)
             {
                 Pair now;
-                if (!byKey.TryGetValue(pair.key, out now) || now != pair)
+                // A trigger pair whose collider was deactivated, disabled or destroyed ends with no exit, as in the engine.
+                if ((!byKey.TryGetValue(pair.key, out now) || now != pair) && !(pair.trigger && (!pair.a.IsLive || !pair.b.IsLive)))
                 {
                     Send(pair, pair.trigger ? "OnTriggerExit" : "OnCollisionExit");
                 }
