@@ -119,8 +119,8 @@ namespace Game.Tests
                 Assert.Equal("top screen: SwipeMainMenu", TopScreen(scene));
                 string before = Competitions.CompetitionController.Instance.CurrentCompetition.LeaderboardId;
 
-                // The server's clock runs with engine time; ten hours away ends today's competition.
-                Engine.Background(36000f);
+                // The server's clock runs with engine time; time away past its end ends today's competition.
+                Engine.Background((float)(Competitions.CompetitionController.Instance.CurrentCompetition.EndTimeUTC - SelnoRelClient.SelnoRelTime.UtcNow).TotalSeconds + 60f);
                 Engine.Run(0.5f);
                 Assert.IsType<ServerSyncState>(scene.Game.GetTopGameState());
                 Engine.Run(12f);
