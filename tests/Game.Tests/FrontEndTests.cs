@@ -33,7 +33,7 @@ namespace Game.Tests
         /// <summary>
         /// Runs <paramref name="test"/> with the saved player in a fresh temporary PlayerPrefs file.
         /// </summary>
-        private static void WithSaveFile(Action test)
+        internal static void WithSaveFile(Action test)
         {
             string path = Path.Combine(Path.GetTempPath(), "frontend-" + Guid.NewGuid().ToString("N") + ".json");
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", path);

@@ -62,9 +62,7 @@ namespace Game.Tests
         [Fact]
         public void CardsUpgradedFromTheirInfoPopupSpendCopiesAndCostAndTheirXPLevelsUpAndIsKept()
         {
-            string prefs = System.IO.Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
-            try
+            FrontEndTests.WithSaveFile(() =>
             {
                 SceneBuilder scene = Boot();
                 UISingletonScreen<WelcomeScreen>.Instance.HideMenu();
@@ -112,12 +110,7 @@ namespace Game.Tests
                 Assert.Equal(2, xp.XPLevel);
                 Assert.Equal(5, xp.XPPoints);
                 Assert.Equal(1, Cards.InventoryUpgradeLevel(Cards.GetCardByName("Trick_Kickflip")));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
-                System.IO.File.Delete(prefs);
-            }
+            });
         }
 
         [Fact]
@@ -144,9 +137,7 @@ namespace Game.Tests
         [Fact]
         public void CardsAreOpenedFromAPackAndLoadedOutIntoTheNextRun()
         {
-            string prefs = System.IO.Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
-            try
+            FrontEndTests.WithSaveFile(() =>
             {
                 SceneBuilder scene = Boot();
                 TrickCardDefinition kickflip = Cards.GetAllTrickCards().First(c => c.name == "Trick_Kickflip");
@@ -189,12 +180,7 @@ namespace Game.Tests
                 Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
                 Assert.Contains(SingletonMonoBehaviour<TrickController>.Instance.NormalTricks, t => t.CardDefinition == kickflip && t.InputTrigger == InputController.State.Up);
                 Assert.Empty(Engine.Exceptions);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
-                System.IO.File.Delete(prefs);
-            }
+            });
         }
 
         [Fact]
@@ -312,9 +298,7 @@ namespace Game.Tests
         [Fact]
         public void AQualifyingRunThatCompletesTheObjectivesGivesTheirRewardsAndTheCompetitionIsCompeting()
         {
-            string prefs = System.IO.Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
-            try
+            FrontEndTests.WithSaveFile(() =>
             {
                 SceneBuilder scene = Boot();
                 Assert.Equal(CompetitionState.Qualifying, CompetitionController.Instance.CurrentCompetition.State);
@@ -339,12 +323,7 @@ namespace Game.Tests
 
                 Boot();
                 Assert.Equal(CompetitionState.Competing, CompetitionController.Instance.CurrentCompetition.State);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
-                System.IO.File.Delete(prefs);
-            }
+            });
         }
 
         [Fact]
@@ -406,9 +385,7 @@ namespace Game.Tests
         [Fact]
         public void FacebookLogsInSavesTheNameKeepsItOnTheNextStartAndDisconnects()
         {
-            string prefs = System.IO.Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
-            try
+            FrontEndTests.WithSaveFile(() =>
             {
                 SceneBuilder scene = Boot();
                 FacebookLoginManager fb = FacebookLoginManager.Singleton;
@@ -440,12 +417,7 @@ namespace Game.Tests
 
                 Boot();
                 Assert.False(FacebookLoginManager.Singleton.IsLoggedIn());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
-                System.IO.File.Delete(prefs);
-            }
+            });
         }
 
         [Fact]
