@@ -29,6 +29,9 @@ public class CameraObjectiveIntroController : SingletonMonoBehaviour<CameraObjec
 
     IEnumerator Sequence(System.Action onComplete)
     {
+        // Starts on the next frame, so Begin has stored the handle before a sequence with no
+        // camera to show completes and clears it.
+        yield return null;
         UISingletonScreen<CameraObjectiveIntroScreen>.Instance.ShowMenu();
         SingletonMonoBehaviour<GameController>.Instance.SetCameraBehaviour("Cinematic", false);
 

@@ -167,7 +167,7 @@ public class HUDEndlessPage : UISingletonScreen<HUDEndlessPage>
         }
 
         // The stored value becomes the base of the sparks total that Update shows.
-        User.Instance.GetSetting("firstHandicapSpawned", out m_PlayerSparkCount);
+        User.Instance.GetSetting("xp sparks", out m_PlayerSparkCount);
 
         if (m_SparkMilestoneObject != null)
         {

@@ -10,18 +10,16 @@ using System.Linq;
 /// </summary>
 public class LevelResults
 {
-	public LevelResults(Args playLevelArgs, long score, long kudos, int xpEarned, eEndReason endReason, IList<LevelObjectiveInstance> allObjectives, IList<LevelObjectiveInstance> revealedObjectives, IList<LevelObjectiveInstance> completedObjectives)
+	public LevelResults(Args playLevelArgs, long score, long kudos, int sparks, eEndReason endReason, IList<LevelObjectiveInstance> allObjectives, IList<LevelObjectiveInstance> revealedObjectives, IList<LevelObjectiveInstance> completedObjectives)
 	{
 		this.PlayLevelArgs = playLevelArgs;
 		this.Score = score;
 		this.Kudos = kudos;
-		this.XPEarned = xpEarned;
+		this.Sparks = sparks;
 		this.EndReason = endReason;
 		this.AllObjectives = allObjectives;
 		this.RevealedObjectives = revealedObjectives;
 		this.CompletedObjectives = completedObjectives;
-		// XPEarned passed in is always overwritten here, so the argument has no effect on the
-		// stored value.
 		CalculateXPEarned();
 	}
 
@@ -29,10 +27,7 @@ public class LevelResults
 
 	public ObscuredLong Score { get; private set; }
 	public ObscuredLong Kudos { get; private set; }
-	/// <summary>
-	/// Sparks is a constant and does not depend on the level played.
-	/// </summary>
-	public ObscuredInt Sparks { get { return 999999; } }
+	public ObscuredInt Sparks { get; private set; }
 
 	public IList<LevelObjectiveInstance> AllObjectives { get; private set; }
 	public IList<LevelObjectiveInstance> CompletedObjectives { get; private set; }

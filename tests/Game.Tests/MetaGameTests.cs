@@ -282,7 +282,7 @@ namespace Game.Tests
         }
 
         /// <summary>A run from the welcome screen that banks the given combo score, ended from the pause menu; the results page left up.</summary>
-        static void RunToResults(SceneBuilder scene, float comboScore)
+        internal static void RunToResults(SceneBuilder scene, float comboScore)
         {
             Assert.StartsWith("clicked", scene.Click(UISingletonScreen<WelcomeScreen>.Instance.IsScreenActive ? "WelcomePlayButton" : "PlayButton"));
             Engine.Run(12f);
