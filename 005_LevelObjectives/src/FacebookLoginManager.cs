@@ -231,7 +231,8 @@ public class FacebookLoginManager : MonoBehaviour
         // caller's callback is then never invoked on that path.
         if (FB.IsInitialized)
         {
-            // This subscribes again on every call, and the handler is never removed.
+            restoreSessionCallback = facebookConnectedCallback;
+            FacebookLoginComplete -= OnRestoreSessionFacebookLoginComplete;
             FacebookLoginComplete += OnRestoreSessionFacebookLoginComplete;
 
 
@@ -246,7 +247,7 @@ public class FacebookLoginManager : MonoBehaviour
                 //Get new access tokens if we are already logged in
                 Debug.Log(M.E("FacebookUserId (local) is currently stored as below, login via LoginToFacebookWithAuthToken() ~ ") + facebookUserId);
 
-                // The callback is not called on this path.
+                // The callback is called when the login completes.
                 LoginToFacebookWithAuthToken(AccessToken.CurrentAccessToken.UserId, AccessToken.CurrentAccessToken.TokenString);
             }
             else
@@ -498,13 +499,15 @@ public class FacebookLoginManager : MonoBehaviour
         }
     }
 
+    private Action<SelnoRelClient.Facebook.SignIn.ConnectFacebook> restoreSessionCallback;
+
     /// <summary>
-    /// This is intentionally empty. It exists only so RestoreFacebookSession has a handler to
-    /// subscribe.
+    /// Hands the restored login on to RestoreFacebookSession's caller, once.
     /// </summary>
     private void OnRestoreSessionFacebookLoginComplete(SelnoRelClient.Facebook.SignIn.ConnectFacebook responseData)
     {
-
+        FacebookLoginComplete -= OnRestoreSessionFacebookLoginComplete;
+        restoreSessionCallback(responseData);
     }
 
     private void OnRestoreSessionFacebookInitComplete()

@@ -407,6 +407,8 @@ namespace Game.Tests
                 Assert.True(Player.GetSetting(M.E("FacebookUsername"), out restoredName));
                 Assert.Equal(name, restoredName);
                 Assert.True(fb.IsLoggedIn());
+                // The restored login is handed on to the game, which asks the server for its bulletins.
+                Assert.Equal("sale-1", PushSaleMgr.Instance.activeSale.Identifier);
 
                 bool? disconnected = null;
                 fb.DisconnectFacebook(SingletonMonoBehaviour<GameController>.Instance.selnoRelter, d => disconnected = d);
