@@ -359,10 +359,13 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
                 SingletonMonoBehaviour<CardManager>.Instance.UpgradeCard(trickCardDef);
 
                 // The cached level is refreshed before the label updates, so they read the new
-                // level, and the button shows only while a further upgrade is pending. The
-                // progress bar is not refreshed here.
+                // level, the progress shows the copies left against the next level's target, and
+                // the button shows only while a further upgrade is pending.
                 m_InventoryUpgradeLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(trickCardDef);
                 m_LevelNumberLabel.text = (m_InventoryUpgradeLevel + 1).ToString();
+                m_RequiredCardsForLevel = SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(trickCardDef.TrickRarity, m_InventoryUpgradeLevel).NextUpgradeTargetCards;
+                m_ProgressLabel.text = string.Format("{0} / {1}", SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(trickCardDef), m_RequiredCardsForLevel);
+                m_ProgressBar.fillAmount = (1.0f / m_RequiredCardsForLevel) * SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(trickCardDef);
                 m_UpgradeButton.SetActive(!IsFullyUpgraded() && IsUpgradePending());
 
                 // update point and kudos info

@@ -86,7 +86,9 @@ namespace Game.Tests
                 Assert.Equal(sparks - 100, Setting(Constants.kCurrencyKey_Sparks));
                 Assert.Equal(10, xp.XPPoints);
                 Engine.Run(12f);
+                // The popup shows the copies left against the next level's target.
                 Assert.Contains("top screen: CardInfoPopup", scene.DescribeScreen());
+                Assert.Contains("label CardInfoPopupProgressLabel: 0 / " + Cards.GetCardLevelInfo(ollie.TrickRarity, 1).NextUpgradeTargetCards, scene.DescribeScreen());
                 Assert.Equal(1, xp.XPLevel);
                 Assert.StartsWith("clicked", scene.Click("CardInfoCloseButton"));
 
