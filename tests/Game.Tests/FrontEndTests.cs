@@ -185,6 +185,9 @@ namespace Game.Tests
                 Assert.Contains("WelcomeTitle: Touchez pour jouer", screen);
                 Assert.Contains("button WelcomePlayButton [Jouer]", screen);
                 Assert.Equal("<NoSuchKey>", LocalisationManager.Instance.GetLocalisation("NoSuchKey"));
+                // A trophy card is named in the language too.
+                CardManager cards = CardManager.Instance;
+                Assert.Equal("Rang 4", LocalisationManager.Instance.GetLocalisation(cards.GetCardByName(cards.GetTrophyCardNameByRank(4)).CardText));
             }
             finally
             {

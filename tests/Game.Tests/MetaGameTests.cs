@@ -377,6 +377,7 @@ namespace Game.Tests
             LeaderboardController.ILeaderboardMeta meta = SingletonMonoBehaviour<LeaderboardController>.Instance.GetLeaderboardMeta(today.LeaderboardId);
             CardDefinition trophy = Cards.GetCardByName(Cards.GetTrophyCardNameByRank(meta.TrophyRank));
             Assert.False(Cards.IsOwned(trophy));
+            Assert.Contains("label TrophyRankName: Rank " + meta.TrophyRank + "\n", scene.DescribeScreen());
             Assert.StartsWith("clicked", scene.Click("CollectButton"));
             Assert.True(Cards.IsOwned(trophy));
             Assert.NotEqual(today.LeaderboardId, CompetitionController.Instance.CurrentCompetition.LeaderboardId);
