@@ -32,6 +32,7 @@ namespace Host
             GameObject body = new GameObject("Body", typeof(MeshFilter), typeof(MeshRenderer));
             body.transform.SetParent(skater.transform, false);
             skater.AddComponent<Animation>();
+            Prefab("Player/Effects/FX_Perk").AddComponent<ParticleSystem>();
         }
 
         private static void Clip(string path, float seconds)

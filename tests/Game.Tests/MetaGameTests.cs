@@ -162,6 +162,8 @@ namespace Game.Tests
                 // The dearer pack is more than the Sparks left.
                 Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
                 Engine.Run(1f);
+                Assert.StartsWith("clicked", scene.Click("CardPackTapArea"));
+                Engine.Run(1f);
                 Assert.StartsWith("clicked", scene.Click("CardPackDoneButton"));
                 Assert.StartsWith("clicked", scene.Click("BuyButton#4"));
                 Engine.Run(1f);

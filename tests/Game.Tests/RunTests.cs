@@ -178,23 +178,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OwnedPerkCardsAreActiveInTheNextRun()
+        public void APerkCardFromABoughtPackActsInTheNextRun()
         {
             SceneBuilder scene = SceneBuilder.Build();
             Engine.Run(12f);
-            foreach (string perk in new[] { "Perk_SpeedOfLight", "Perk_SparkHunter" })
-            {
-                CardManager.Instance.AddToInventory(CardManager.Instance.GetCardByName(perk), true);
-            }
-            scene.Click("WelcomePlayButton");
-            Engine.Run(12f);
+            Commands commands = new Commands(scene, TextWriter.Null);
+            // The same grind in each run: a tap onto the rail, then the combo banked.
+            commands.Run("click WelcomePlayButton");
+            Engine.Run(8f);
+            commands.Run("tap");
+            Engine.Run(5f);
+            long without = ScoreController.Instance.Score;
 
-            PerkController perks = PerkController.Instance;
-            Assert.Equal(5, perks.GetScoreBonus(typeof(Perk_SparkHunter)));
-            float boosted = PlayerController.Instance.TargetVelocity;
-            perks.SetActivePerks(new CardDefinition[0]);
-            Engine.Frame();
-            Assert.Equal(1.05f, boosted / PlayerController.Instance.TargetVelocity, 3);
+            foreach (string line in new[] { "key Escape", "click ExitButton", "click YesButton", "wait 4", "click ResultsContinueButton", "wait 6", "click 375681378Store375681395", "wait 2", "click BuyButton#3", "wait 1", "click PurchaseButton", "wait 2", "click CardPackTapArea", "wait 2", "click CardPackTapArea", "wait 2" })
+            {
+                commands.Run(line);
+            }
+            Assert.Contains("label Title: Born to Grind", scene.DescribeScreen());
+            foreach (string line in new[] { "click CardPackTapArea", "wait 2", "click CardPackDoneButton", "click PlayButton", "wait 7.6", "tap", "wait 5" })
+            {
+                commands.Run(line);
+            }
+            Assert.Equal(without + 100, ScoreController.Instance.Score);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
