@@ -138,23 +138,7 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
         Generic.ObjectAttach(m_TrickCardInstance.transform, m_TrickCardPosition.transform);
         Generic.ForceLayer(m_TrickCardInstance.gameObject, m_TrickCardPosition.gameObject.layer);
 
-        m_ProgressLabel.text = string.Format("{0} / {1}", SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(a_TrickCard), cls.NextUpgradeTargetCards);
-        m_RequiredCardsForLevel = cls.NextUpgradeTargetCards;
-
-        // The fill is the owned count over the target, e.g. 3 of 12 cards gives 0.25. A target of
-        // zero divides by zero in float, giving infinity or NaN instead of throwing.
-        m_ProgressBar.fillAmount = (1.0f / cls.NextUpgradeTargetCards) * SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(a_TrickCard);
-        // Segment sprites exist only up to m_MaximumSegments and are named with a two-digit
-        // suffix, e.g. a target of 8 with prefix "seg" gives "seg08". Larger targets hide the
-        // segment overlay.
-        if (cls.NextUpgradeTargetCards <= m_MaximumSegments)
-        {
-            SingletonMonoBehaviour<UI>.Instance.SetSprite(m_ProgressBarSegmentSprite, m_SegmentPrefix + cls.NextUpgradeTargetCards.ToString("00"));
-        }
-        else
-        {
-            m_ProgressBarSegmentSprite.gameObject.SetActive(false);
-        }
+        UpdateProgress(cls);
         SingletonMonoBehaviour<UI>.Instance.SetSprite(m_ProgressBarGemSprite, m_CenterGemPrefix + m_TrickCardDefinition.TrickRarity.ToString());
 
         UpdatePointsInfo();
@@ -191,6 +175,31 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
             {
                 m_NoUpgradeLabel.text = "$.Progress.Card.UpgradeNotPending";
             }
+        }
+    }
+
+    /// <summary>
+    /// Shows the copies held against the target of the next level: the label, the bar and its
+    /// segments.
+    /// </summary>
+    void UpdateProgress(CardManager.CardLevelInfo cls)
+    {
+        m_ProgressLabel.text = string.Format("{0} / {1}", SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(m_TrickCardDefinition), cls.NextUpgradeTargetCards);
+        m_RequiredCardsForLevel = cls.NextUpgradeTargetCards;
+
+        // The fill is the owned count over the target, e.g. 3 of 12 cards gives 0.25. A target of
+        // zero divides by zero in float, giving infinity or NaN instead of throwing.
+        m_ProgressBar.fillAmount = (1.0f / cls.NextUpgradeTargetCards) * SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(m_TrickCardDefinition);
+        // Segment sprites exist only up to m_MaximumSegments and are named with a two-digit
+        // suffix, e.g. a target of 8 with prefix "seg" gives "seg08". Larger targets hide the
+        // segment overlay.
+        if (cls.NextUpgradeTargetCards <= m_MaximumSegments)
+        {
+            SingletonMonoBehaviour<UI>.Instance.SetSprite(m_ProgressBarSegmentSprite, m_SegmentPrefix + cls.NextUpgradeTargetCards.ToString("00"));
+        }
+        else
+        {
+            m_ProgressBarSegmentSprite.gameObject.SetActive(false);
         }
     }
 
@@ -363,9 +372,7 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
                 // the button shows only while a further upgrade is pending.
                 m_InventoryUpgradeLevel = SingletonMonoBehaviour<CardManager>.Instance.InventoryUpgradeLevel(trickCardDef);
                 m_LevelNumberLabel.text = (m_InventoryUpgradeLevel + 1).ToString();
-                m_RequiredCardsForLevel = SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(trickCardDef.TrickRarity, m_InventoryUpgradeLevel).NextUpgradeTargetCards;
-                m_ProgressLabel.text = string.Format("{0} / {1}", SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(trickCardDef), m_RequiredCardsForLevel);
-                m_ProgressBar.fillAmount = (1.0f / m_RequiredCardsForLevel) * SingletonMonoBehaviour<CardManager>.Instance.UpgradeQuantity(trickCardDef);
+                UpdateProgress(SingletonMonoBehaviour<CardManager>.Instance.GetCardLevelInfo(trickCardDef.TrickRarity, m_InventoryUpgradeLevel));
                 m_UpgradeButton.SetActive(!IsFullyUpgraded() && IsUpgradePending());
 
                 // update point and kudos info
