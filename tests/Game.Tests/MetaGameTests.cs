@@ -292,11 +292,17 @@ namespace Game.Tests
             Engine.Run(12f);
             ScoreController.Instance.AddTrick("Trick_5050", comboScore, 0);
             ScoreController.Instance.EndCombo(false);
+            QuitRun(scene);
+            Engine.Run(10f);
+        }
+
+        /// <summary>The run ended from the pause menu: the back button, Exit, then Yes.</summary>
+        internal static void QuitRun(SceneBuilder scene)
+        {
             Commands commands = new Commands(scene, System.IO.TextWriter.Null);
             commands.Run("key Escape");
             commands.Run("click ExitButton");
             commands.Run("click YesButton");
-            Engine.Run(10f);
         }
 
         [Fact]

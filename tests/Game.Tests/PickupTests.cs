@@ -33,10 +33,7 @@ namespace Game.Tests
                 Engine.Run(0.5f);
             int sparks = HudSparks(scene);
             Assert.True(sparks > 0);
-            Commands commands = new Commands(scene, System.IO.TextWriter.Null);
-            commands.Run("key Escape");
-            commands.Run("click ExitButton");
-            commands.Run("click YesButton");
+            MetaGameTests.QuitRun(scene);
             Engine.Run(10f);
             User.Instance.GetSetting("xp sparks", out banked);
             Assert.Equal(sparks, banked);

@@ -165,10 +165,7 @@ namespace Game.Tests
             Competitions.CompetitionController.Instance.CurrentCompetition.SetStateCompeting();
             scene.Click("WelcomePlayButton");
             Engine.Run(12f);
-            Commands commands = new Commands(scene, TextWriter.Null);
-            commands.Run("key Escape");
-            commands.Run("click ExitButton");
-            commands.Run("click YesButton");
+            MetaGameTests.QuitRun(scene);
             Engine.Run(4f);
             Assert.Contains("label ObjectiveLabel: Score 5000 points", scene.DescribeScreen());
 
@@ -245,10 +242,7 @@ namespace Game.Tests
             List<string> errors = new List<string>();
             Application.LogCallback record = (message, trace, type) => errors.Add(message);
             Application.logMessageReceived += record;
-            Commands commands = new Commands(scene, TextWriter.Null);
-            commands.Run("key Escape");
-            commands.Run("click ExitButton");
-            commands.Run("click YesButton");
+            MetaGameTests.QuitRun(scene);
             Engine.Run(4f);
             Application.logMessageReceived -= record;
 
