@@ -185,9 +185,10 @@ namespace Game.Tests
                 Assert.Contains("WelcomeTitle: Touchez pour jouer", screen);
                 Assert.Contains("button WelcomePlayButton [Jouer]", screen);
                 Assert.Equal("<NoSuchKey>", LocalisationManager.Instance.GetLocalisation("NoSuchKey"));
-                // A trophy card is named in the language too.
+                // A trophy card is named in the language too, and a perk card's template says what it does.
                 CardManager cards = CardManager.Instance;
                 Assert.Equal("Rang 4", LocalisationManager.Instance.GetLocalisation(cards.GetCardByName(cards.GetTrophyCardNameByRank(4)).CardText));
+                Assert.Equal("Chaque figure de grind rapporte 100 points de plus.", LocalisationManager.Instance.GetLocalisation(cards.GetCardByName("Perk_BornToGrind").CardText + "_DESCRIPTION"));
             }
             finally
             {
