@@ -188,7 +188,7 @@ namespace Game.Tests
                 // A trophy card is named in the language too, and a perk card's template says what it does.
                 CardManager cards = CardManager.Instance;
                 Assert.Equal("Rang 4", LocalisationManager.Instance.GetLocalisation(cards.GetCardByName(cards.GetTrophyCardNameByRank(4)).CardText));
-                Assert.Equal("Chaque figure de grind rapporte 100 points de plus.", LocalisationManager.Instance.GetLocalisation(cards.GetCardByName("Perk_BornToGrind").CardText + "_DESCRIPTION"));
+                Assert.Equal("Chaque figure de grind rapporte 100 points de plus.", cards.InstantiateCardTemplate(cards.GetCardByName("Perk_BornToGrind"), true).Description.text);
             }
             finally
             {
