@@ -168,9 +168,10 @@ public class AudioPoolManager : SingletonMonoBehaviour<AudioPoolManager>
         {
             for (int loopAudio = 0; loopAudio < m_AudiosSourceStack.Count; loopAudio++)
             {
-                // A source counts as free only if it is neither playing nor waiting on a delayed
-                // start.
-                if (m_AudiosSourceStack[loopAudio].isPlaying == false && m_ReservedAudiosSourceStack.Contains(m_AudiosSourceStack[loopAudio]) == false)
+                // A source counts as free only if it is neither playing, paused, nor waiting on a
+                // delayed start.
+                if (m_AudiosSourceStack[loopAudio].isPlaying == false && m_ReservedAudiosSourceStack.Contains(m_AudiosSourceStack[loopAudio]) == false
+                    && (m_RestoreOnUnpause == null || m_RestoreOnUnpause.Contains(m_AudiosSourceStack[loopAudio]) == false))
                 {
                     m_ReservedAudiosSourceStack.Add(m_AudiosSourceStack[loopAudio]);
                     return m_AudiosSourceStack[loopAudio];
