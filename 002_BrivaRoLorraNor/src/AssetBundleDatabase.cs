@@ -101,10 +101,9 @@ namespace BrivaRo.LorraNor
                 {
                     if (assetBundles[i].Name == name)
                     {
-                        // In the linear scan, null and "" variants count as equal only when the
-                        // name is also null or empty. Otherwise the variants must match exactly,
-                        // unlike the play-mode lookup.
-                        if ((string.IsNullOrEmpty(name) && string.IsNullOrEmpty(variant)) || 
+                        // In the linear scan, null and "" variants count as equal, as in the
+                        // play-mode lookup. Otherwise the variants must match exactly.
+                        if ((string.IsNullOrEmpty(assetBundles[i].Variant) && string.IsNullOrEmpty(variant)) || 
                             assetBundles[i].Variant == variant)
                         {
                             return assetBundles[i];                            
