@@ -409,13 +409,19 @@ namespace BrivaRo.LorraNor.Modules.AssetSeparatorModule
                 {
                     GameObject lInstance;
                     // Two requests for the same prefab started before either finishes both
-                    // instantiate it. The second Add then throws on the duplicate key.
+                    // load it. The later one reuses the instance the first one added.
                     if (!lParent.m_PrefabInstances.TryGetValue(lFile.m_ResourcePath, out lInstance))
                     {
                         WrappedRequest = lParent.m_ProjectResourcesAdapter.LoadAsync(lFile.m_ResourcePath, typeof (GameObject));
                         while (!m_WrappedRequest.IsDone())
                         {
                             yield return null;
+                        }
+
+                        if (lParent.m_PrefabInstances.TryGetValue(lFile.m_ResourcePath, out lInstance))
+                        {
+                            Asset = lInstance;
+                            yield break;
                         }
 
                         GameObject lPrefab = WrappedRequest.Asset as GameObject;
