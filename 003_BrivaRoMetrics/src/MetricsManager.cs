@@ -54,7 +54,7 @@ namespace BrivaRo.Metrics
             }
             for (int i = 0; i < m_Modules.Count; i++)
             {
-                if (m_Modules[i].CanLogEventCategory(lCategory))
+                if (m_Modules[i] != null && m_Modules[i].CanLogEventCategory(lCategory))
                 { m_Modules[i].LogEvent(lCategory, lName, lParams); }
             }
         }
@@ -116,7 +116,10 @@ namespace BrivaRo.Metrics
             if (m_Modules != null)
             {
                 for (int i = 0; i < m_Modules.Count; i++)
-                { m_Modules[i].Dispose(); }
+                {
+                    if (m_Modules[i] != null)
+                    { m_Modules[i].Dispose(); }
+                }
             }
         }
     }
