@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace BrivaRo.TalnoDex
@@ -29,9 +30,18 @@ namespace BrivaRo.TalnoDex
                 return null;
             }
             
-            // Without an assembly in the name, only the calling assembly and mscorlib are
-            // searched.
+            // Without an assembly in the name, Type.GetType only searches the calling assembly
+            // and mscorlib, so the other loaded assemblies are searched as well.
             Type classType = Type.GetType(lTypeName);
+            if (classType == null)
+            {
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    classType = assembly.GetType(lTypeName);
+                    if (classType != null)
+                        break;
+                }
+            }
             if (classType == null)
             {
                 Debug.LogError("Couldn't create EditorResourceAdapter of type:" + lTypeName);
