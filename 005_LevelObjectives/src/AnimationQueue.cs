@@ -152,12 +152,12 @@ public class AnimationQueue
 				case AnimationQueueItem.QueueItemState.FadingIn:
 				{
 					AnimationState state = m_Animation[ animQueue[i].animItem.m_Name ];
-					float timeLeft = state.length - state.time;
+					float timeLeft = state.speed < 0 ? state.time : state.length - state.time;
 					animQueue[i].weightBeforeFadeOut = state.weight;
 
 					// A non-looping clip never fades for longer than it has left to run. Looping
 					// clips use the full time.
-					animQueue[i].blendDuration = state.wrapMode != WrapMode.Loop ? Mathf.Min( minFadeTime, timeLeft ) : minFadeTime;
+					animQueue[i].blendDuration = state.wrapMode != WrapMode.Loop && timeLeft >= 0 ? Mathf.Min( minFadeTime, timeLeft ) : minFadeTime;
 					animQueue[i].timeBlending = 0;
 					break;
 				}
@@ -247,7 +247,7 @@ public class AnimationQueue
 		if(firstItem != null)
 		{
 			firstItemAnim = m_Animation[firstItem.animItem.m_Name];
-			float timeLeft = firstItemAnim.length - firstItemAnim.time;
+			float timeLeft = firstItemAnim.speed < 0 ? firstItemAnim.time : firstItemAnim.length - firstItemAnim.time;
 			
 			AnimationQueueItem queueItem = animQueue.FirstOrDefault(item => (item.state == AnimationQueueItem.QueueItemState.Queued));
 			if(queueItem != null)
@@ -344,7 +344,7 @@ public class AnimationQueue
 			fromQueueItem.weightBeforeFadeOut = fromQueueState.weight;
 			fromQueueItem.state = AnimationQueueItem.QueueItemState.FadingOut;
 			fromQueueItem.timeBlending = 0;
-			fromQueueItem.blendDuration = Mathf.Min(time, toQueueItem.animItem.m_BlendTime);
+			fromQueueItem.blendDuration = Mathf.Min(time < 0 ? toQueueItem.animItem.m_BlendTime : time, toQueueItem.animItem.m_BlendTime);
 		}
 		else
 		{
@@ -353,7 +353,7 @@ public class AnimationQueue
 
 		// A second entry with the same name is dropped so that only one item drives that clip's
 		// weight.
-		AnimationQueueItem match = animQueue.FirstOrDefault(item => item.animItem.m_Name.Equals(toQueueItem.animItem.m_Name));
+		AnimationQueueItem match = animQueue.FirstOrDefault(item => item != toQueueItem && item.animItem.m_Name.Equals(toQueueItem.animItem.m_Name));
 		if(match != null)
 		{
 			animQueue.Remove(match);
@@ -363,7 +363,7 @@ public class AnimationQueue
 		toQueueItem.state = AnimationQueueItem.QueueItemState.FadingIn;
 		toQueueItem.timeBlending = 0;
 		toQueueItem.crossfade = true;
-		toQueueItem.blendDuration = Mathf.Min(time, toQueueItem.animItem.m_BlendTime);
+		toQueueItem.blendDuration = Mathf.Min(time < 0 ? toQueueItem.animItem.m_BlendTime : time, toQueueItem.animItem.m_BlendTime);
 		
 		//Make sure that the animation we are crossfading to is at 0 weight so we don't double the animations and clear
 		//out the queue that is playing the previous animation -- If match is zero then we are playing the first
