@@ -170,11 +170,14 @@ public class AssetPool : IAssetTokenHandler
 
 	public void UpdateInstanceCountImmediately()
 	{
-		// NeverYield makes the whole resize run inside this call, on the current frame.
+		// NeverYield makes the whole resize run inside this call, on the current frame; a shrink
+		// blocked by lent instances stops early.
 		IEnumerator iterator = this.UpdateInstanceCount(YieldTimer.NeverYield, null);
 		while (iterator.MoveNext())
 		{
-			// Do nothing.
+			if (this._free.Count == 0 && this._asset.Count > this.targetInstanceCount) {
+				break;
+			}
 		}
 	}
 	
