@@ -30,6 +30,9 @@ public class BonusMissionsAchievement : FFAchievementData
 
 	public override void OnDeactivated()	
 	{
+		SingletonMonoBehaviour<GameController>.Instance.OnLevelWillStart -= OnLevelWillStart;
+		SingletonMonoBehaviour<GameController>.Instance.OnLevelDidEnd -= OnLevelDidEnd;
+		levelObjectiveMgr.OnObjectiveCompleted -= OnObjectiveCompleted;
 	}
 
 	/// <summary>
