@@ -566,11 +566,12 @@ namespace BrivaRo.Adverts
             {
                 s_PendingAdCallback = delegate(AdvertDisplayResult result)
                 {
+                    s_PendingAdCallback = null;
                     DebugLog(global::jf.axu(375723262) + sector.sectorName + global::jf.axu(375723196) + result);
                     // Only a Finished result leaves the in-progress flag set. The
                     // handleActiveStateChange(false) call below then clears it without refetching
-                    // the priority list and fails any callback still pending, so a finished advert
-                    // does not count twice and does not trigger a reload.
+                    // the priority list, so a finished advert does not count twice and does not
+                    // trigger a reload.
                     s_AdvertInProgress = result.Equals(AdvertDisplayResult.Finished);
                     if (onComplete != null)
                     {
@@ -589,6 +590,7 @@ namespace BrivaRo.Adverts
                 // The impression is counted when the advert is started, not when it finishes, so
                 // failed or skipped adverts still count toward the daily cap.
                 User.Instance.IncrementSetting(global::jf.axu(375725063) + sector.sectorName, 1);
+                ForceCooldownTrigger(sector);
                 sector.showAd(s_PendingAdCallback);
             }
             else if (onComplete != null)
