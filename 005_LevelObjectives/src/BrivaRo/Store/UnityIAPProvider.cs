@@ -354,6 +354,10 @@ namespace BrivaRo.Store
 				extension.RestoreTransactions(delegate(bool is_successful)
 				{
 					Log(jf.axu(375747802) + is_successful.ToString());
+					if (fc != null)
+					{
+						fc(is_successful);
+					}
 				});
 			}
 			else if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
@@ -361,11 +365,19 @@ namespace BrivaRo.Store
 				StartCoroutine(ThenDelay(m_EditorPurchaseDelay, delegate
 				{
 					Log(jf.axu(375747731) + m_EditorResponseTest.ToString());
+					if (fc != null)
+					{
+						fc(m_EditorResponseTest == DebugResponseMode.Success);
+					}
 				}));
 			}
 			else
 			{
 				LogError(jf.axu(375748290));
+				if (fc != null)
+				{
+					fc(false);
+				}
 			}
 		}
 
