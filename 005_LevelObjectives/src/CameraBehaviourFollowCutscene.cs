@@ -79,6 +79,7 @@ public class CameraBehaviourFollowCutscene : CameraBehaviour
 		{
 			m_CameraTransform = trans;
 			m_Offset = offset;
+			newCamera = null;
 			return;
 		}
 		cameraMoveTime = transitionTime;
