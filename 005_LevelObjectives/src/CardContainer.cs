@@ -152,7 +152,7 @@ public class CardContainer : MonoBehaviour {
 		{
 			// Object.Destroy is deferred to the end of the frame, so the old template can still be
 			// seen this frame.
-			Object.Destroy(m_CardTemplate);
+			Object.Destroy(m_CardTemplate.gameObject);
 			m_CardTemplate = null;
 		}
 
