@@ -122,20 +122,20 @@ public partial class CardLoadoutController : SingletonMonoBehaviour<CardLoadoutC
     {
         LoadoutWrapper saveWrapper = new LoadoutWrapper();
         // The array has four entries but only the first two are filled. The rest serialise as
-        // empty entries. Every slot must hold a card here, or reading .Name throws.
+        // empty entries. A slot without a card is saved with no name.
         saveWrapper.Data = new SaveableLoadout[4];
 
         saveWrapper.Data[0] = new SaveableLoadout();
-        saveWrapper.Data[0].UpTrickCardName = Loadouts.AirTricks.UpTrickCard.Name;
-        saveWrapper.Data[0].DownTrickCardName = Loadouts.AirTricks.DownTrickCard.Name;
-        saveWrapper.Data[0].LeftTrickCardName = Loadouts.AirTricks.LeftTrickCard.Name;
-        saveWrapper.Data[0].RightTrickCardName = Loadouts.AirTricks.RightTrickCard.Name;
+        saveWrapper.Data[0].UpTrickCardName = Loadouts.AirTricks.UpTrickCard?.Name;
+        saveWrapper.Data[0].DownTrickCardName = Loadouts.AirTricks.DownTrickCard?.Name;
+        saveWrapper.Data[0].LeftTrickCardName = Loadouts.AirTricks.LeftTrickCard?.Name;
+        saveWrapper.Data[0].RightTrickCardName = Loadouts.AirTricks.RightTrickCard?.Name;
 
         saveWrapper.Data[1] = new SaveableLoadout();
-        saveWrapper.Data[1].UpTrickCardName = Loadouts.GrindTricks.UpTrickCard.Name;
-        saveWrapper.Data[1].DownTrickCardName = Loadouts.GrindTricks.DownTrickCard.Name;
-        saveWrapper.Data[1].LeftTrickCardName = Loadouts.GrindTricks.LeftTrickCard.Name;
-        saveWrapper.Data[1].RightTrickCardName = Loadouts.GrindTricks.RightTrickCard.Name;
+        saveWrapper.Data[1].UpTrickCardName = Loadouts.GrindTricks.UpTrickCard?.Name;
+        saveWrapper.Data[1].DownTrickCardName = Loadouts.GrindTricks.DownTrickCard?.Name;
+        saveWrapper.Data[1].LeftTrickCardName = Loadouts.GrindTricks.LeftTrickCard?.Name;
+        saveWrapper.Data[1].RightTrickCardName = Loadouts.GrindTricks.RightTrickCard?.Name;
 
         string loadoutsJSON = JsonUtility.ToJson(saveWrapper);
 
@@ -198,6 +198,8 @@ public partial class CardLoadoutController : SingletonMonoBehaviour<CardLoadoutC
         {
             Debug.LogError("Error while loading loadouts save data: attempting to overwrite with valid data");
             Debug.LogException(e);
+            FillNonValidCardLoadoutWithDefaultCards();
+            SaveLoadoutsSaveData();
         }
     }
 
@@ -332,21 +334,21 @@ public partial class CardLoadoutController : SingletonMonoBehaviour<CardLoadoutC
         var loadout = GetAppropriateLoadout(card, null);
         if (loadout != null)
         {
-            // Equals is called on each slot, so a null slot throws here before later slots are
-            // checked.
-            if (loadout.UpTrickCard.Equals(card))
+            // Equals is called on the card against each slot, so a null slot simply does not
+            // match.
+            if (card.Equals(loadout.UpTrickCard))
             {
                 result = LoadoutSlot.Up;
             }
-            else if (loadout.DownTrickCard.Equals(card))
+            else if (card.Equals(loadout.DownTrickCard))
             {
                 result = LoadoutSlot.Down;
             }
-            else if (loadout.LeftTrickCard.Equals(card))
+            else if (card.Equals(loadout.LeftTrickCard))
             {
                 result = LoadoutSlot.Left;
             }
-            else if (loadout.RightTrickCard.Equals(card))
+            else if (card.Equals(loadout.RightTrickCard))
             {
                 result = LoadoutSlot.Right;
             }
