@@ -827,9 +827,8 @@ public abstract class CardLoadoutPanel : MainMenuPanelController {
 		SnapScroll( m_MainTricksLabel.transform );
 
 		m_Mode = mode;
-		// Only the loadout is rebuilt here. The scroll view keeps the previous mode's cards until
-		// the next InitializeScrollViewCards.
-		InitializeLoadout();
+		// The loadout and the scroll view are both rebuilt for the new mode.
+		InitializeTables();
 		m_State.OnLoadoutTypeChanged();
 	}
 	public enum eMode {
