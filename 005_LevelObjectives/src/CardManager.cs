@@ -167,6 +167,7 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 	public void LoadPlayerInventory()
 	{
 		this.m_EquippedCards = new List<CardManager.CardInventory>();
+		this.m_UnloadedInventory = null;
 		CardManager.InventoryWrapper saveableEquipped = null;
 		string value = string.Empty;
 		bool setting = SingletonMonoBehaviour<User>.Instance.GetSetting("CM_Inventory_ListOfSaveableInventory", out value);
@@ -236,6 +237,8 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 		{
 			Debug.LogError("Error loading player CardManager inventory");
 			Debug.LogException(ex);
+			// Saved entries the load did not reach are kept and written back by SaveInventory.
+			this.m_UnloadedInventory = saveableEquipped;
 		}
 	}
 
@@ -381,6 +384,13 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 				UpgradeQuantity = a.UpgradeQuantity
 			}).ToArray<CardManager.SaveableInventory>()
 		};
+		if (this.m_UnloadedInventory != null && this.m_UnloadedInventory.Data != null)
+		{
+			CardManager.SaveableInventory[] loaded = value.Data;
+			value.Data = loaded.Concat(from s in this.m_UnloadedInventory.Data
+			where s != null && !loaded.Any((CardManager.SaveableInventory a) => a.Definition == s.Definition)
+			select s).ToArray<CardManager.SaveableInventory>();
+		}
 		string json = JsonUtility.ToJson(value);
 		SingletonMonoBehaviour<User>.Instance.SetSetting("CM_Inventory_ListOfSaveableInventory", json);
 	}
@@ -905,6 +915,8 @@ public class CardManager : SingletonMonoBehaviour<CardManager>
 	private CardManagerDataServer m_DataServer;
 
 	private List<CardManager.CardInventory> m_EquippedCards = new List<CardManager.CardInventory>();
+
+	private CardManager.InventoryWrapper m_UnloadedInventory;
 
 	private CardDefinition m_SparksCardDefinition;
 
