@@ -193,11 +193,11 @@ public class CardPackGeneratorRandom : CardPackGeneratorBase {
     /// </summary>
     bool HasPickedCard(List<CardDefinition> fullDefs, List<CardDefinition> output, eTrickRarity rarity, bool allowDupes) {
         var availableCards = fullDefs.Where(x => {
+            if (allowDupes)
+                return IsTrickCard(x);
+
             if (!IsTrickCard(x, rarity))
                 return false;
-
-            if (allowDupes)
-                return true;
 
             return !output.Contains(x);
         }).ToList();
