@@ -60,7 +60,7 @@ public class CardReward : BaseObjectiveReward
         switch (this.CardRarity)
         {
             case eTrickRarity.Epic:
-                return LocalisationEnum.Rarity_Common.ToString();
+                return LocalisationEnum.Rarity_Epic.ToString();
             case eTrickRarity.Legendary:
                 return LocalisationEnum.Rarity_Legendary.ToString();
             case eTrickRarity.Rare:
