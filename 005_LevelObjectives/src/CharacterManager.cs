@@ -578,8 +578,9 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
         for (int j = 1; j < m_CurrentCharacter.m_DefaultWingsuit.Length + 1; j++)
         {
             clothingName = m_CurrentCharacter.m_DefaultWingsuit[j - 1];
-            // The lambda captures the loop variable j. Callbacks that run after the loop ends all
-            // see its final value, Length + 1, and write past the wingsuit textures.
+            // The lambda captures a per-iteration copy of j, so each callback writes its own
+            // wingsuit texture slot.
+            int index = j;
             AssetBundleManager.Instance.LoadAssetAsync(AssetBundleNames.CharacterResources, clothingName, typeof(Texture2D), 1, (args) =>
                {
                    if (args.IsLoaded)
@@ -590,7 +591,7 @@ public abstract class CharacterManager : SingletonMonoBehaviour<CharacterManager
                            return;
                        }
 
-                       m_WingsuitTextures[j] = LoadTextureResource(args.operation.loadedAssets[0].name, m_WingsuitTextures[j] as Texture2D, false);
+                       m_WingsuitTextures[index] = LoadTextureResource(args.operation.loadedAssets[0].name, m_WingsuitTextures[index] as Texture2D, false);
                    }
                });
         }
