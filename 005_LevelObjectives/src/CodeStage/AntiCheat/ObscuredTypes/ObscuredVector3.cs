@@ -42,13 +42,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		}
 		
 		/// <summary>
-		/// The component accessors skip the lazy set-up that InternalDecrypt does, so they decrypt
-		/// whatever the fields hold.
+		/// The component accessors run InternalDecrypt's lazy set-up first, so a default instance
+		/// reads zero and keeps written components.
 		/// </summary>
 		public float x
 		{
 			get
 			{
+				if (!inited) InternalDecrypt();
 				float realValue = Decrypt(hiddenValue.x);
 				
 				// A fake copy equal to zero skips the check. This includes a vector that really is
@@ -71,6 +72,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			}
 			set
 			{
+				if (!inited) InternalDecrypt();
 				hiddenValue.x = Encrypt(value);
 
 				// Set only while the detector runs. A write made before it starts leaves the fake
@@ -84,6 +86,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		{
 			get
 			{
+				if (!inited) InternalDecrypt();
 				float realValue = Decrypt(hiddenValue.y);
 				
 				if (ObscuredCheatingDetector.IsRunning() && !fakeValue.Equals(fakeVector3Zero))
@@ -102,6 +105,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			}
 			set
 			{
+				if (!inited) InternalDecrypt();
 				hiddenValue.y = Encrypt(value);
 				
 				if (ObscuredCheatingDetector.IsRunning())
@@ -113,6 +117,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		{
 			get
 			{
+				if (!inited) InternalDecrypt();
 				float realValue = Decrypt(hiddenValue.z);
 				
 				if (ObscuredCheatingDetector.IsRunning() && !fakeValue.Equals(fakeVector3Zero))
@@ -131,6 +136,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			}
 			set
 			{
+				if (!inited) InternalDecrypt();
 				hiddenValue.z = Encrypt(value);
 				
 				if (ObscuredCheatingDetector.IsRunning())
@@ -505,6 +511,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public override bool Equals(object obj)
 		{
+			if (obj is ObscuredVector3)
+				obj = ((ObscuredVector3)obj).InternalDecrypt();
 			return InternalDecrypt().Equals(obj);
 		}
 
