@@ -59,6 +59,7 @@ public class CutsceneManager : SingletonMonoBehaviour<CutsceneManager>
         // This replaces any camera assigned to m_CutsceneCamera in the inspector. The sub camera
         // field is left as assigned.
         m_CutsceneCamera = m_CutsceneCameraGameObject.GetComponent<Camera>();
+        CalcProjection();
 
         StopCutscene();
     }
