@@ -43,7 +43,7 @@ public class DeformToSpline : MonoBehaviour
         {
             // The handler is removed from the current spline before the field changes, so an old
             // spline stops setting rebuild.
-            if (_spline != null)
+            if (_spline != null && _spline != value)
             {
                 _spline.OnRefresh -= OnSplineRefreshed;
             }
@@ -375,7 +375,10 @@ public class DeformToSpline : MonoBehaviour
 
                         if ((vertexFlags & 0b100000000) > 0)
                         {
-                            finalBindPoses[rfv] = bindposes[j];
+                            if (j == 0)
+                            {
+                                Array.Copy(bindposes, 0, finalBindPoses, i * bindposes.Length, bindposes.Length);
+                            }
                         }
                     }
                 }
@@ -1009,7 +1012,10 @@ public class DeformToSpline : MonoBehaviour
 
                     if ((vertexFlags & 0b100000000) > 0)
                     {
-                        finalBindPoses[finalIndex] = bindposes[j];
+                        if (j == 0)
+                        {
+                            Array.Copy(bindposes, 0, finalBindPoses, i * bindposes.Length, bindposes.Length);
+                        }
                     }
                 }
             }
