@@ -158,7 +158,7 @@ public class DynamicCharacterTintZoneDetector : MonoBehaviour
             var tintZone = collider.GetComponent<DynamicCharacterTintZone>();
             if (tintZone)
             {
-                numColourHooks--;
+                numColourHooks = Mathf.Max(0, numColourHooks - 1);
                 // Only leaving the last zone restores the default colour.
                 if (numColourHooks == 0)
                 {
@@ -176,8 +176,8 @@ public class DynamicCharacterTintZoneDetector : MonoBehaviour
     #region Public
     public void ResetTint()
     {
-        // The count is forced to 0, so exit events for zones entered before the reset can take it
-        // negative.
+        // The count is forced to 0; exit events for zones entered before the reset cannot take it
+        // below 0.
         numColourHooks = 0;
         SetColourByName(m_DefaultName, false);
     }
