@@ -266,7 +266,7 @@ public class FFGrid : MonoBehaviour
             // region.
             Vector3 bounds = new Vector3(pc.z * 0.5f, 0, 0);
             Transform pt = panel.cachedTransform;
-            Vector3 offset = bounds - item.localPosition;
+            Vector3 offset = bounds - item.localPosition - pt.localPosition;
             if (!ScrollView.canMoveHorizontally) offset.x = 0f;
             if (!ScrollView.canMoveVertically) offset.y = 0f;
             offset.z = 0f;
