@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Wrapping NGUI list with the same position-driven scale, alpha and offset curves as FFGrid. It
@@ -22,6 +23,7 @@ public class FFGridWrap : UIWrapContent
     private     Vector3         lastScrollPosition = Vector3.zero;
     private     float           offScreenDistance;
     private     int             itemCount;
+    private     List<Transform> clones = new List<Transform>();
 
     public      int     ItemCount
     {
@@ -90,8 +92,9 @@ public class FFGridWrap : UIWrapContent
 
         if (gridTransform.childCount > 0)
         {
-            // Records the count before any clones are added, so ItemCount is the real item count.
-            itemCount = gridTransform.childCount;
+            // Records the count without the clones, so ItemCount is the real item count.
+            clones.RemoveAll(c => c == null || c.parent != gridTransform);
+            itemCount = gridTransform.childCount - clones.Count;
 
             mChildren.Clear();
 
@@ -106,6 +109,7 @@ public class FFGridWrap : UIWrapContent
 					GameObject clone = NGUITools.AddChild(gameObject, template.gameObject);
 					clone.name = template.name;
 					mChildren.Add(clone.transform);
+					clones.Add(clone.transform);
 				}
 			}
 
