@@ -50,7 +50,7 @@ public class FFMusicControllerBase : FFMusicPlayer
 
 	protected virtual			void _OnMusicEnabledChanged(bool value)
 	{
-		if (!Paused)
+		if (!Paused || !value)
 		{
 			if (value)
 			{

@@ -108,6 +108,14 @@ namespace Game.Tests
             AudioController.Instance.musicEnabled = true;
             Engine.Run(1f);
             Assert.Equal(0.6f, music.volume, 3);
+            // Music switched off from the pause menu's settings stays off when the run resumes.
+            Engine.Background(5f);
+            Engine.Frames(2);
+            AudioController.Instance.musicEnabled = false;
+            scene.Click("ResumeButton");
+            Engine.Run(1f);
+            Assert.False(music.isPlaying);
+            AudioController.Instance.musicEnabled = true;
             AudioController.Instance.sfxEnabled = false;
             Assert.Equal(0f, AudioListener.volume);
             AudioController.Instance.sfxEnabled = true;
