@@ -151,7 +151,7 @@ public class FFPlatformSpecificScrollView : UIScrollView
 					// Anchored panels are resized through their anchors; the float insets are
 					// truncated to whole pixels.
 					panel.rightAnchor.absolute += (int)insetX;
-					panel.bottomAnchor.absolute += (int)insetY;
+					panel.bottomAnchor.absolute -= (int)insetY;
 				}
 				else
 				{
@@ -191,6 +191,7 @@ public class FFPlatformSpecificScrollView : UIScrollView
 					removedY = Mathf.Max ( removedY, horizontalScrollBar.foregroundWidget.height );
 				}
 				Destroy ( horizontalScrollBar.gameObject );
+				horizontalScrollBar = null;
 			}
 
 			if ( verticalScrollBar != null )
@@ -204,6 +205,7 @@ public class FFPlatformSpecificScrollView : UIScrollView
 					removedX = Mathf.Max ( removedX, verticalScrollBar.foregroundWidget.width );
 				}
 				Destroy ( verticalScrollBar.gameObject );
+				verticalScrollBar = null;
 			}
 		}
 		else
@@ -243,7 +245,7 @@ public class FFPlatformSpecificScrollView : UIScrollView
 				if ( panel.isAnchored )
 				{
 					panel.rightAnchor.absolute += (int)removedX;
-					panel.bottomAnchor.absolute += (int)removedY;
+					panel.bottomAnchor.absolute -= (int)removedY;
 				}
 				else
 				{
