@@ -11,6 +11,7 @@ namespace FFTutorial
         private bool m_IsComplete;
         public override void OnEnable()
         {
+            m_IsComplete =false;
             // Takes the nearest TutorialMgr among the parents, inactive ones included; it throws
             // if there is none.
             TutorialMgr tutorialMgr	=GetComponentsInParent<TutorialMgr>(true)[0];
