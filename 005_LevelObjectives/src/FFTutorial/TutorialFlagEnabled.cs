@@ -30,6 +30,15 @@ namespace FFTutorial
 
         void OnEnable()
         {
+            StartCoroutine(UpdateFlagStateWhenLoaded());
+        }
+
+        private System.Collections.IEnumerator UpdateFlagStateWhenLoaded()
+        {
+            while(!SingletonMonoBehaviour<TutorialFlagMgr>.Instance.FlagsLoaded)
+            {
+                yield return null;
+            }
             UpdateFlagState();
         }
     }
