@@ -87,9 +87,9 @@ public class FFWindow : MonoBehaviour {
 	#region UnityFunctions
 
 	void Awake() {
-		// The layer choice is inverted from the flag: setting m_UIForegroundLayer puts the popped
-		// window on "MenuBackground", otherwise on "MenuForeground".
-		m_ForegroundFocus = LayerMask.NameToLayer(m_UIForegroundLayer ? "MenuBackground" : "MenuForeground");
+		// The layer choice follows the flag: setting m_UIForegroundLayer puts the popped
+		// window on "MenuForeground", otherwise on "MenuBackground".
+		m_ForegroundFocus = LayerMask.NameToLayer(m_UIForegroundLayer ? "MenuForeground" : "MenuBackground");
 	}
 
 	void OnEnable() {
