@@ -72,6 +72,7 @@ public class FacebookPicture : MonoBehaviour
 
             // cache the info
             this._profileId = id;
+            this._url = null;
 
             //reset any results
             if (null != this._pictureResult)
@@ -96,6 +97,7 @@ public class FacebookPicture : MonoBehaviour
     {
         if (this.isActiveAndEnabled)
         {
+            this._url = null;
             StartCoroutine(this.LoadFacebookPicture(url));
         }
         else
