@@ -217,9 +217,9 @@ public partial class FancyScoreDisplay : MonoBehaviour {
 			return;
 		}
 
-		// m_OnComplete is never cleared here, so the same callback can be invoked again by later
-		// Show or Hide calls.
-		if (m_OnComplete != null) {	m_OnComplete(Score); }
+		// m_OnComplete is cleared once it has run, so the same callback is not invoked again by
+		// later Show or Hide calls.
+		if (m_OnComplete != null) {	var onComplete = m_OnComplete; m_OnComplete = null; onComplete(Score); }
 		Reset();
 		m_Active = true;
 		Score = score;
@@ -230,7 +230,7 @@ public partial class FancyScoreDisplay : MonoBehaviour {
 	}
 
 	public void Hide(bool instant = false) {
-		if (m_OnComplete != null) {	m_OnComplete(Score); }
+		if (m_OnComplete != null) {	var onComplete = m_OnComplete; m_OnComplete = null; onComplete(Score); }
 		m_Active = false;
 		if (instant) {
 			HideCompleteHandler();
