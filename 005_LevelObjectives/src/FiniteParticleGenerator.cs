@@ -36,6 +36,8 @@ public class FiniteParticleGenerator : MonoBehaviour {
 			p_amount += m_PNumberMin;
 		}
 		
+		if(m_PSystem == null)
+			return;
 		ParticleSystem.EmissionModule em = m_PSystem.emission;
 		em.rate = new ParticleSystem.MinMaxCurve(p_amount, p_amount);
 		
