@@ -42,7 +42,7 @@ public class FixedSegmentProgressBar : MonoBehaviour
     {
         // Ensure that the values are updated correctly.
         m_Value = 1.0f;
-        value = 0.0f;
+        SetValue(0.0f, true);
     }
 
     private void Update()
