@@ -251,14 +251,14 @@ public class FxMath
 
 		//90 < a < 180, return it's mirrored value
 		if (iAngle <= 180)
-			return SinInternal(180 - iAngle, precision);
+			return precision > 0 && precision < 10 && iAngle < 180 ? SinInternal(179 - iAngle, 10 - precision) : SinInternal(180 - iAngle, precision);
 
 		//180 < a < 270, return it's -ve mirrored value
 		if (iAngle <= 270)
 			return -SinInternal(iAngle - 180, precision);
 
 		//270 < a < 360, return it's -ve mirrored value
-		return -SinInternal(360 - iAngle, precision);
+		return precision > 0 && precision < 10 && iAngle < 360 ? -SinInternal(359 - iAngle, 10 - precision) : -SinInternal(360 - iAngle, precision);
 	}
 
 	/// <summary>
@@ -353,7 +353,7 @@ public class FxMath
 	{
 		if (x == 0 && y == 0)
 			return Zero;
-		int r = Div(y, x);
+		int r = x != 0 ? Div(y, x) : 0;
 		int theta;
 
 		if (x > 0)
