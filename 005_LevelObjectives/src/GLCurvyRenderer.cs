@@ -12,7 +12,7 @@ public class GLCurvyRenderer : MonoBehaviour
     {
         if (!lineMaterial)
         {
-            lineMaterial = new Material("Hidden/Internal-Colored");
+            lineMaterial = new Material(Shader.Find("Hidden/Internal-Colored"));
             lineMaterial.hideFlags = HideFlags.HideAndDontSave;
             lineMaterial.shader.hideFlags = HideFlags.HideAndDontSave;
         }
