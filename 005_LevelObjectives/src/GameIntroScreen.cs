@@ -229,6 +229,7 @@ public class GameIntroScreen : UISingletonScreen<GameIntroScreen>
 				if (m_HideFinished != null)
 				{
 					m_HideFinished();
+					m_HideFinished = null;
 				}
 
 				break;
