@@ -154,7 +154,7 @@ namespace GameLeaderboards
 				return; // Don't check for server collections while we're mid run
 			}
 
-			if (mNextLeaderboardCollectionScan == 0 || mNextLeaderboardCollectionScan > 10)
+			if (mNextLeaderboardCollectionScan == 0 || Time.realtimeSinceStartup - mNextLeaderboardCollectionScan > 10)
 			{
 				if (RequestLeaderboardCollection() == true)
 				{
