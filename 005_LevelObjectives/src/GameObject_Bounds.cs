@@ -139,9 +139,15 @@ public static class GameObject_Bounds
             meshFilters = gameObject.GetComponentsInChildren<MeshFilter>(_includeInactive);
             for(int i = 0; i < meshFilters.Length; i++)
             {
-                // Assumes every MeshFilter has a Renderer on the same object; the Renderer's world
+                // A MeshFilter without a Renderer on the same object is skipped; the Renderer's world
                 // bounds are used, not the mesh's local bounds.
-                centre += meshFilters[i].GetComponent<Renderer>().bounds.center;
+                Renderer renderer = meshFilters[i].GetComponent<Renderer>();
+                if(renderer == null)
+                {
+                    count--;
+                    continue;
+                }
+                centre += renderer.bounds.center;
             }
 
             count += meshFilters.Length;
@@ -171,7 +177,11 @@ public static class GameObject_Bounds
         {
             for(int i = 0; i < meshFilters.Length; i++)
             {
-                bounds.Encapsulate(meshFilters[i].GetComponent<Renderer>().bounds);
+                Renderer renderer = meshFilters[i].GetComponent<Renderer>();
+                if(renderer != null)
+                {
+                    bounds.Encapsulate(renderer.bounds);
+                }
             }
         }
 
