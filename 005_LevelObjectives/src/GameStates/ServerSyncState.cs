@@ -112,7 +112,12 @@ namespace GameStates
 				}//while
 
 				// If the job ends while the failure alert is still open, jobResult is still
-				// Failed, so the loop retries anyway.
+				// Failed, so wait here until the player closes the alert.
+				while (jobResult.HasValue && ServerSyncJob.eResult.Failed == jobResult.Value)
+				{
+					yield return null;
+				}//while
+
 				result = jobResult;
 			} while (!result.HasValue || ServerSyncJob.eResult.Failed == result.Value);//do
 
