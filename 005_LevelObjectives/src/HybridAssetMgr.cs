@@ -133,7 +133,7 @@ public class HybridAssetPath : ResManAsset
 
 	public HybridAssetPath( string displayName = null, bool endWithSlash = false, string description = null, ShowMode mode = ShowMode.BothThemes )
 		: base( displayName: displayName,
-			   postfix: (endWithSlash ? string.Empty : "/"),
+			   postfix: (endWithSlash ? "/" : string.Empty),
 			   description: description,
 			   explicitThemes: mode == ShowMode.ServerOnly ? new string[] { HybridAssetMgr.kThemeDataServer } :
 								mode == ShowMode.ClientOnly ? new string[] { HybridAssetMgr.kThemeDataClient } :
