@@ -110,10 +110,10 @@ public class JSONBuilder
         buffer.Append('"');
         buffer.Append(name);
         buffer.Append("\":");
-        string s = System.Convert.ToString(f);
+        string s = System.Convert.ToString(f, System.Globalization.CultureInfo.InvariantCulture);
         buffer.Append(s);
         // Keeps whole numbers looking like floats: 3 becomes 3.0, while 2.5 stays as is.
-        if (s.IndexOf('.') == -1 && s.IndexOf('e') == -1)
+        if (s.IndexOf('.') == -1 && s.IndexOf('e') == -1 && s.IndexOf('E') == -1)
         {
             buffer.Append(".0");
         }
@@ -126,11 +126,11 @@ public class JSONBuilder
         buffer.Append('"');
         buffer.Append(name);
         buffer.Append("\":[");
-        buffer.Append(System.Convert.ToString(v.x));
+        buffer.Append(System.Convert.ToString(v.x, System.Globalization.CultureInfo.InvariantCulture));
         buffer.Append(',');
-        buffer.Append(System.Convert.ToString(v.y));
+        buffer.Append(System.Convert.ToString(v.y, System.Globalization.CultureInfo.InvariantCulture));
         buffer.Append(',');
-        buffer.Append(System.Convert.ToString(v.z));
+        buffer.Append(System.Convert.ToString(v.z, System.Globalization.CultureInfo.InvariantCulture));
         buffer.Append(']');
         EndValue();
     }
