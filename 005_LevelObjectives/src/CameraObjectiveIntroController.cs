@@ -56,6 +56,8 @@ public class CameraObjectiveIntroController : SingletonMonoBehaviour<CameraObjec
             }
 
             bool skippedCurrent = false;
+            if (objective.Definition.IntroCameras.Length == 0)
+                continue;
             var cameras = objective.GetIntroCameras();
             for (int c = 0; c < cameras.Count; c++)
             {

@@ -47,12 +47,12 @@ namespace LevelObjectives {
 
 		/// <summary>
 		/// Advances before reading, so the first pick is index 1 and index 0 only comes up after
-		/// wrapping. With 4 cameras the picks run 1, 2, 0, 1, 2, 0.
+		/// wrapping. With 4 cameras the picks run 1, 2, 3, 0, 1, 2, 3, 0.
 		/// </summary>
 		private LevelObjectiveDefinition.IntroCameraInfo SelectIntroCameraInfo()
 		{
 			m_objectiveTargetCount++;
-			if (m_objectiveTargetCount >= m_introCamerasList.Count - 1)
+			if (m_objectiveTargetCount >= m_introCamerasList.Count)
 			{
 				m_objectiveTargetCount = 0;
 			}

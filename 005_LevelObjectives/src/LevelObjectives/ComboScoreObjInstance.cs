@@ -47,12 +47,12 @@ namespace LevelObjectives {
 		}
 
 		/// <summary>
-		/// Rotates through cameras starting at index 1 and wraps before the last entry is reached.
+		/// Rotates through cameras starting at index 1 and wraps after the last entry.
 		/// </summary>
 		private LevelObjectiveDefinition.IntroCameraInfo SelectIntroCameraInfo()
 		{
 			m_objectiveTargetCount++;
-			if (m_objectiveTargetCount >= m_introCamerasList.Count - 1)
+			if (m_objectiveTargetCount >= m_introCamerasList.Count)
 			{
 				m_objectiveTargetCount = 0;
 			}

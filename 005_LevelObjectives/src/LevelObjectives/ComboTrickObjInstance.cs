@@ -45,13 +45,12 @@ namespace LevelObjectives {
 		}
 
 		/// <summary>
-		/// The first pick is index 1; the last shuffled camera is never chosen once there are two
-		/// or more.
+		/// The first pick is index 1; the picks then cycle through every shuffled camera.
 		/// </summary>
 		private LevelObjectiveDefinition.IntroCameraInfo SelectIntroCameraInfo()
 		{
 			m_objectiveTargetCount++;
-			if (m_objectiveTargetCount >= m_introCamerasList.Count - 1)
+			if (m_objectiveTargetCount >= m_introCamerasList.Count)
 			{
 				m_objectiveTargetCount = 0;
 			}

@@ -51,7 +51,7 @@ namespace LevelObjectives {
 		private LevelObjectiveDefinition.IntroCameraInfo SelectIntroCameraInfo()
 		{
 			m_objectiveTargetCount++;
-			if (m_objectiveTargetCount >= m_introCamerasList.Count - 1)
+			if (m_objectiveTargetCount >= m_introCamerasList.Count)
 			{
 				m_objectiveTargetCount = 0;
 			}
@@ -61,7 +61,10 @@ namespace LevelObjectives {
 		public override IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()
 		{
 			List<LevelObjectiveDefinition.IntroCameraInfo> list = new List<LevelObjectiveDefinition.IntroCameraInfo>();
-			list.Add(SelectIntroCameraInfo());
+			if (m_introCamerasList.Count > 0)
+			{
+				list.Add(SelectIntroCameraInfo());
+			}
 			return list;
 		}
 
@@ -100,6 +103,7 @@ namespace LevelObjectives {
 			// Starts at the current stage, and can pass several stages in one score change.
 			for (i = targetCurrentLevel; i < Definition.TargetScores.GetLength(0); i++)
 			{
+				index = Math.Min(PlayerXPLevelAtStart, Definition.TargetScores[i].Stage.Length - 1);
 				if (num >= Definition.TargetScores[i].Stage[index])
 				{
 					// Reaching the final stage marks completion without moving past the last
