@@ -48,7 +48,7 @@ namespace LevelObjectives {
 		private LevelObjectiveDefinition.IntroCameraInfo SelectIntroCameraInfo()
 		{
 			m_objectiveTargetCount++;
-			if (m_objectiveTargetCount >= m_introCamerasList.Count - 1)
+			if (m_objectiveTargetCount >= m_introCamerasList.Count)
 			{
 				m_objectiveTargetCount = 0;
 			}
@@ -58,7 +58,10 @@ namespace LevelObjectives {
 		public override IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()
 		{
 			List<LevelObjectiveDefinition.IntroCameraInfo> list = new List<LevelObjectiveDefinition.IntroCameraInfo>();
-			list.Add(SelectIntroCameraInfo());
+			if (m_introCamerasList.Count > 0)
+			{
+				list.Add(SelectIntroCameraInfo());
+			}
 			return list;
 		}
 
