@@ -62,7 +62,7 @@ namespace LevelObjectives
 
         public override int CurrentProgress
         {
-            get { return IsComplete ? 1 : 0; }
+            get { return mTargetProgress; }
         }
 
         public override int TargetProgress
