@@ -75,8 +75,8 @@ namespace LevelObjectives
 
         public override int TargetProgress
         {
-            // This property indexes TargetLevel directly, not through CircularClampIndex.
-            get { return Definition.TargetLevel[PlayerXPLevelAtStart]; }
+            // This property indexes TargetLevel through CircularClampIndex.
+            get { return Definition.TargetLevel[CircularClampIndex(Definition.TargetLevel, PlayerXPLevelAtStart)]; }
         }
 
         private LevelObjectiveDefinition.IntroCameraInfo NextIntroCameraInCycle()
