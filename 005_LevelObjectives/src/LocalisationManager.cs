@@ -147,20 +147,23 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
 
 	private void SetLanguageToLocalisation()
 	{
-		m_ForceLanguageTo = GetLocalisationAs2CharCode();
+		if (string.IsNullOrEmpty(m_ForceLanguageTo))
+		{
+			m_ForceLanguageTo = GetLocalisationAs2CharCode();
+		}
 		LoadLocalisation(m_ForceLanguageTo);
 		if (!m_LoadLanguageCompleted)
 		{
-			// Runs only when the detected language has no resource file, so the fallback file is
-			// loaded in its place while m_ForceLanguageTo keeps the detected code.
+			// Runs only when the chosen language has no resource file, so the fallback file is
+			// loaded in its place while m_ForceLanguageTo keeps the chosen code.
 			LoadLocalisation(m_FallbackLanguage.ToString());
 		}
 		if (LanguageOverrides != null)
 		{
 			for (int i = 0; i < LanguageOverrides.Length; i++)
 			{
-				// Matches against m_ForceLanguageTo, the detected code, not the language actually
-				// loaded, so a fallback load still takes the detected language's font.
+				// Matches against m_ForceLanguageTo, the chosen code, not the language actually
+				// loaded, so a fallback load still takes the chosen language's font.
 				if (LanguageOverrides[i].m_Language.ToString() == m_ForceLanguageTo)
 				{
 					referenceFont.replacement = LanguageOverrides[i].m_Font;
