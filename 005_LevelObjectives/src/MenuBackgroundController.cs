@@ -54,6 +54,7 @@ public class MenuBackgroundController : SingletonMonoBehaviour<MenuBackgroundCon
 			Destroy(m_CurrentBackground.gameObject);
 
 		m_CurrentTweenGroup = null;
+		m_CurrentBackground = null;
 	}
 
 	public TweenGroupController GetCurrentTweenGroup()
