@@ -42,7 +42,7 @@ public class MotionCubic : Motion
 			linear = 0.0f;
 		}
 
-		// This derivative drops the constant c term, so it reads 0 at t=0 even when c is not 0.
-		return 3.0f * _A * linear * linear + 2.0f * _B * linear;
+		// This derivative keeps the constant c term, so it reads c at t=0.
+		return 3.0f * _A * linear * linear + 2.0f * _B * linear + _C;
    }
 }
