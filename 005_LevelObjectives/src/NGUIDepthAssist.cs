@@ -12,7 +12,10 @@ public class NGUIDepthAssist
 	/// </summary>
 	public static void ObjectAttachDepth(Transform command, Transform parent = null)
 	{
-		DepthAdjuster(command, parent);
+		if (parent != null)
+		{
+			DepthAdjuster(command, parent);
+		}
 		Generic.ObjectAttach(command, parent);
     }
 
