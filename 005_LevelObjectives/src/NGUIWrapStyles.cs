@@ -336,6 +336,7 @@ public class NGUIWrapStyles
             else
             {
                 advance = NGUIText.finalSpacingX + symbol.advance * NGUIText.fontScale;
+                i += symbol.sequence.Length - 1;
             }
 
             width += advance;
