@@ -12,7 +12,7 @@ public class NaughtyListHelper : SingletonMonoBehaviour<NaughtyListHelper>
         base.Awake();
         // On platforms where streaming assets sit behind a URL, such as inside an Android package,
         // File cannot read them and WWW is used instead.
-        var path = System.IO.Path.Combine( Application.streamingAssetsPath, "Lists\\NaughtyWords.csv" );
+        var path = System.IO.Path.Combine( Application.streamingAssetsPath, "Lists/NaughtyWords.csv" );
         if (path.Contains( "://" ))
         {
             StartCoroutine( LoadWordListWWW() );
