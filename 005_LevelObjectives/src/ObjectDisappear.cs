@@ -25,9 +25,9 @@ public class ObjectDisappear : MonoBehaviour
     void OnDisable()
     {
         gameObject.SetActive( false );
-        // The original world position is stored in origPos but restored here as a local position;
-        // for parented objects the two differ.
-        transform.localPosition = origPos;
+        // The original world position is stored in origPos and restored here as a world position,
+        // so parented objects return to the same place.
+        transform.position = origPos;
         transform.localScale = origScale;
         Destroy( this );
     }
