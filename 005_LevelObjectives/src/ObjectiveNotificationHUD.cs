@@ -154,7 +154,7 @@ public class ObjectiveNotificationHUD : ObjectiveNotification
         m_AnimationController.Reset("Show1");
         m_AnimationController.Reset("Hide");
 
-        Hide();
+        base.Hide();
     }
 
     private void HandleOnTweenGroupFinished(int groupIndex, string groupName)
