@@ -116,7 +116,7 @@ public class OpenCardPackScreen : UISingletonScreen<OpenCardPackScreen>
 				}
 			}
 
-			// Close callbacks build up across queued packs and are never cleared by this class.
+			// Close callbacks build up across queued packs until the screen is hidden.
 			// Combining them with += keeps every earlier pack's callback.
 			if (m_OnComplete == null)
 			{
@@ -179,6 +179,20 @@ public class OpenCardPackScreen : UISingletonScreen<OpenCardPackScreen>
 
 		base.HideMenu();
 
+		// reset the component state
+		m_IndividualCardInfoContainer.SetActive(true);
+		m_CardPackSummaryRoot.SetActive(false);
+		m_CardCountBadgeRoot.SetActive(true);
+
+		m_SequenceAnimator.SetTrigger("Reset");
+
+		if (m_OnComplete != null)
+		{
+			var onCloseAction = m_OnComplete;
+			m_OnComplete = null;
+			onCloseAction(this);
+		}
+
 		// invoke callback
 		if (m_OnScreenComplete != null)
 		{
@@ -186,13 +200,6 @@ public class OpenCardPackScreen : UISingletonScreen<OpenCardPackScreen>
 			m_OnScreenComplete = null;
 			onCompleteAction();
 		}
-
-		// reset the component state
-		m_IndividualCardInfoContainer.SetActive(true);
-		m_CardPackSummaryRoot.SetActive(false);
-		m_CardCountBadgeRoot.SetActive(true);
-
-		m_SequenceAnimator.SetTrigger("Reset");
 	}
 
 	void OpenPack()
