@@ -359,7 +359,6 @@ public class PerformanceDetector : SingletonMonoBehaviour<PerformanceDetector>
         if ((_settingCount & ((int)aSetting)) != 0)
         {
             _settingCount &= ~(int)aSetting;
-            this.isComplete = _settingCount == 0;
 
             switch (aSetting)
             {
@@ -387,6 +386,7 @@ public class PerformanceDetector : SingletonMonoBehaviour<PerformanceDetector>
             QualitySettings.SetQualityLevel(qualityLevel);
             QualitySettings.lodBias = lodBias;
             Application.targetFrameRate = targetFPS;
+            this.isComplete = _settingCount == 0;
         }
     }
 
@@ -479,8 +479,8 @@ public class PerformanceDetector : SingletonMonoBehaviour<PerformanceDetector>
     public bool isLowRamDevice()
     {
         AndroidJavaClass activityThread = new AndroidJavaClass("android.app.ActivityThread");
-        AndroidJavaObject currentActivityThread = activityThread.GetStatic<AndroidJavaObject>("currentActivityThread");
-        AndroidJavaObject context = currentActivityThread.Call<AndroidJavaObject>("getApplicationContext", "SERVICE_NAME");
+        AndroidJavaObject currentActivityThread = activityThread.CallStatic<AndroidJavaObject>("currentActivityThread");
+        AndroidJavaObject context = currentActivityThread.Call<AndroidJavaObject>("getApplication").Call<AndroidJavaObject>("getSystemService", "activity");
 
         bool aResult = context.Call<bool>("isLowRamDevice");
         return aResult;
