@@ -37,7 +37,7 @@ public class PhysicsDebugger : MonoBehaviour
 		{
 			this.queryPos = 0;
 		}
-		else
+		else if (this.queryCount < this.maxQueryCount)
 		{
 			this.queryCount++;
 		}
@@ -53,9 +53,9 @@ public class PhysicsDebugger : MonoBehaviour
 	public CapsuleCastQuery GetQuery(int index)
 	{
 		// Index 0 is the oldest live query. With pos 2, count 4 and length 4, index 0 maps to
-		// (2-4+0)%4 = -2, which is negative for C#'s %, so this relies on pos never being less
-		// than count minus index.
-		return this.queryPool[(this.queryPos - this.queryCount + index) % this.queryPool.Length];
+		// (2-4+0)%4 = -2, which is negative for C#'s %, so the length is added first to keep the
+		// index non-negative.
+		return this.queryPool[(this.queryPos - this.queryCount + index + this.queryPool.Length) % this.queryPool.Length];
 	}
 
 	public bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
