@@ -17,10 +17,10 @@ namespace PhysicsVisualisation
 			this.DrawCube(Vector3.zero, this.HalfExtents * 2f, settings.WireMode);
 			Gizmos.matrix = Matrix4x4.TRS(this.Center + this.Direction * this.MaxDistance, this.Orientation, Vector3.one);
 			this.DrawCube(Vector3.zero, this.HalfExtents * 2f, settings.WireMode);
+			// The label and hit positions are in world space, so the box matrix must be cleared first.
+			Gizmos.matrix = Matrix4x4.identity;
 			if (settings.ShowLabel)
 			{
-				// The label position is in world space, so the box matrix must be cleared first.
-				Gizmos.matrix = Matrix4x4.identity;
 				this.DrawLabel(this.Center + this.Direction * this.MaxDistance * 0.5f);
 			}
 			base.DrawGizmosInternal(settings, selected);
@@ -337,7 +337,7 @@ namespace PhysicsVisualisation
 							continue;
 						}
 					}
-					else if (castData.AgeTime >= existingSettings.MaximumAge && Time.frameCount != castData.CreationFrame)
+					else if (existingSettings.MaximumAge >= 0f && castData.AgeTime >= existingSettings.MaximumAge && Time.frameCount != castData.CreationFrame)
 					{
 						continue;
 					}
@@ -401,8 +401,8 @@ namespace PhysicsVisualisation
 			while (--i >= 0)
 			{
 				VisualiseSettings existingSettings = this.GetExistingSettings(this._cachedCasts[i].Label);
-				// Casts without settings are never culled here, so they stay in the list.
-				if (existingSettings != null && this._cachedCasts[i].AgeTime > maxCacheSeconds)
+				// Casts whose label has an infinite age (-1) are kept; all others are culled past the retention window.
+				if ((existingSettings == null || existingSettings.MaximumAge >= 0f) && this._cachedCasts[i].AgeTime > maxCacheSeconds)
 				{
 					this._cachedCasts.RemoveAt(i);
 				}
