@@ -52,8 +52,8 @@ public class PickupBase : BrivaRo.PickupManager.FFPickupModel, ValidationUtility
 		currentDelay            = 0.0f;
 		m_Delay                 = 0.0f;
 
-		// Registration happens on every enable, so an item re-enabled from the pool is counted
-		// again by the limiter.
+		// Registration happens on every enable; the limiter counts an item re-enabled from the
+		// pool only once.
 		PickupManager.Instance.CollectionRegisterPickup(this);
 		PickupLimits.PickupLimiter.Instance.RegisterPickup(this);
 	}

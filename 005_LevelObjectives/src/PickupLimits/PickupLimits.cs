@@ -70,7 +70,7 @@ namespace PickupLimits
         {
             CollectedPickupInfo info;
 
-            if(HasLimits && m_LimitMap.TryGetValue(pickup.ModelType, out info))
+            if(HasLimits && m_LimitMap.TryGetValue(pickup.ModelType, out info) && !info.pickups.Contains(pickup))
                 info.pickups.Add(pickup);
         }
 
