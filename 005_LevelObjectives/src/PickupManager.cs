@@ -234,8 +234,8 @@ public class PickupManager : BrivaRo.PickupManager.FFPickupManager
 
 	public void AddPickupEventDelegate(ePickups eventPickup, PickupStateChanged pickupEvent)
 	{
-		// Delegates added here by enum are never invoked by this class; only the untyped list
-		// below is raised on state changes.
+		// Delegates added here by enum are invoked only on state changes of that pickup; the
+		// untyped list below is raised for every pickup.
 		_pickupEvents[(int)eventPickup] += pickupEvent;
 	}
 
@@ -262,6 +262,10 @@ public class PickupManager : BrivaRo.PickupManager.FFPickupManager
 
 		if( _pickupEvent != null )
 			_pickupEvent(TypeToPickup(pickup.GetPickupType()), activate);
+
+		PickupStateChanged typedEvent = _pickupEvents[(int)TypeToPickup(pickup.GetPickupType())];
+		if( typedEvent != null )
+			typedEvent(TypeToPickup(pickup.GetPickupType()), activate);
 
 	}
 
