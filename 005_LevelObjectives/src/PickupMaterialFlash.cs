@@ -66,5 +66,11 @@ public class PickupMaterialFlash : MonoBehaviour {
 				}
 			}
 		}
+		
+		if((m_ActivePickup == null || m_ActivePickup.TimeLeft <= 0.0f) && !isActive)
+		{
+			isActive = true;
+			UpdateMaterials();
+		}
 	}
 }
