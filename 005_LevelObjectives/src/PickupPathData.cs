@@ -33,8 +33,8 @@ public class PickupPathData : TrackObjectData
 
     public override void AddAssetPoolRequirements(IAssetRequirementBuilder builder, float zoneSection)
     {
-        // Reserves ceil(zoneLength / spacing) models, for example 10 / 4 gives 3.
-        builder.Add(modelPrefabPath, Mathf.CeilToInt(zoneLength / spacing));
+        // Reserves one model per pickup placed over the zone, for example 10 / 4 gives 3.
+        builder.Add(modelPrefabPath, GetPickupCount(zoneLength));
     }
 
     public virtual void GetPickupSplineOffset(float distFromPickupPath, out Vector3 offsetPos, out Quaternion offsetRot)
