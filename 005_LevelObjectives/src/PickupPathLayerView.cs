@@ -8,6 +8,7 @@ public class PickupPathLayerView : TrackObjectLayerView
 {
     private Mesh pickupMesh;
     private MeshVisualiser modelVisualiser;
+    private Material tubeMaterial;
 
     [HideInInspector]
     public List<Vector3> targetLayerPos;
@@ -37,6 +38,12 @@ public class PickupPathLayerView : TrackObjectLayerView
     protected override void OnDestroy()
     {
         base.OnDestroy();
+
+        if (tubeMaterial != null)
+        {
+            DestroyImmediate(tubeMaterial);
+            tubeMaterial = null;
+        }
     }
 
     protected override void Awake()
@@ -227,9 +234,15 @@ public class PickupPathLayerView : TrackObjectLayerView
 
     private void RenderMesh(Mesh mesh, Matrix4x4 localToWorldMatrix)
     {
+        if (tubeMaterial == null)
+        {
+            tubeMaterial = new Material(Shader.Find("Hidden/Internal-Colored"));
+            tubeMaterial.hideFlags = HideFlags.HideAndDontSave;
+        }
+
         for (int i = 0; i < mesh.subMeshCount; i++)
         {
-            Graphics.DrawMesh(mesh, localToWorldMatrix, null, 0, null, i);
+            Graphics.DrawMesh(mesh, localToWorldMatrix, tubeMaterial, 0, null, i);
         }
     }
 
