@@ -864,7 +864,10 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
         m_PreviousCollisionPosition = m_MiderelTransform.position;
 
         m_JumpVelocity = m_GravityScale;
-        GetJumpHandler().Reset();
+        if ( m_NewJumpEnabled )
+        {
+            GetJumpHandler().Reset();
+        }
 
         m_ChildRotation = Quaternion.identity;
         m_SkateboardAngleController.Transform.position = m_MiderelTransform.position;
@@ -3096,15 +3099,15 @@ public class PlayerController : FFEndlessRunnerBase<PlayerController, GameContro
             {
                 deathName = m_HitColliderMeta.metricDeathName;
             }
-            else if ( !string.IsNullOrEmpty( trackObject.metricDeathName ) )
+            else if ( trackObject != null && !string.IsNullOrEmpty( trackObject.metricDeathName ) )
             {
                 deathName = trackObject.metricDeathName;
             }
 
             if ( deathName == null )
             {
-                string message = string.Format( jf.axu(375661629), trackObject.name );
-                MoonBugHelper.LogError( message, trackObject.gameObject );
+                string message = string.Format( jf.axu(375661629), trackObject != null ? trackObject.name : collider.name );
+                MoonBugHelper.LogError( message, trackObject != null ? trackObject.gameObject : collider.gameObject );
             }
         }
 
