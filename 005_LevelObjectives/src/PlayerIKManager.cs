@@ -156,6 +156,10 @@ public class PlayerIKManager : SingletonMonoBehaviour<PlayerIKManager>
         {
             this.UpdateBoardIK();
         }
+        else
+        {
+            return;
+        }
 
         // The timer advances even in Stable, but In and Out reset it to 0 when they start.
         m_ikBlendCurrent += Time.deltaTime;
