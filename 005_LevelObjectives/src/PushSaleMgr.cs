@@ -36,6 +36,7 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr>
             // future.
             if (m_saleID != bulletin.Identifier && bulletin.EndTimestamp > SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow, false))
             {
+                m_activeSale = bulletin;
                 MessageManager.Instance.CreateMessage("ActiveSale", bulletin);
             }
         }
