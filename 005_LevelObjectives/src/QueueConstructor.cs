@@ -548,7 +548,7 @@ public class QueueConstructor
         else
         {
             // Path without lane items: items are drawn uniformly from _availableLaneitems and
-            // carry no laneitem field. With both limits -1 this loop has no exit.
+            // carry no laneitem field. With both limits -1 the iteration cap is the only exit.
             for (int i = 0; (true) ; i++)
             {
                 if (dependentLength != -1f && resultingTrackLength >= dependentLength)
@@ -556,6 +556,12 @@ public class QueueConstructor
 
                 if (dependentCount != -1 && i >= dependentCount)
                     break;
+
+                if (i > 1000)
+                {
+                    LogError("Enqueueing while loop iterated more than 1000 times without making it out. Failure occurred at track " + i);
+                    break;
+                }
 
                 // Dictionary has no indexer by position, so the enumerator is advanced
                 // randomTrackIndex times. For index 2 it stops on the third entry, because
@@ -670,10 +676,10 @@ public class QueueConstructor
                 return 0;
             }
 
-            // The decoration matrix is filtered with the boost category arguments. The boost
-            // matrix below is filtered with the decoration category arguments. Each result goes
+            // The decoration matrix is filtered with the decoration category arguments. The boost
+            // matrix below is filtered with the boost category arguments. Each result goes
             // into the field named for its matrix.
-            FilterLayers(ref _validLayerPrefabsBuffer, ref _validLayerPrefabsFailures, decorationMatrix.layerMetas, themeContext, boostLayerLaneitemsIncluded, boostLayerLaneitemsExcluded, trackCategoriesIncluded, trackCategoriesExcluded, enqueueLayerTypes, null, trackPath, null, (logReportingLevel & LogReporting.DetailedLayerRejections) != 0);
+            FilterLayers(ref _validLayerPrefabsBuffer, ref _validLayerPrefabsFailures, decorationMatrix.layerMetas, themeContext, decorationLayerLaneitemsIncluded, decorationLayerLaneitemsExcluded, trackCategoriesIncluded, trackCategoriesExcluded, enqueueLayerTypes, null, trackPath, null, (logReportingLevel & LogReporting.DetailedLayerRejections) != 0);
             BrivaRo.Random.FenleZoUtils.Shuffle(random, _validLayerPrefabsBuffer);
 
             nextValidLayerPrefab = 0;
@@ -700,7 +706,7 @@ public class QueueConstructor
 
             // An empty result for decoration or boost is not an error; those fields are simply
             // left unset on the items.
-            FilterLayers(ref _validLayerPrefabsBuffer, ref _validLayerPrefabsFailures, boostMatrix.layerMetas, themeContext, decorationLayerLaneitemsIncluded, decorationLayerLaneitemsExcluded, trackCategoriesIncluded, trackCategoriesExcluded, enqueueLayerTypes, null, trackPath, null, (logReportingLevel & LogReporting.DetailedLayerRejections) != 0);
+            FilterLayers(ref _validLayerPrefabsBuffer, ref _validLayerPrefabsFailures, boostMatrix.layerMetas, themeContext, boostLayerLaneitemsIncluded, boostLayerLaneitemsExcluded, trackCategoriesIncluded, trackCategoriesExcluded, enqueueLayerTypes, null, trackPath, null, (logReportingLevel & LogReporting.DetailedLayerRejections) != 0);
             BrivaRo.Random.FenleZoUtils.Shuffle(random, _validLayerPrefabsBuffer);
 
             nextValidLayerPrefab = 0;
