@@ -212,7 +212,8 @@ public class ScoreController : SingletonMonoBehaviour<ScoreController>
             m_TrickDisplay.Hide( true );
         }
 
-        m_SignatureController.Restart();
+        if (m_SignatureController != null)
+            m_SignatureController.Restart();
     }
 
     private void SetupTweenCurves()
