@@ -26,7 +26,7 @@ public class ScreenCapture : SingletonMonoBehaviour<ScreenCapture>
         a_camera.ResetProjectionMatrix();
         a_camera.clearFlags = CameraClearFlags.SolidColor;
 
-        Texture2D capture = ExecuteCapture(a_camera, null, a_width, a_width);
+        Texture2D capture = ExecuteCapture(a_camera, null, a_width, Mathf.RoundToInt(a_width / a_aspect));
 
         a_camera.aspect = originalAspect;
         a_camera.clearFlags = originalClear;
