@@ -46,8 +46,8 @@ public class ServerSyncJob
         {
             var elapsed = (float) watchdog.Elapsed.TotalSeconds;
             var retryTime = (float) SelnoRelWWWSpool.RetryTime;
-            // For example 3 seconds into a 10 second retry time reports 0.3; the same watchdog
-            // covers every wait, so later waits start with less time left.
+            // For example 3 seconds into a 10 second retry time reports 0.3; the watchdog is
+            // restarted before the server list wait, so that wait gets the full retry time.
             progressCallback(Mathf.Clamp01(elapsed / retryTime));
             return elapsed >= retryTime;
         };
@@ -87,6 +87,8 @@ public class ServerSyncJob
         if (updateCacheError != null)
         {
             var hasReceivedServerList = false;
+            watchdog.Reset();
+            watchdog.Start();
 
             // Perform our Get Server List
             var getServerList = new GetServerList();
