@@ -161,7 +161,7 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>
 
     /// <summary>
     /// A setting is hidden when disabled, when the game is paused and it is not marked for pause,
-    /// or when its Android flag is clear; the iOS flag is not read here.
+    /// or when its flag for the running platform is clear.
     /// </summary>
     private bool IsSettingValid(SettingInfo setting)
     {
@@ -173,7 +173,8 @@ public class SettingsScreen : UISingletonScreen<SettingsScreen>
             availableOnPlatform = false;
         }
 
-        if ((setting.m_Platforms & ePlatformFlag.Android) == 0)
+        ePlatformFlag currentPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? ePlatformFlag.iOS : ePlatformFlag.Android;
+        if ((setting.m_Platforms & currentPlatform) == 0)
         {
             availableOnPlatform = false;
         }
