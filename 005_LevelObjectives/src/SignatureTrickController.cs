@@ -100,7 +100,7 @@ public class SignatureTrickController : MonoBehaviour
             this.m_CurrentPointsPerMeter += this.m_CurrentPointsPerMeter * percentagePenalty;
             this.m_CurrentPointsPerMeter += this.m_CurrentPointsPerMeter * percentageBonus;
 
-            SetWillSetProgress(this.m_CurrentProgress + progress);
+            SetWillSetProgress(Mathf.Max(this.m_CurrentProgress, this.m_WillSetProgress) + progress);
         }
     }
 
@@ -108,7 +108,7 @@ public class SignatureTrickController : MonoBehaviour
     {
         if (this.m_CurrentPointsPerMeter != 0f)
         {
-            SetWillSetProgress(this.m_CurrentProgress + (this.m_CurrentPointsPerMeter * distance));
+            SetWillSetProgress(this.m_WillSetProgress + (this.m_CurrentPointsPerMeter * distance));
         }
     }
 

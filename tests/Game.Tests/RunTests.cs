@@ -98,6 +98,8 @@ namespace Game.Tests
             commands.Run("tap");
             Engine.Run(2f);
             Assert.Equal(new[] { "5050" }, added);
+            // The grind's 50 points on landing on the rail count as well as its points a metre.
+            Assert.Contains("bar SignatureBar: 0.82", scene.DescribeScreen());
             // The signature card (the grind loadout's Right) fails until the bar is full.
             commands.Run("swipe right");
             Assert.Equal("Trick_5050", TrickController.Instance.ActiveTrick.CardDefinition.Name);
