@@ -25,7 +25,7 @@ public class StaticTrackRef : TrackRefBase
         // The yaw relative to the piece must be a multiple of 45. For example, 90 gives 0 and
         // passes, and 30 gives 30 and fails.
         float AngleOffset = (Quaternion.Inverse(transform.rotation) * point.alignmentSplineCP.transform.rotation).eulerAngles.y % 45.0f;
-        if (Mathf.Abs(AngleOffset) > 0.0001) {
+        if (Mathf.Min(Mathf.Abs(AngleOffset), 45.0f - Mathf.Abs(AngleOffset)) > 0.0001) {
           if (showErrors) {
             Debug.LogError("Offset snapping must be a multiple of 45.0f", point.alignmentSplineCP.gameObject);
           }
