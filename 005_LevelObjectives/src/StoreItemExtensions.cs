@@ -76,7 +76,7 @@ public static class StoreItemExtensions
             ObjectTagRewardPackage objectTagReward = item.Rewards[i] as ObjectTagRewardPackage;
             if (objectTagReward != null)
             {
-                string name = null;
+                string name = objectTagReward.decryptedTag;
                 if (CharacterManager.Instance.IsValidCharacter(objectTagReward.decryptedTag)
                     && !characters.Contains(name))
                 {
@@ -212,7 +212,7 @@ public static class StoreItemExtensions
     {
         string spriteName = string.Empty;
         // Free-set items use the set's root icon rather than the icon of the displayed variant.
-        if (item.Name.Equals(StoreSetNames.Free_AssetRoot))
+        if (item.Name.StartsWith(StoreSetNames.Free_AssetRoot))
         {
             // sprite is named after the root name for store items from this set, instead of the ugly random id of the one we're displaying
             spriteName = string.Format("ShopIcon_{0}", StoreSetNames.Free_AssetRoot);
