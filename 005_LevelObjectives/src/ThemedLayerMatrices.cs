@@ -111,8 +111,7 @@ public class ThemedLayerMatrices : MonoBehaviour
 		// Then this layer has been loaded with the current set of contexts for one of the provided actives
 		for(int d = 0; d < matrices.Length; d++)
 		{
-			// Returns on the first layer found, but every path ends in true, so callers get true
-			// even when nothing is loaded.
+			// Returns true on the first layer found, and false when nothing is loaded.
 			TrackLayerMatrix matrixToAddTo = GetMatrixWithContext(context, (MatrixLayer)d);
 
 			if(matrixToAddTo != null)
@@ -120,7 +119,7 @@ public class ThemedLayerMatrices : MonoBehaviour
 				return true;
 			}
 		}
-		return true;
+		return false;
 	}
 
 	public void RunValidation() {
