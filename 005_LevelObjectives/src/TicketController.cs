@@ -266,8 +266,9 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 	{
 		for(int i = 0; i < m_TicketDisplays.Count; i++)
 		{
-			// Unlike the other overload, this does not skip displays that have been destroyed.
-			m_TicketDisplays[i].updateTicketsLabel(display);
+			if(m_TicketDisplays[i]) {
+				m_TicketDisplays[i].updateTicketsLabel(display);
+			}
 		}
 	}
 
@@ -289,7 +290,9 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 	{
 		for(int i = 0; i < m_TicketDisplays.Count; i++)
 		{
-			m_TicketDisplays[i].UpdateTicketTimeBar();
+			if(m_TicketDisplays[i]) {
+				m_TicketDisplays[i].UpdateTicketTimeBar();
+			}
 		}
 	}
 
@@ -297,7 +300,9 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 	{
 		for (int i = 0; i < m_TicketDisplays.Count; i++)
 		{
-			m_TicketDisplays[i].NullTicketTimer();
+			if(m_TicketDisplays[i]) {
+				m_TicketDisplays[i].NullTicketTimer();
+			}
 		}
 	}
 
@@ -305,7 +310,9 @@ public class TicketController : SingletonMonoBehaviour<TicketController>
 	{
 		for(int i = 0; i < m_TicketDisplays.Count; i++)
 		{
-			m_TicketDisplays[i].PulseGiftLabel();
+			if(m_TicketDisplays[i]) {
+				m_TicketDisplays[i].PulseGiftLabel();
+			}
 		}
 	}
 
