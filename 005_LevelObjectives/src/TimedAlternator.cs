@@ -34,7 +34,7 @@ public class TimedAlternator : MonoBehaviour
         m_TimeSinceObjectIndexChanged += Time.deltaTime;
 
         // A long frame can make several switches in one Update. A TimePerObject of zero or less
-        // never leaves this loop.
+        // makes one switch per frame.
         while (m_TimeSinceObjectIndexChanged >= TimePerObject)
         {
             m_TimeSinceObjectIndexChanged -= TimePerObject;
@@ -48,6 +48,12 @@ public class TimedAlternator : MonoBehaviour
 
                 // Wraps around, so with 3 objects the shown order is 0, 1, 2, 0, and so on.
                 m_CurrentObjectIndex = (m_CurrentObjectIndex + 1) % AlternatingGameObjects.Length;
+            }
+
+            if (TimePerObject <= 0f)
+            {
+                m_TimeSinceObjectIndexChanged = 0f;
+                break;
             }
         }
     }
