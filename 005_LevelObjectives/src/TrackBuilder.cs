@@ -1022,6 +1022,10 @@ public class TrackBuilder : MonoBehaviour
 			{
 				CullNode( node );
 			}
+			else
+			{
+				activeTracks.RemoveAt( activeTracks.Count - 1 );
+			}
 		}
 		DestroyImmediate(activePooledTrackGroup.gameObject);
 	}
