@@ -41,9 +41,9 @@ public static class TrackBuilderTools
 							continue;
 						}
 
-						// The smallest local z wins, so the trigger furthest ahead in this layer
+						// The largest local z wins, so the nearest trigger ahead in this layer
 						// is picked.
-						if (trackAdvance < respawnValue){
+						if (respawnInstance == null || trackAdvance > respawnValue){
 							respawnValue = trackAdvance;
 							respawnInstance = triggerInstance;
 						}
