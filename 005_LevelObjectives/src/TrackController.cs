@@ -37,10 +37,9 @@ public class TrackController : TrackControllerBase
 
 	public void StartInitController(TrackLevelData newLevel, Action<float> statusUpdater, Action postLoadLevel = null)
 	{
-		// The wrapper calls postLoadLevel without a null check, so this method needs a callback
-		// even though the parameter is optional.
+		// postLoadLevel is optional, so the wrapper checks it for null before calling it.
 		StateStack.PushState(InitControllerState.Create(this, m_Data.InitControllerStateData, newLevel, statusUpdater, () => {
-			postLoadLevel();
+			if (postLoadLevel != null) postLoadLevel();
 		}));
 	}
 
