@@ -77,6 +77,7 @@ public class TrackLayerMatrix : MonoBehaviour
 			Debug.LogError("track layer not found at: " + layerEntry.trackLayerPath
 				+ ", in context: " + setContext
 				+ " | matrix: " + data.name, data.gameObject);
+			yield break;
 		}
 
 		// Waits on the load request while forcing the timer to yield, since nothing else is done
@@ -95,6 +96,7 @@ public class TrackLayerMatrix : MonoBehaviour
 			Debug.LogError("track layer not found at: " + layerEntry.trackLayerPath
 				+ ", in context: " + setContext
 				+ " | matrix: " + data.name, data.gameObject);
+			yield break;
 		}
 
 		// Ignored layers are still loaded before being dropped.
