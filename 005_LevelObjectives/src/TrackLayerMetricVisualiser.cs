@@ -70,9 +70,9 @@ public class TrackLayerMetricVisualiser : MonoBehaviour
                 Color color = Color.Lerp(this.voxelColorCold, this.voxelColorHot, (voxel.entries.Count - 1f) / this.voxels.Count);
                 color = new Color(color.r, color.g, color.b, this.alpha);
                 Gizmos.color = color;
-                // The cell position is in grid units, but the cube is drawn at that position with
-                // the world size.
-                Gizmos.DrawCube(voxel.position, Vector3.one * this.m_Size);
+                // The cell position is in grid units, so it is scaled by the size to place the cube
+                // in world space.
+                Gizmos.DrawCube(voxel.position * this.m_Size, Vector3.one * this.m_Size);
             }
         }
     }
