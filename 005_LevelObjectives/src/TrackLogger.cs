@@ -27,26 +27,26 @@ public class TrackLogger
     public ILogHandler Logger { get; set; }
 
     /// <summary>
-    /// The message is passed as the format string, so braces in it are read as format items.
+    /// The message is passed as a format argument, so braces in it are logged as written.
     /// </summary>
-    public void Log(string message) => this.Logger.LogFormat(LogType.Log, null, message);
+    public void Log(string message) => this.Logger.LogFormat(LogType.Log, null, "{0}", message);
 
-    public void LogWarning(string message) => this.Logger.LogFormat(LogType.Warning, null, message);
+    public void LogWarning(string message) => this.Logger.LogFormat(LogType.Warning, null, "{0}", message);
 
-    public void LogError(string message) => this.Logger.LogFormat(LogType.Error, null, message);
+    public void LogError(string message) => this.Logger.LogFormat(LogType.Error, null, "{0}", message);
 
     public void Log(string message, Object context)
     {
-        this.Logger.LogFormat(LogType.Log, context, message);
+        this.Logger.LogFormat(LogType.Log, context, "{0}", message);
     }
 
     public void LogWarning(string message, Object context)
     {
-        this.Logger.LogFormat(LogType.Warning, context, message);
+        this.Logger.LogFormat(LogType.Warning, context, "{0}", message);
     }
 
     public void LogError(string message, Object context)
     {
-        this.Logger.LogFormat(LogType.Error, context, message);
+        this.Logger.LogFormat(LogType.Error, context, "{0}", message);
     }
 }
