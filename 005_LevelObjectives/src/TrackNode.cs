@@ -643,6 +643,7 @@ public class TrackNode : MonoBehaviour
 	public int FindMaxDepth(int curDep)
 	{
 		curDep = curDep + 1;
+		int nodeDep = curDep;
 
 		for (int p_i = 0; p_i < childNodes.Length; ++p_i)
 		{
@@ -651,7 +652,7 @@ public class TrackNode : MonoBehaviour
 				continue;
 			}
 
-			curDep = Mathf.Max(curDep, childNodes[p_i].FindMaxDepth(curDep));
+			curDep = Mathf.Max(curDep, childNodes[p_i].FindMaxDepth(nodeDep));
 		}
 
 		return curDep;
