@@ -80,11 +80,12 @@ public class TrackObjectTrackView : MonoBehaviour, ITrackObjectTrackView, IInvin
         trackLayerCache = layerCache;
         data = (TrackObjectData)objectData;
         themeContext = context;
+        trackLayerScale = layerScale;
         spline = track.GetCachedSpline (data.splineName);
         if (spline == null) {
             Debug.LogError (name + " cant find spline '" + data.splineName + "' on track " + track.name, _gameObject);
+            return;
         }
-        trackLayerScale = layerScale;
         // The object's own distance along its layer is scaled by the layer scale; for example
         // splineDist 100, layerScale 2 and layerSplineDist 5 give 110.
         trackSplineDist = splineDist + (layerScale * data.layerSplineDist);
