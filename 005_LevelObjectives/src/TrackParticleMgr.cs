@@ -71,6 +71,7 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
 
     public void StopAllParticles()
     {
+        PurgeDestroyed();
         // Iterates backwards because ReturnToPool removes entries from m_ActiveSystems.
         for (int i = m_ActiveSystems.Count - 1; i >= 0; i--)
         {
@@ -129,6 +130,7 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
 
     public ParticleSystem TakeFromPool(string particleName, out PfxPool poolData)
     {
+        PurgeDestroyed();
         if (m_Pools.TryGetValue(particleName, out poolData))
         {
             ParticleSystem particleSystem = null;
@@ -183,9 +185,19 @@ public class TrackParticleMgr : SingletonMonoBehaviour<TrackParticleMgr>, Valida
         m_ActiveSystems.Remove(objPfx);
     }
 
+    void PurgeDestroyed()
+    {
+        m_ActiveSystems.RemoveAll(ps => ps == null);
+        foreach (PfxPool pfxPool in m_Pools.Values)
+        {
+            pfxPool.pool.RemoveAll(ps => ps == null);
+        }
+    }
+
 
     void Update()
     {
+        PurgeDestroyed();
         for (int i = m_ActiveSystems.Count - 1; i >= 0; i--)
         {
             ParticleSystem particleSystem = m_ActiveSystems[i];
