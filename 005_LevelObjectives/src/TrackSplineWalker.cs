@@ -128,7 +128,7 @@ public class TrackSplineWalker : MonoBehaviour
 				// walk to the start of the next Track2Spline
 				result = (TrackRefSpline)lastCounter.Spline;
 				
-				float fixMe = result.GetCachedFromTrack().TFToDistance(t);
+				float fixMe = result.GetCachedFromTrack() != null ? result.GetCachedFromTrack().TFToDistance(t) : result.TFToDistance(t);
 				end += fixMe;
 				deltaDist += fixMe;
 			}
