@@ -60,7 +60,7 @@ public class TrackSystemHelper {
 				
 	#region File paths and names
 	/// <summary>
-	/// Strips ".asstbndl" minus its first three characters, then a trailing ".N" digit suffix.
+	/// Strips ".asstbndl", then a trailing ".N" digit suffix.
 	/// Throws on names shorter than the checked offsets.
 	/// </summary>
 	public static String ConvertModelToCollisionName(String modelName)
@@ -74,7 +74,7 @@ public class TrackSystemHelper {
 		
 		int charRemoveCount;
 		if(modelName.EndsWith(".asstbndl"))
-			charRemoveCount = 6;
+			charRemoveCount = 9;
 		else
 			charRemoveCount = 0;
 			
@@ -98,9 +98,9 @@ public class TrackSystemHelper {
 		int originalFileLength = modelName.Length;
 		
 		int charRemoveCount;
-		// Thirteen characters leaves "/Models" in place before "/Collision.obj" is appended.
+		// Fifteen characters leaves "/Models" in place before "/Collision.obj" is appended.
 		if(modelName.EndsWith("/Models/model.asstbndl"))
-			charRemoveCount = 13;
+			charRemoveCount = 15;
 		else
 			charRemoveCount = 0;
 			
@@ -246,9 +246,9 @@ public class TrackSystemHelper {
 		
 		// get what it should be
 		int loc = path.Length - 7 - 1;
-		// As written, loc-1 is never greater than path.Length, so this branch is never taken and
-		// -1 is returned.
-		if((loc-1 > path.Length) && (path[loc-1] == '.'))
+		// Only a digit preceded by a dot at this position counts as a variation; otherwise -1 is
+		// returned.
+		if((loc-1 >= 0) && (path[loc-1] == '.'))
 		{
 			int num = (short)path[loc];
 			
@@ -274,7 +274,7 @@ public class TrackSystemHelper {
 			return -1;
 		
 		// Converts the digit character to its value, e.g. '3' gives 3.
-		return (int)path[pos-1] - 48;
+		return (int)path[pos] - 48;
 	}
 	
 	/// <summary>
@@ -314,15 +314,15 @@ public class TrackSystemHelper {
 		if(loc != -1)
 		{
 			// var is passed as a string, so the "000" format does not pad it.
-			result = string.Format("{0}.{1:000}.{2}", path.Substring(0, loc), var.ToString(), path.Substring(loc+1));
+			result = string.Format("{0}{1:000}{2}", path.Substring(0, loc), var.ToString(), path.Substring(loc+1));
 			return true;
 		}
 		
 		// get the location of the '.abc', 
-		loc = path.IndexOf('.', path.LastIndexOf('/'));
+		loc = path.IndexOf('.', path.LastIndexOf('/') + 1);
 		if(loc != -1)
 		{
-			result = string.Format("{0}.{1:000}{2}", path.Substring(0, loc), var.ToString(), path.Substring(loc+1));
+			result = string.Format("{0}.{1:000}{2}", path.Substring(0, loc), var.ToString(), path.Substring(loc));
 			return true;
 		}
 		
@@ -343,7 +343,7 @@ public class TrackSystemHelper {
 		
 		int end = path.IndexOf('.', loc+1);
 		
-		result = path.Substring(0, loc) + path.Substring(end - 1);
+		result = path.Substring(0, loc) + path.Substring(end + 1);
 		return true;
 	}
 	#endregion
