@@ -43,8 +43,9 @@ public static class Transform_FindInChildren
 		T[] outVal = new T[ts.Length];
 		for (int i = 0; i < ts.Length; i++)
 		{
-			// Throws when an object has no T, because index 0 of an empty array is out of range.
-			outVal[i] = ts[i].GetComponentsInChildren<T>(true)[0]; // Find the specified component under any child object
+			// An entry stays null when an object has no T.
+			T[] found = ts[i].GetComponentsInChildren<T>(true); // Find the specified component under any child object
+			outVal[i] = found.Length > 0 ? found[0] : null;
 		}
 		return outVal;
 	}
