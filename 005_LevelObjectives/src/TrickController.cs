@@ -1621,8 +1621,12 @@ public class TrickController : SingletonMonoBehaviour<TrickController>
         }
         // Once unlocked, the animation plays on to its end before its state is switched off and
         // the trick ends itself.
+        m_TricksLocked = false;
         while (anim.normalizedTime < 1)
         {
+            anim.weight = m_AirTrickBlending.Evaluate(anim.normalizedTime) * m_AirTrickWeight;
+            currentTrick.TrickRating = anim.normalizedTime;
+
             yield return null;
         }
         anim.weight = 0;

@@ -80,6 +80,11 @@ namespace Game.Tests
 
             Assert.Equal("Kickflip 165", added);
             Assert.Equal(TrickData.TrickType.Air, TrickController.Instance.ActiveTrick.TrickData.Type);
+            // Once the kickflip passes its block point, before its animation ends, the next swipe
+            // starts another trick.
+            Engine.Frames(12);
+            commands.Run("swipe right");
+            Assert.Equal("Tre Flip 240", added);
         }
 
         [Fact]
