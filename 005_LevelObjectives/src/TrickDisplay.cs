@@ -74,6 +74,7 @@ public class TrickDisplay : MonoBehaviour
 
     private void OnEnable()
     {
+        m_MovementAnimator.enabled = true;
         m_MovementAnimator.Rebind();
         m_MovementAnimator.SetTrigger("Trick");
     }
