@@ -117,7 +117,7 @@ public class TriggerObjectTrackView : MonoBehaviour, ITrackObjectTrackView, IInv
     #region Trigger Count Methods
     bool IsDisabled()
     {
-        return data.maxTriggerCount > 0 && triggerCount > data.maxTriggerCount;
+        return data.maxTriggerCount > 0 && triggerCount >= data.maxTriggerCount;
     }
 
     public void OnTriggerEnter(Collider other)
