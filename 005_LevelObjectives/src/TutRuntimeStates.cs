@@ -1002,14 +1002,16 @@ public class TutWaitForFlag : FFTutorial.TutorialState
 public class TutWaitForLevelResults : FFTutorial.TutorialState
 {
 	/// <summary>
-	/// Never reset when the step is enabled again, so once results have arrived once, a later run
-	/// of the same component completes at once.
+	/// Cleared each time the step is enabled, so a later run of the same component waits for new
+	/// results.
 	/// </summary>
 	private bool m_HaveResults;
 
 	//--------------------------------------------------------------------------------------------------------------
 	public override void OnEnable()
 	{
+		m_HaveResults = false;
+
 		// Subscribing in OnEnable and removing in OnDisable keeps the handler from firing for this
 		// step while it is inactive, and keeps it from being registered twice.
 		GameController.Instance.OnLevelResultStateWillShow += _ResultsCallback;
