@@ -245,11 +245,11 @@ public class TweenScreenSizeOffset : UITweener
 
     public void DoUpdate(float factor, bool isFinished)
     {
-        // Only end sizes are refreshed each frame, so a screen-relative end follows screen
-        // changes. Start sizes come only from Begin or SetStartToCurrentValue and stay 0 until one
-        // of them runs.
+        // Start and end sizes are refreshed each frame from the fields, so a screen-relative start
+        // or end follows screen changes.
         _pixelSizeAdjustment = UIRoot.GetPixelSizeAdjustment(gameObject);
         UpdateParams();
+        UpdateStartParams();
         // Linear blend, rounded: from 200 to 1180 at factor 0.5 gives 690.
         cachedWidget.width = Mathf.RoundToInt(_wFrom * (1f - factor) + _wTo * factor);
         cachedWidget.height = Mathf.RoundToInt(_hFrom * (1f - factor) + _hTo * factor);
