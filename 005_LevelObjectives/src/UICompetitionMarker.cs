@@ -45,9 +45,8 @@ public class UICompetitionMarker : MonoBehaviour
             case CompetitionTimeStatus.Started:
                 var leaderboardController = SingletonMonoBehaviour<LeaderboardController>.Instance;
                 var leaderboardMeta = leaderboardController.GetLeaderboardMeta(m_Comp.LeaderboardId);
-                // leaderboardMeta is dereferenced without a null check, so the Started status
-                // needs meta to exist for this leaderboard.
-                if(leaderboardMeta.HasReceivedTrophyRank)
+                // leaderboardMeta is null when this leaderboard has no stored entry yet.
+                if(leaderboardMeta != null && leaderboardMeta.HasReceivedTrophyRank)
                 {
                     Generic.DestroyChildren(m_Trophy.gameObject);
 
@@ -66,11 +65,14 @@ public class UICompetitionMarker : MonoBehaviour
                 }
 
                 // This runs whether or not a trophy card was attached above.
-                SingletonMonoBehaviour<UI>.Instance.SetSprite(m_Trophy, leaderboardMeta.ToString());
+                if(leaderboardMeta != null)
+                {
+                    SingletonMonoBehaviour<UI>.Instance.SetSprite(m_Trophy, leaderboardMeta.ToString());
+                }
 
                 // A zero high score means nothing has been posted, so the label is hidden rather
                 // than showing 0. Once hidden, it is never re-shown here.
-                if(leaderboardMeta.HighScore == 0)
+                if(leaderboardMeta == null || leaderboardMeta.HighScore == 0)
                 {
                     m_ScoreLabel.gameObject.SetActive(false);
                 }
