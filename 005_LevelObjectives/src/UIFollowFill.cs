@@ -36,7 +36,7 @@ public class UIFollowFill : MonoBehaviour
 
 			case UIProgressBar.FillDirection.BottomToTop:
 				mProgressValue = new Vector3(mFillWidget.worldCenter.x, mFillWidget.height * m_ProgressBar.value, 0);
-				transform.position = m_ProgressBar.foregroundWidget.worldCorners[1] + mProgressValue + m_Offset;
+				transform.position = m_ProgressBar.foregroundWidget.worldCorners[0] + mProgressValue + m_Offset;
 				break;
 
 			case UIProgressBar.FillDirection.TopToBottom:
