@@ -41,9 +41,9 @@ public partial class UIMissionTextHUD : MonoBehaviour
             int numCompletedObjectives = m_LevelObjectiveMgr.GetCompletedObjectiveCount();
             int numTokensCollected = m_LevelObjectiveMgr.GetCompletedObjectiveCount(true);
 
-            // Runs from last to first, so the text ends up showing the earliest objective that is
-            // unfinished and not hidden.
-            for (int i = m_LoadedObjectives.Count - 1; i >= 0; --i)
+            // Runs from first to last and stops at the earliest objective that is unfinished and
+            // not hidden, so the text shows that objective.
+            for (int i = 0; i < m_LoadedObjectives.Count; ++i)
             {
                 if (!m_LoadedObjectives[i].IsComplete && !m_LoadedObjectives[i].IsHidden)
                 {
@@ -55,7 +55,7 @@ public partial class UIMissionTextHUD : MonoBehaviour
                     {
                         m_TweenGroupController.PlayTweenGroupForward(kScaleInScaleOut, false);
                     }
-                    continue;
+                    break;
                 }
                 // Once it's all complete, make the old text dissappear.
                 if (numActiveObjectives - numCompletedObjectives == 0)

@@ -33,6 +33,10 @@ namespace Game.Tests
 
             Assert.IsType<PlayLevelState>(scene.Game.GetTopGameState());
             Assert.True(PlayerController.Instance.gameObject.activeSelf);
+            // The HUD names the first unfinished objective, and its text's pulse has settled.
+            UILabel mission = UnityEngine.Object.FindObjectOfType<UIMissionTextHUD>().GetComponentInChildren<UILabel>();
+            Assert.Equal("Score 5000 points", mission.text);
+            Assert.Equal(Vector3.one, mission.transform.localScale);
             Assert.Contains("button PauseButton", scene.DescribeScreen());
             Input.HostKeyDown(KeyCode.Escape);
             Engine.Frame();
