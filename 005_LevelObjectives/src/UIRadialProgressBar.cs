@@ -114,6 +114,7 @@ public class UIRadialProgressBar : MonoBehaviour {
 			{
 				if (Application.isPlaying)
 				{
+					segment.SetParent(null);
 					Destroy(segment.gameObject);
 				}
 				else
