@@ -240,17 +240,17 @@ public class UISwipeMenuDragScrollView : MonoBehaviour
                 t = base.GetComponentInParent<T>();
                 break;
             case UISwipeMenuDragScrollView.AutoDetection.SiblingsOnly:
-                t = this.GetComponentInChildren<T>();
+                t = this.GetFirstComponentInSiblings<T>();
                 break;
             case UISwipeMenuDragScrollView.AutoDetection.ParentThenSiblings:
                 t = base.GetComponentInParent<T>();
                 if (t == null)
                 {
-                    t = this.GetComponentInChildren<T>();
+                    t = this.GetFirstComponentInSiblings<T>();
                 }
                 break;
             case UISwipeMenuDragScrollView.AutoDetection.SiblingsThenParent:
-                t = this.GetComponentInChildren<T>();
+                t = this.GetFirstComponentInSiblings<T>();
                 if (t == null)
                 {
                     t = base.GetComponentInParent<T>();
