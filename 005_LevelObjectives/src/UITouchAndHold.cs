@@ -165,6 +165,10 @@ public class UITouchAndHold : MonoBehaviour
 		tweenBounce.enabled = false;
 		pressing = false;
 		queuePress = false;
+		if (Time.timeScale <= 1e-06f)
+		{
+			Time.timeScale = 1;
+		}
 		// This object must have a parent and a grandparent. The grandparent is the object that
 		// gets hidden.
 		transform.parent.parent.gameObject.SetActive(false);
