@@ -82,9 +82,9 @@ public static class UIUtil
 	
 	public static void SetDepthFromParent(UIWidget widget, int additionalOffset = 0)
 	{
-        // Searches upward starting at this object; widgets[0] is the nearest enabled widget. When
-        // none is found, nothing changes.
-        UIWidget[] widgets = widget.GetComponentsInParent<UIWidget>(true).Where(x => x.enabled).ToArray();
+        // Searches upward from this object, skipping the widget itself; widgets[0] is the nearest
+        // enabled widget above it. When none is found, nothing changes.
+        UIWidget[] widgets = widget.GetComponentsInParent<UIWidget>(true).Where(x => x.enabled && x != widget).ToArray();
 		if (widgets.Length > 0)
 		{
 			widget.depth = widgets[0].depth + 1 + additionalOffset;
@@ -116,10 +116,12 @@ public static class UIUtil
 				runningDepth++;
 				
 				maxDepth = SetDepthFromParent(childWidget, childTransform);
+				runningDepth = maxDepth;
 			}
 			else
 			{
-				maxDepth = SetDepthFromParent(widget, childTransform);
+				maxDepth = SetDepthFromParent(widget, childTransform, runningDepth - widget.depth - 1);
+				runningDepth = maxDepth;
 			}
 		}
 		return maxDepth;
@@ -317,7 +319,7 @@ public static class UIUtil
 			{
 				potentialWidth = (int)fitWidth;
 				potentialHeight = (int)(potentialWidth / imageAspect);
-				if (potentialHeight < fitHeight)
+				if (potentialHeight > fitHeight)
 				{
 					potentialHeight = (int)fitHeight;
 					potentialWidth = (int)(potentialHeight * imageAspect);
