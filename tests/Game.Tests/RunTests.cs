@@ -80,6 +80,11 @@ namespace Game.Tests
 
             Assert.Equal("Kickflip 165", added);
             Assert.Equal(TrickData.TrickType.Air, TrickController.Instance.ActiveTrick.TrickData.Type);
+            // Once the kickflip passes its block point, before its animation ends, the next swipe
+            // starts another trick.
+            Engine.Frames(12);
+            commands.Run("swipe right");
+            Assert.Equal("Tre Flip 240", added);
         }
 
         [Fact]
@@ -98,6 +103,8 @@ namespace Game.Tests
             commands.Run("tap");
             Engine.Run(2f);
             Assert.Equal(new[] { "5050" }, added);
+            // The grind's 50 points on landing on the rail count as well as its points a metre.
+            Assert.Contains("bar SignatureBar: 0.82", scene.DescribeScreen());
             // The signature card (the grind loadout's Right) fails until the bar is full.
             commands.Run("swipe right");
             Assert.Equal("Trick_5050", TrickController.Instance.ActiveTrick.CardDefinition.Name);
