@@ -11,52 +11,52 @@ public static class ValteriaDateTime_Epoch
 		TimeSpan timeSpan = b.Subtract(a);
 		// A span under one day always returns from the seconds branch below, because fewer than
 		// 86400 seconds means TotalDays is below 1.
-		int num = (int)timeSpan.TotalDays;
-		int num2 = (int)timeSpan.TotalSeconds;
-		if (num < 0 || num >= 31)
+		int days = (int)timeSpan.TotalDays;
+		int seconds = (int)timeSpan.TotalSeconds;
+		if (days < 0 || days >= 31)
 		{
 			return null;
 		}
-		if (num == 0)
+		if (days == 0)
 		{
-			if (num2 < 60)
+			if (seconds < 60)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_LessThanAMinute);
 			}
-			if (num2 < 120)
+			if (seconds < 120)
 			{
 				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Minute), 1);
 			}
-			if (num2 < 3600)
+			if (seconds < 3600)
 			{
-				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Minutes), Math.Floor((double)num2 / 60.0));
+				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Minutes), Math.Floor((double)seconds / 60.0));
 			}
-			if (num2 < 7200)
+			if (seconds < 7200)
 			{
 				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Hour), 1);
 			}
-			if (num2 < 86400)
+			if (seconds < 86400)
 			{
-				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Hours), Math.Floor((double)num2 / 3600.0));
+				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Hours), Math.Floor((double)seconds / 3600.0));
 			}
 		}
-		if (num == 1)
+		if (days == 1)
 		{
 			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Day), 1);
 		}
-		if (num < 7)
+		if (days < 7)
 		{
-			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Days), num);
+			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Days), days);
 		}
-		if (num < 31)
+		if (days < 31)
 		{
 			// Weeks round up, so 8 days gives 2 weeks and 7 days gives 1 week.
-			int num3 = Mathf.CeilToInt((float)num / 7f);
-			if (num3 == 1)
+			int weeks = Mathf.CeilToInt((float)days / 7f);
+			if (weeks == 1)
 			{
-				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Week), num3);
+				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Week), weeks);
 			}
-			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Weeks), num3);
+			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Weeks), weeks);
 		}
 		return null;
 	}
@@ -67,24 +67,24 @@ public static class ValteriaDateTime_Epoch
 		// Compares calendar dates rather than elapsed time, so 23:59 yesterday is one day back
 		// even if only minutes have passed.
 		TimeSpan timeSpan = now.Date.Subtract(a.Date);
-		int num = (int)timeSpan.TotalDays;
+		int daysAgo = (int)timeSpan.TotalDays;
 		// A date after today gives a negative count and also takes this branch, using the
 		// Last_Week format.
-		if (num < 14)
+		if (daysAgo < 14)
 		{
 			string format = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Last_Week);
 			// From 2 to 7 days back the Last_Week format is used, and from 8 to 13 the Last_Day
 			// format. Either one is filled with the localised weekday name, looked up by the
 			// DayOfWeek_ key of the DayOfWeek enum name.
-			if (num > 7)
+			if (daysAgo > 7)
 			{
 				format = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Last_Day);
 			}
-			if (num == 0)
+			if (daysAgo == 0)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Today);
 			}
-			if (num == 1)
+			if (daysAgo == 1)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Yesterday);
 			}
@@ -98,49 +98,49 @@ public static class ValteriaDateTime_Epoch
 	{
 		DateTime now = DateTime.Now;
 		TimeSpan timeSpan = now.Subtract(a);
-		int num = (int)timeSpan.TotalDays;
-		int num2 = (int)timeSpan.TotalSeconds;
+		int days = (int)timeSpan.TotalDays;
+		int seconds = (int)timeSpan.TotalSeconds;
 		// Same thresholds as GetPrettyDateDuration, but measured from now back to a and using the
 		// past-tense "ago" strings.
-		if (num < 0 || num >= 31)
+		if (days < 0 || days >= 31)
 		{
 			return null;
 		}
-		if (num == 0)
+		if (days == 0)
 		{
-			if (num2 < 60)
+			if (seconds < 60)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_JustNow);
 			}
-			if (num2 < 120)
+			if (seconds < 120)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_1Minute);
 			}
-			if (num2 < 3600)
+			if (seconds < 3600)
 			{
-				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_XMinutes), Math.Floor((double)num2 / 60.0));
+				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_XMinutes), Math.Floor((double)seconds / 60.0));
 			}
-			if (num2 < 7200)
+			if (seconds < 7200)
 			{
 				return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_1Hour);
 			}
-			if (num2 < 86400)
+			if (seconds < 86400)
 			{
-				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_XHours), Math.Floor((double)num2 / 3600.0));
+				return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_XHours), Math.Floor((double)seconds / 3600.0));
 			}
 		}
-		if (num == 1)
+		if (days == 1)
 		{
 			return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_Yesterday);
 		}
-		if (num < 7)
+		if (days < 7)
 		{
-			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_DaysAgo), num);
+			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_DaysAgo), days);
 		}
-		if (num < 31)
+		if (days < 31)
 		{
 			// Rounds up, so 8 to 14 days ago shows as 2 weeks ago.
-			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_WeeksAgo), Math.Ceiling((double)num / 7.0));
+			return string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.PrettyDate_WeeksAgo), Math.Ceiling((double)days / 7.0));
 		}
 		return null;
 	}
@@ -169,9 +169,9 @@ public class ValteriaMusicController : FFMusicControllerBase
 		}
 	}
 
-	private static void SetInstance(ValteriaMusicController a)
+	private static void SetInstance(ValteriaMusicController instance)
 	{
-		s_Instance = a;
+		s_Instance = instance;
 	}
 
 	/// <summary>
@@ -221,12 +221,12 @@ public class ValteriaMusicController : FFMusicControllerBase
 		if (!MusicOn && SingletonMonoBehaviour<GameController>.Instance.TrackController.TrackBuilder.currentNode != null && m_AllowAmbientFallback)
 		{
 			AudioPoolClip defaultClip = m_DefaultAmbient.Audio;
-			FFPooledAudio.FFAudioPool fFAudioPool = ResourceMan.ResMan.Instance.LoadObjectWithContext<FFPooledAudio.FFAudioPool>(SingletonMonoBehaviour<GameController>.Instance.TrackController.TrackBuilder.currentNode.themeContext, "FFAudioPool_Music");
+			FFPooledAudio.FFAudioPool musicPool = ResourceMan.ResMan.Instance.LoadObjectWithContext<FFPooledAudio.FFAudioPool>(SingletonMonoBehaviour<GameController>.Instance.TrackController.TrackBuilder.currentNode.themeContext, "FFAudioPool_Music");
 			// A "DefaultAmbient" entry in the current theme's music pool overrides the serialised
 			// default. The fallback never loops, whatever was requested.
-			if (fFAudioPool != null && fFAudioPool.ContainsSound("DefaultAmbient"))
+			if (musicPool != null && musicPool.ContainsSound("DefaultAmbient"))
 			{
-				defaultClip = fFAudioPool["DefaultAmbient"].GetClip();
+				defaultClip = musicPool["DefaultAmbient"].GetClip();
 			}
 			base.Play(defaultClip, false);
 		}
@@ -318,10 +318,10 @@ public struct HSBColor
 
 	public HSBColor(Color col, float alpha)
 	{
-		HSBColor hSBColor = FromColor(col);
-		h = hSBColor.h;
-		s = hSBColor.s;
-		b = hSBColor.b;
+		HSBColor converted = FromColor(col);
+		h = converted.h;
+		s = converted.s;
+		b = converted.b;
 		a = alpha;
 	}
 
@@ -335,11 +335,11 @@ public struct HSBColor
 
 	public HSBColor(Color col)
 	{
-		HSBColor hSBColor = FromColor(col);
-		h = hSBColor.h;
-		s = hSBColor.s;
-		b = hSBColor.b;
-		a = hSBColor.a;
+		HSBColor converted = FromColor(col);
+		h = converted.h;
+		s = converted.s;
+		b = converted.b;
+		a = converted.a;
 	}
 
 	public static HSBColor FromColor(Color color)
@@ -349,34 +349,34 @@ public struct HSBColor
 		float b = color.b;
 		// Brightness is the largest channel. Black returns early so that saturation, (max - min) /
 		// max, never divides by zero.
-		float num = Mathf.Max(r, Mathf.Max(g, b));
-		if (num <= 0f)
+		float max = Mathf.Max(r, Mathf.Max(g, b));
+		if (max <= 0f)
 		{
 			return new HSBColor(0f, 0f, 0f, color.a);
 		}
-		float num2 = Mathf.Min(r, Mathf.Min(g, b));
-		float num3 = num - num2;
+		float min = Mathf.Min(r, Mathf.Min(g, b));
+		float chroma = max - min;
 		float h;
 		// When all channels are equal the colour is grey, has no hue, and h is 0.
-		if (num > num2)
+		if (max > min)
 		{
-			if (g == num)
+			if (g == max)
 			{
-				h = (b - r) / num3 * 60f + 120f;
+				h = (b - r) / chroma * 60f + 120f;
 			}
-			else if (b == num)
+			else if (b == max)
 			{
-				h = (r - g) / num3 * 60f + 240f;
+				h = (r - g) / chroma * 60f + 240f;
 			}
 			else if (b > g)
 			{
-				h = (g - b) / num3 * 60f + 360f;
+				h = (g - b) / chroma * 60f + 360f;
 			}
 			else
 			{
 				// Red is the maximum here. With b > g the raw value would be negative, so the
 				// branch above adds 360 to keep it in range.
-				h = (g - b) / num3 * 60f;
+				h = (g - b) / chroma * 60f;
 			}
 			if (h < 0f)
 			{
@@ -390,7 +390,7 @@ public struct HSBColor
 		// Scales degrees to 0..1 by multiplying by 1/360. Red gives 0, green 120/360 ≈ 0.333, and
 		// blue 240/360 ≈ 0.667.
 		h *= 0.0027777778f;
-		return new HSBColor(h, num3 / num * 1f, num, color.a);
+		return new HSBColor(h, chroma / max * 1f, max, color.a);
 	}
 
 	/// <summary>
@@ -399,63 +399,63 @@ public struct HSBColor
 	/// </summary>
 	public static Color ToColor(HSBColor hsbColor)
 	{
-		float b = hsbColor.b;
-		float b2 = hsbColor.b;
-		float b3 = hsbColor.b;
+		float red = hsbColor.b;
+		float green = hsbColor.b;
+		float blue = hsbColor.b;
 		if (hsbColor.s != 0f)
 		{
-			float b4 = hsbColor.b;
-			// num is chroma and num2 is the smallest channel. For example, b=1 and s=0.5 give
+			float maxChannel = hsbColor.b;
+			// chroma is the range and minChannel the smallest channel. For example, b=1 and s=0.5 give
 			// channels that range from 0.5 to 1.
-			float num = hsbColor.b * hsbColor.s;
-			float num2 = hsbColor.b - num;
+			float chroma = hsbColor.b * hsbColor.s;
+			float minChannel = hsbColor.b - chroma;
 			// Picks one of six 60-degree sectors. In each, one channel is the maximum, one is the
 			// minimum, and one ramps linearly between them.
-			float num3 = hsbColor.h * 360f;
-			if (num3 < 60f)
+			float hueDegrees = hsbColor.h * 360f;
+			if (hueDegrees < 60f)
 			{
-				b = b4;
-				b2 = num3 * num / 60f + num2;
-				b3 = num2;
+				red = maxChannel;
+				green = hueDegrees * chroma / 60f + minChannel;
+				blue = minChannel;
 			}
-			else if (num3 < 120f)
+			else if (hueDegrees < 120f)
 			{
-				b = 0f - (num3 - 120f) * num / 60f + num2;
-				b2 = b4;
-				b3 = num2;
+				red = 0f - (hueDegrees - 120f) * chroma / 60f + minChannel;
+				green = maxChannel;
+				blue = minChannel;
 			}
-			else if (num3 < 180f)
+			else if (hueDegrees < 180f)
 			{
-				b = num2;
-				b2 = b4;
-				b3 = (num3 - 120f) * num / 60f + num2;
+				red = minChannel;
+				green = maxChannel;
+				blue = (hueDegrees - 120f) * chroma / 60f + minChannel;
 			}
-			else if (num3 < 240f)
+			else if (hueDegrees < 240f)
 			{
-				b = num2;
-				b2 = 0f - (num3 - 240f) * num / 60f + num2;
-				b3 = b4;
+				red = minChannel;
+				green = 0f - (hueDegrees - 240f) * chroma / 60f + minChannel;
+				blue = maxChannel;
 			}
-			else if (num3 < 300f)
+			else if (hueDegrees < 300f)
 			{
-				b = (num3 - 240f) * num / 60f + num2;
-				b2 = num2;
-				b3 = b4;
+				red = (hueDegrees - 240f) * chroma / 60f + minChannel;
+				green = minChannel;
+				blue = maxChannel;
 			}
-			else if (num3 <= 360f)
+			else if (hueDegrees <= 360f)
 			{
-				b = b4;
-				b2 = num2;
-				b3 = 0f - (num3 - 360f) * num / 60f + num2;
+				red = maxChannel;
+				green = minChannel;
+				blue = 0f - (hueDegrees - 360f) * chroma / 60f + minChannel;
 			}
 			else
 			{
-				b = 0f;
-				b2 = 0f;
-				b3 = 0f;
+				red = 0f;
+				green = 0f;
+				blue = 0f;
 			}
 		}
-		return new Color(Mathf.Clamp01(b), Mathf.Clamp01(b2), Mathf.Clamp01(b3), hsbColor.a);
+		return new Color(Mathf.Clamp01(red), Mathf.Clamp01(green), Mathf.Clamp01(blue), hsbColor.a);
 	}
 
 	public Color ToColor()
@@ -470,65 +470,65 @@ public struct HSBColor
 
 	public static HSBColor Lerp(HSBColor a, HSBColor b, float t)
 	{
-		float num;
-		float num2;
+		float hue;
+		float saturation;
 		// A black or grey endpoint has no meaningful hue, so the other endpoint's hue is used.
 		// This stops the blend from sweeping through unrelated colours.
 		if (a.b == 0f)
 		{
-			num = b.h;
-			num2 = b.s;
+			hue = b.h;
+			saturation = b.s;
 		}
 		else if (b.b == 0f)
 		{
-			num = a.h;
-			num2 = a.s;
+			hue = a.h;
+			saturation = a.s;
 		}
 		else
 		{
 			if (a.s == 0f)
 			{
-				num = b.h;
+				hue = b.h;
 			}
 			else if (b.s == 0f)
 			{
-				num = a.h;
+				hue = a.h;
 			}
 			else
 			{
 				// LerpAngle takes the shorter way round the hue circle, so 350 to 10 degrees
 				// passes through 0 instead of 180. The loops below bring the result back into
 				// 0..360 before it is scaled to 0..1.
-				float num3 = Mathf.LerpAngle(a.h * 360f, b.h * 360f, t);
-				while (num3 < 0f)
+				float hueDegrees = Mathf.LerpAngle(a.h * 360f, b.h * 360f, t);
+				while (hueDegrees < 0f)
 				{
-					num3 += 360f;
+					hueDegrees += 360f;
 				}
-				while (num3 > 360f)
+				while (hueDegrees > 360f)
 				{
-					num3 -= 360f;
+					hueDegrees -= 360f;
 				}
-				num = num3 / 360f;
+				hue = hueDegrees / 360f;
 			}
-			num2 = Mathf.Lerp(a.s, b.s, t);
+			saturation = Mathf.Lerp(a.s, b.s, t);
 		}
-		return new HSBColor(num, num2, Mathf.Lerp(a.b, b.b, t), Mathf.Lerp(a.a, b.a, t));
+		return new HSBColor(hue, saturation, Mathf.Lerp(a.b, b.b, t), Mathf.Lerp(a.a, b.a, t));
 	}
 
 	public static void Test()
 	{
-		HSBColor hSBColor = new HSBColor(Color.red);
-		Debug.Log("red: " + hSBColor);
-		hSBColor = new HSBColor(Color.green);
-		Debug.Log("green: " + hSBColor);
-		hSBColor = new HSBColor(Color.blue);
-		Debug.Log("blue: " + hSBColor);
-		hSBColor = new HSBColor(Color.grey);
-		Debug.Log("grey: " + hSBColor);
-		hSBColor = new HSBColor(Color.white);
-		Debug.Log("white: " + hSBColor);
-		hSBColor = new HSBColor(new Color(0.4f, 1f, 0.84f, 1f));
-		Debug.Log("" + hSBColor);
+		HSBColor sample = new HSBColor(Color.red);
+		Debug.Log("red: " + sample);
+		sample = new HSBColor(Color.green);
+		Debug.Log("green: " + sample);
+		sample = new HSBColor(Color.blue);
+		Debug.Log("blue: " + sample);
+		sample = new HSBColor(Color.grey);
+		Debug.Log("grey: " + sample);
+		sample = new HSBColor(Color.white);
+		Debug.Log("white: " + sample);
+		sample = new HSBColor(new Color(0.4f, 1f, 0.84f, 1f));
+		Debug.Log("" + sample);
 		Debug.Log("" + ToColor(new HSBColor(new Color(0.643137f, 0.32156864f, 84f / 255f))));
 	}
 }
@@ -554,10 +554,10 @@ public class HTR2GlobalConfig : SelnoRelGlobalConfig<HTR2GlobalConfig>, IValteri
 	{
 		if (base.ConfigKeyValues != null && base.ConfigKeyValues.ContainsKey("AppStoreLink"))
 		{
-			Dictionary<string, object> dictionary = base.ConfigKeyValues["AppStoreLink"] as Dictionary<string, object>;
-			if (dictionary.ContainsKey(key))
+			Dictionary<string, object> appStoreLinks = base.ConfigKeyValues["AppStoreLink"] as Dictionary<string, object>;
+			if (appStoreLinks.ContainsKey(key))
 			{
-				return (string)dictionary[key];
+				return (string)appStoreLinks[key];
 			}
 		}
 		return null;
@@ -626,10 +626,10 @@ public class HTR2GlobalConfig : SelnoRelGlobalConfig<HTR2GlobalConfig>, IValteri
 	{
 		if (configKeyValues != null && configKeyValues.ContainsKey(key))
 		{
-			object obj = configKeyValues[key];
+			object rawValue = configKeyValues[key];
 			// Accepts a boxed bool or a "true"/"false" string in any letter case. Any other text
 			// makes bool.Parse throw FormatException.
-			string value = obj.ToString();
+			string value = rawValue.ToString();
 			bool result = bool.Parse(value);
 			return result;
 		}
