@@ -115,36 +115,36 @@ public class DynamicTrackRef : TrackRefBase
 	/// </summary>
 	public void DrawBoundsLocal(Transform a_parent, Bounds b)
 	{
-		Vector3 vector = new Vector3(0f, b.min.y, 0f);
-		Vector3 vector2 = vector;
-		Vector3 vector3 = vector;
-		Vector3 vector4 = vector;
+		Vector3 minXMinZ = new Vector3(0f, b.min.y, 0f);
+		Vector3 maxXMinZ = minXMinZ;
+		Vector3 maxXMaxZ = minXMinZ;
+		Vector3 minXMaxZ = minXMinZ;
 		// The four base corners go around the rectangle in order: (min x, min z), (max x, min z),
 		// (max x, max z), (min x, max z), so joining them in sequence traces the outline without
 		// crossing.
-		vector2.z = (vector.z = b.min.z);
-		vector4.z = (vector3.z = b.max.z);
-		vector4.x = (vector.x = b.min.x);
-		vector3.x = (vector2.x = b.max.x);
-		vector = base.transform.TransformPoint(vector);
-		vector2 = base.transform.TransformPoint(vector2);
-		vector3 = base.transform.TransformPoint(vector3);
-		vector4 = base.transform.TransformPoint(vector4);
-		Gizmos.DrawLine(a_parent.TransformPoint(vector), a_parent.TransformPoint(vector2));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector2), a_parent.TransformPoint(vector3));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector3), a_parent.TransformPoint(vector4));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector4), a_parent.TransformPoint(vector));
+		maxXMinZ.z = (minXMinZ.z = b.min.z);
+		minXMaxZ.z = (maxXMaxZ.z = b.max.z);
+		minXMaxZ.x = (minXMinZ.x = b.min.x);
+		maxXMaxZ.x = (maxXMinZ.x = b.max.x);
+		minXMinZ = base.transform.TransformPoint(minXMinZ);
+		maxXMinZ = base.transform.TransformPoint(maxXMinZ);
+		maxXMaxZ = base.transform.TransformPoint(maxXMaxZ);
+		minXMaxZ = base.transform.TransformPoint(minXMaxZ);
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMinZ), a_parent.TransformPoint(maxXMinZ));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMinZ), a_parent.TransformPoint(maxXMaxZ));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMaxZ), a_parent.TransformPoint(minXMaxZ));
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMaxZ), a_parent.TransformPoint(minXMinZ));
 		// The top face is the base offset upward by the box height, e.g. min.y 2 and size.y 3 puts
 		// the top at y 5.
-		Vector3 vector5 = new Vector3(0f, b.size.y, 0f);
-		Gizmos.DrawLine(a_parent.TransformPoint(vector), a_parent.TransformPoint(vector + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector2), a_parent.TransformPoint(vector2 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector3), a_parent.TransformPoint(vector3 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector4), a_parent.TransformPoint(vector4 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector + vector5), a_parent.TransformPoint(vector2 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector2 + vector5), a_parent.TransformPoint(vector3 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector3 + vector5), a_parent.TransformPoint(vector4 + vector5));
-		Gizmos.DrawLine(a_parent.TransformPoint(vector4 + vector5), a_parent.TransformPoint(vector + vector5));
+		Vector3 heightOffset = new Vector3(0f, b.size.y, 0f);
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMinZ), a_parent.TransformPoint(minXMinZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMinZ), a_parent.TransformPoint(maxXMinZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMaxZ), a_parent.TransformPoint(maxXMaxZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMaxZ), a_parent.TransformPoint(minXMaxZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMinZ + heightOffset), a_parent.TransformPoint(maxXMinZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMinZ + heightOffset), a_parent.TransformPoint(maxXMaxZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(maxXMaxZ + heightOffset), a_parent.TransformPoint(minXMaxZ + heightOffset));
+		Gizmos.DrawLine(a_parent.TransformPoint(minXMaxZ + heightOffset), a_parent.TransformPoint(minXMinZ + heightOffset));
 	}
 
 	/// <summary>
@@ -153,27 +153,27 @@ public class DynamicTrackRef : TrackRefBase
 	/// </summary>
 	public void DrawBoundsWorld(Bounds b)
 	{
-		Vector3 vector = new Vector3(0f, b.min.y, 0f);
-		Vector3 vector2 = vector;
-		Vector3 vector3 = vector;
-		Vector3 vector4 = vector;
-		vector2.z = (vector.z = b.min.z);
-		vector4.z = (vector3.z = b.max.z);
-		vector4.x = (vector.x = b.min.x);
-		vector3.x = (vector2.x = b.max.x);
-		Gizmos.DrawLine(vector, vector2);
-		Gizmos.DrawLine(vector2, vector3);
-		Gizmos.DrawLine(vector3, vector4);
-		Gizmos.DrawLine(vector4, vector);
-		Vector3 vector5 = new Vector3(0f, b.size.y, 0f);
-		Gizmos.DrawLine(vector, vector + vector5);
-		Gizmos.DrawLine(vector2, vector2 + vector5);
-		Gizmos.DrawLine(vector3, vector3 + vector5);
-		Gizmos.DrawLine(vector4, vector4 + vector5);
-		Gizmos.DrawLine(vector + vector5, vector2 + vector5);
-		Gizmos.DrawLine(vector2 + vector5, vector3 + vector5);
-		Gizmos.DrawLine(vector3 + vector5, vector4 + vector5);
-		Gizmos.DrawLine(vector4 + vector5, vector + vector5);
+		Vector3 minXMinZ = new Vector3(0f, b.min.y, 0f);
+		Vector3 maxXMinZ = minXMinZ;
+		Vector3 maxXMaxZ = minXMinZ;
+		Vector3 minXMaxZ = minXMinZ;
+		maxXMinZ.z = (minXMinZ.z = b.min.z);
+		minXMaxZ.z = (maxXMaxZ.z = b.max.z);
+		minXMaxZ.x = (minXMinZ.x = b.min.x);
+		maxXMaxZ.x = (maxXMinZ.x = b.max.x);
+		Gizmos.DrawLine(minXMinZ, maxXMinZ);
+		Gizmos.DrawLine(maxXMinZ, maxXMaxZ);
+		Gizmos.DrawLine(maxXMaxZ, minXMaxZ);
+		Gizmos.DrawLine(minXMaxZ, minXMinZ);
+		Vector3 heightOffset = new Vector3(0f, b.size.y, 0f);
+		Gizmos.DrawLine(minXMinZ, minXMinZ + heightOffset);
+		Gizmos.DrawLine(maxXMinZ, maxXMinZ + heightOffset);
+		Gizmos.DrawLine(maxXMaxZ, maxXMaxZ + heightOffset);
+		Gizmos.DrawLine(minXMaxZ, minXMaxZ + heightOffset);
+		Gizmos.DrawLine(minXMinZ + heightOffset, maxXMinZ + heightOffset);
+		Gizmos.DrawLine(maxXMinZ + heightOffset, maxXMaxZ + heightOffset);
+		Gizmos.DrawLine(maxXMaxZ + heightOffset, minXMaxZ + heightOffset);
+		Gizmos.DrawLine(minXMaxZ + heightOffset, minXMinZ + heightOffset);
 	}
 
 	public override TrackBase CreateTrackPiece()
