@@ -88,8 +88,8 @@ public class CharacterManager_Valteria : CharacterManager
         m_MatSkate.mainTexture = m_AvatarTextures[index];
         // The breakable variant is named after the item plus "_Destructable", e.g.
         // "Boardslide_Destructable".
-        GameObject gameObject = (GameObject)SingletonMonoBehaviour<AssetBundleManager>.Instance.LoadAssetSync(args.bundleName, name + "_Destructable", typeof(GameObject));
-        m_SkateParentDestructable = Object.Instantiate(gameObject);
+        GameObject destructablePrefab = (GameObject)SingletonMonoBehaviour<AssetBundleManager>.Instance.LoadAssetSync(args.bundleName, name + "_Destructable", typeof(GameObject));
+        m_SkateParentDestructable = Object.Instantiate(destructablePrefab);
         Generic.ObjectAttach(m_SkateParentDestructable.transform, SingletonMonoBehaviour<PlayerController>.Instance.SkateboardRootTransform);
         // With child pieces, every child must carry a MeshRenderer; without children, the root
         // mesh is turned into a skinned mesh instead.
@@ -97,9 +97,9 @@ public class CharacterManager_Valteria : CharacterManager
         {
             for (int i = 0; i < m_SkateParentDestructable.transform.childCount; i++)
             {
-                MeshRenderer component = m_SkateParentDestructable.transform.GetChild(i).GetComponent<MeshRenderer>();
-                component.receiveShadows = false;
-                component.material = m_MatSkate;
+                MeshRenderer childRenderer = m_SkateParentDestructable.transform.GetChild(i).GetComponent<MeshRenderer>();
+                childRenderer.receiveShadows = false;
+                childRenderer.material = m_MatSkate;
             }
         }
         else
@@ -119,31 +119,31 @@ public class CharacterManager_Valteria : CharacterManager
     /// </summary>
     private void BoardslidePostProcess(GameObject skate, Transform boardBone)
     {
-        MeshFilter component = skate.GetComponent<MeshFilter>();
-        MeshRenderer component2 = skate.GetComponent<MeshRenderer>();
-        if (component != null && component2 != null)
+        MeshFilter meshFilter = skate.GetComponent<MeshFilter>();
+        MeshRenderer meshRenderer = skate.GetComponent<MeshRenderer>();
+        if (meshFilter != null && meshRenderer != null)
         {
-            Mesh sharedMesh = component.sharedMesh;
-            Material material = component2.material;
+            Mesh sharedMesh = meshFilter.sharedMesh;
+            Material material = meshRenderer.material;
             // A new mesh is built so the shared asset mesh stays unchanged; every vertex gets full
             // weight on bone 0 with an identity bind pose.
-            Mesh mesh2 = new Mesh();
-            mesh2.vertices = sharedMesh.vertices;
-            mesh2.uv = sharedMesh.uv;
-            mesh2.colors = sharedMesh.colors;
-            mesh2.bindposes = new Matrix4x4[1] { Matrix4x4.identity };
-            BoneWeight[] array = new BoneWeight[sharedMesh.vertexCount];
-            for (int i = 0; i < array.Length; i++)
+            Mesh skinnedMesh = new Mesh();
+            skinnedMesh.vertices = sharedMesh.vertices;
+            skinnedMesh.uv = sharedMesh.uv;
+            skinnedMesh.colors = sharedMesh.colors;
+            skinnedMesh.bindposes = new Matrix4x4[1] { Matrix4x4.identity };
+            BoneWeight[] boneWeights = new BoneWeight[sharedMesh.vertexCount];
+            for (int i = 0; i < boneWeights.Length; i++)
             {
-                array[i].boneIndex0 = 0;
-                array[i].weight0 = 1f;
+                boneWeights[i].boneIndex0 = 0;
+                boneWeights[i].weight0 = 1f;
             }
-            mesh2.boneWeights = array;
-            mesh2.triangles = sharedMesh.triangles;
-            Object.Destroy(component);
-            Object.Destroy(component2);
+            skinnedMesh.boneWeights = boneWeights;
+            skinnedMesh.triangles = sharedMesh.triangles;
+            Object.Destroy(meshFilter);
+            Object.Destroy(meshRenderer);
             SkinnedMeshRenderer skinnedMeshRenderer = skate.AddComponent<SkinnedMeshRenderer>();
-            skinnedMeshRenderer.sharedMesh = mesh2;
+            skinnedMeshRenderer.sharedMesh = skinnedMesh;
             skinnedMeshRenderer.receiveShadows = false;
             // Bounds are recomputed every frame so the board isn't culled once the bone carries it
             // away from its bind position.
@@ -172,28 +172,28 @@ public class CharacterManager_Valteria : CharacterManager
         }
         if (m_CurrentCharacter.m_UpdatedFace == CharacterManager.eFaceRenderType.Mesh)
         {
-            Transform transform = m_MeshTransform.Find("Mouth");
-            if (transform != null)
+            Transform mouthRoot = m_MeshTransform.Find("Mouth");
+            if (mouthRoot != null)
             {
                 // Mouth children are named "Model_1", "Model_2", … in mouth texture order; missing
                 // ones stay null.
                 m_HeadMeshes = new GameObject[m_CurrentCharacter.m_MouthTexture.Length];
                 for (int k = 0; k < m_CurrentCharacter.m_MouthTexture.Length; k++)
                 {
-                    Transform transform2 = transform.Find(string.Format("Model_{0}", (k + 1).ToString()));
-                    if (transform2 != null)
+                    Transform mouthModel = mouthRoot.Find(string.Format("Model_{0}", (k + 1).ToString()));
+                    if (mouthModel != null)
                     {
-                        m_HeadMeshes[k] = transform2.gameObject;
+                        m_HeadMeshes[k] = mouthModel.gameObject;
                     }
                 }
             }
         }
-        CharacterSkinTint component = loaded.GetComponent<CharacterSkinTint>();
+        CharacterSkinTint skinTint = loaded.GetComponent<CharacterSkinTint>();
         // Material 0 is never tinted; without a CharacterSkinTint both colours fall back to white.
         for (int l = 1; l < m_SegmentMaterial.Length; l++)
         {
-            m_SegmentMaterial[l].color = ((!(component == null)) ? component.m_Colour : Color.white);
-            m_SegmentMaterial[l].SetColor("_ShadeColor", (!(component == null)) ? component.m_ShadeColour : Color.white);
+            m_SegmentMaterial[l].color = ((!(skinTint == null)) ? skinTint.m_Colour : Color.white);
+            m_SegmentMaterial[l].SetColor("_ShadeColor", (!(skinTint == null)) ? skinTint.m_ShadeColour : Color.white);
         }
         // Runs last so the face is rebuilt from the textures just loaded.
         ResetFace();
@@ -206,19 +206,19 @@ public class CharacterManager_Valteria : CharacterManager
     /// </summary>
     private Texture2D LoadTextureFromBundle(string bundleName, string textureName)
     {
-        Texture2D texture2D = (Texture2D)SingletonMonoBehaviour<AssetBundleManager>.Instance.LoadAssetSync(bundleName, textureName, typeof(Texture2D));
-        if (texture2D == null)
+        Texture2D texture = (Texture2D)SingletonMonoBehaviour<AssetBundleManager>.Instance.LoadAssetSync(bundleName, textureName, typeof(Texture2D));
+        if (texture == null)
         {
             string path = string.Format("{0}/{1}_{2}.png", Application.persistentDataPath, bundleName.Replace('/', '_'), textureName);
             if (System.IO.File.Exists(path))
             {
                 byte[] data = System.IO.File.ReadAllBytes(path);
                 // LoadImage replaces the 2x2 placeholder size with the image's own size.
-                texture2D = new Texture2D(2, 2);
-                texture2D.LoadImage(data);
+                texture = new Texture2D(2, 2);
+                texture.LoadImage(data);
             }
         }
-        return texture2D;
+        return texture;
     }
 
     protected override bool ShouldDoFootstepSFX()
