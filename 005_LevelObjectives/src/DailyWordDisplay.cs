@@ -56,50 +56,50 @@ public class DailyWordDisplay : MonoBehaviour {
 		m_LetterTemplate.SetActive(true);
 		m_AnimatedLetters = new List<Transform>();
 		m_Labels = new List<UILabel>();
-		float num = 0f;
+		float totalWidth = 0f;
 		for (int i = 0; i < word.Length; i++) {
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_LetterTemplate);
-			Generic.ObjectAttach(gameObject.transform, m_Table.transform);
-			string text = word[i].ToString();
-			gameObject.name = text;
-			Transform transform = gameObject.transform.Find(jf.axu(375767580));
-			UILabel component = transform.GetComponent<UILabel>();
-			component.text = text;
-			m_Labels.Add(component);
-			transform.gameObject.SetActive(true);
-			Transform transform2 = gameObject.transform.Find(jf.axu(375768034));
-			component = transform2.GetComponent<UILabel>();
-			component.text = text;
-			m_Labels.Add(component);
+			GameObject letterCell = UnityEngine.Object.Instantiate(m_LetterTemplate);
+			Generic.ObjectAttach(letterCell.transform, m_Table.transform);
+			string letter = word[i].ToString();
+			letterCell.name = letter;
+			Transform firstLabel = letterCell.transform.Find(jf.axu(375767580));
+			UILabel label = firstLabel.GetComponent<UILabel>();
+			label.text = letter;
+			m_Labels.Add(label);
+			firstLabel.gameObject.SetActive(true);
+			Transform revealedLetter = letterCell.transform.Find(jf.axu(375768034));
+			label = revealedLetter.GetComponent<UILabel>();
+			label.text = letter;
+			m_Labels.Add(label);
 			// The width estimate counts one label per letter plus padding between letters.
-			num += component.width;
+			totalWidth += label.width;
 			if (i < word.Length - 1) {
-				num += m_Table.padding.x;
+				totalWidth += m_Table.padding.x;
 			}
 			// When animating, every revealed label starts hidden, and only the first revealedCount
 			// are queued to fade in.
 			if (animate) {
-				transform2.gameObject.SetActive(false);
+				revealedLetter.gameObject.SetActive(false);
 				if (i < revealedCount) {
-					m_AnimatedLetters.Add(transform2);
+					m_AnimatedLetters.Add(revealedLetter);
 				}
 			} else {
-				transform2.gameObject.SetActive(i < revealedCount);
-				transform2.transform.localScale = Vector3.one;
+				revealedLetter.gameObject.SetActive(i < revealedCount);
+				revealedLetter.transform.localScale = Vector3.one;
 			}
 		}
 		m_LetterTemplate.SetActive(false);
 		if (m_RegionWidget != null) {
 			// Shrinks all labels one font step at a time until the summed width fits the region.
 			// The list holds two labels per letter, so even indices are each letter's first label.
-			while (num > m_RegionWidget.width) {
-				num = 0f;
+			while (totalWidth > m_RegionWidget.width) {
+				totalWidth = 0f;
 				for (int j = 0; j < m_Labels.Count; j++) {
 					m_Labels[j].fontSize--;
 					if (j % 2 == 0) {
-						num += m_Labels[j].width;
+						totalWidth += m_Labels[j].width;
 						if (j < m_Labels.Count - 2) {
-							num += m_Table.padding.x * 2f;
+							totalWidth += m_Table.padding.x * 2f;
 						}
 					}
 				}
@@ -138,14 +138,14 @@ public class DailyWordDisplay : MonoBehaviour {
 
 	private void ShowLetterFinal(GameObject letter) {
 		letter.SetActive(true);
-		TweenAlpha component = letter.GetComponent<TweenAlpha>();
-		TweenScale component2 = letter.GetComponent<TweenScale>();
-		component.enabled = false;
-		component2.enabled = false;
+		TweenAlpha alphaTween = letter.GetComponent<TweenAlpha>();
+		TweenScale scaleTween = letter.GetComponent<TweenScale>();
+		alphaTween.enabled = false;
+		scaleTween.enabled = false;
 		// Sets the tweens' end values directly, so letters appear fully grown and opaque with no
 		// animation.
-		component.transform.GetComponent<UILabel>().alpha = component.to;
-		component2.transform.localScale = component2.to;
+		alphaTween.transform.GetComponent<UILabel>().alpha = alphaTween.to;
+		scaleTween.transform.localScale = scaleTween.to;
 	}
 
 	private IEnumerator RepositionRoutine() {
@@ -165,20 +165,20 @@ public class DailyWordDisplay : MonoBehaviour {
 		}
 		for (int i = 0; i < m_AnimatedLetters.Count; i++) {
 			m_AnimatedLetters[i].gameObject.SetActive(true);
-			UITweener uITweener = m_AnimatedLetters[i].GetComponent<TweenAlpha>();
-			uITweener.delay = 0f;
-			uITweener.ResetToBeginning();
-			uITweener.PlayForward();
-			uITweener = m_AnimatedLetters[i].GetComponent<TweenScale>();
-			uITweener.delay = 0f;
-			uITweener.ResetToBeginning();
-			uITweener.PlayForward();
-			AudioSource component = m_AnimatedLetters[i].parent.GetComponent<AudioSource>();
-			if (component != null) {
-				component.Play();
+			UITweener tweener = m_AnimatedLetters[i].GetComponent<TweenAlpha>();
+			tweener.delay = 0f;
+			tweener.ResetToBeginning();
+			tweener.PlayForward();
+			tweener = m_AnimatedLetters[i].GetComponent<TweenScale>();
+			tweener.delay = 0f;
+			tweener.ResetToBeginning();
+			tweener.PlayForward();
+			AudioSource audioSource = m_AnimatedLetters[i].parent.GetComponent<AudioSource>();
+			if (audioSource != null) {
+				audioSource.Play();
 			}
 			// The next letter starts after this letter's scale tween finishes.
-			yield return new WaitForSeconds(uITweener.duration);
+			yield return new WaitForSeconds(tweener.duration);
 		}
 		if (m_OnComplete != null) {
 			m_OnComplete();
