@@ -328,10 +328,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return value;
 		}
 
-		private bool CompareValues(Vector3 vector1, Vector3 vector2)
+		private bool CompareValues(Vector3 decrypted, Vector3 fakeCopy)
 		{
 			var epsilon = ObscuredCheatingDetector.Instance.vector3Epsilon;
-			return (Math.Abs(vector1.x - vector2.x) < epsilon && Math.Abs(vector1.y - vector2.y) < epsilon && Math.Abs(vector1.z - vector2.z) < epsilon);
+			return (Math.Abs(decrypted.x - fakeCopy.x) < epsilon && Math.Abs(decrypted.y - fakeCopy.y) < epsilon && Math.Abs(decrypted.z - fakeCopy.z) < epsilon);
 		}
 
 		private float Decrypt(int value)
@@ -365,10 +365,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredVector3(Vector3 value)
 		{
             // New instances always use the static key, whatever keys the operands had.
-            ObscuredVector3 o = new ObscuredVector3(Encrypt(value, cryptoKey));
+            ObscuredVector3 obscured = new ObscuredVector3(Encrypt(value, cryptoKey));
             if (ObscuredCheatingDetector.IsRunning())
-				o.fakeValue = value;
-			return o;
+				obscured.fakeValue = value;
+			return obscured;
 		}
 		
 		/// <summary>
