@@ -442,12 +442,12 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
             // squared distance from the layer origin, which orders the same as true distance
             // without a square root.
             if (isDynamic) {
-                retList.Sort ((obj,obj2)=>
-                              { return obj.layerSplineDist.CompareTo(obj2.layerSplineDist); });
+                retList.Sort ((left,right)=>
+                              { return left.layerSplineDist.CompareTo(right.layerSplineDist); });
             } else {
-                retList.Sort ((obj,obj2)=>
-                              { return (this.transform.position - obj.transform.position).sqrMagnitude.CompareTo
-                                  ((this.transform.position - obj2.transform.position).sqrMagnitude); });
+                retList.Sort ((left,right)=>
+                              { return (this.transform.position - left.transform.position).sqrMagnitude.CompareTo
+                                  ((this.transform.position - right.transform.position).sqrMagnitude); });
             }
         }
         return retList;
@@ -985,11 +985,11 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
     public void ClearAllObjectsConfigFlags(int mask)
     {
         List<ITrackObjectData> trackColl = GameObject_GetInterfacesInChildren.GetInterfacesInChildren<ITrackObjectData>(this.gameObject, true);
-        trackColl.ForEach((obj) => {
+        trackColl.ForEach((trackObject) => {
             // Only objects that actually lose a bit are flagged as modified.
-            if ((obj.activeConfigs & mask) != 0) {
-                obj.activeConfigs &= ~mask;
-                obj.activeConfigs |= configurationsModifiedFlag;
+            if ((trackObject.activeConfigs & mask) != 0) {
+                trackObject.activeConfigs &= ~mask;
+                trackObject.activeConfigs |= configurationsModifiedFlag;
             }
         }); // these objects have a parent class to provide this
     }
@@ -998,11 +998,11 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
     {
         List<ITrackObjectData> trackColl = GameObject_GetInterfacesInChildren.GetInterfacesInChildren<ITrackObjectData>(this.gameObject, true);
 
-        trackColl.ToList().ForEach((obj) => {
+        trackColl.ToList().ForEach((trackObject) => {
             // Only objects missing at least one of the bits are changed and flagged.
-            if ((obj.activeConfigs & mask) != mask) {
-                obj.activeConfigs |= mask;
-                obj.activeConfigs |= configurationsModifiedFlag;
+            if ((trackObject.activeConfigs & mask) != mask) {
+                trackObject.activeConfigs |= mask;
+                trackObject.activeConfigs |= configurationsModifiedFlag;
             }
         }); // these objects have a parent class to provide this
     }
@@ -1127,18 +1127,18 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
     public string[] FindMissingAssets (Context testContext)
     {
         string []assets = this.ListAssets(int.MaxValue, int.MaxValue);
-        var list = new List<string>();
+        var missingAssets = new List<string>();
         for (int i = 0; i < assets.Length; ++i) {
             var asset = assets[i];
             if (string.IsNullOrEmpty(asset))
                 continue;
             
             // Each missing asset is listed once, however many objects use it.
-            if (! ResMan.Instance.HasFile(testContext, asset) && ! list.Contains(asset) ) {
-                list.Add(asset);
+            if (! ResMan.Instance.HasFile(testContext, asset) && ! missingAssets.Contains(asset) ) {
+                missingAssets.Add(asset);
             }
         }
-        return list.ToArray();
+        return missingAssets.ToArray();
     }
 
 
@@ -1273,7 +1273,7 @@ public abstract class TrackLayer : MonoBehaviour, ValidationUtility.IValidatable
         if (outOfRangeObjects.Count > 0)
         {
             throw new ValidationException("The layer: " + this.name + " has track objects that fall out of the allocated range: " +
-                                          String.Join("\t\n", outOfRangeObjects.Select(obj => obj.name).ToArray()), outOfRangeObjects.First().gameObject);
+                                          String.Join("\t\n", outOfRangeObjects.Select(trackObject => trackObject.name).ToArray()), outOfRangeObjects.First().gameObject);
         }
     }
     #endregion
