@@ -51,26 +51,26 @@ public class TrackLayerMeta
         this.configCaches = new TrackLayerMeta.ConfigCache[_layerPrefab.configurationCount];
         List<ITrackObjectData> allTrackData = _layerPrefab.GetAllTrackData(true);
         List<ITrackObjectData> trackObjectDataList;
-        for (int index1 = 0; index1 < _layerPrefab.configurationCount; ++index1)
+        for (int configIdx = 0; configIdx < _layerPrefab.configurationCount; ++configIdx)
         {
-            this.configCaches[index1] = new TrackLayerMeta.ConfigCache();
+            this.configCaches[configIdx] = new TrackLayerMeta.ConfigCache();
             trackObjectDataList = new List<ITrackObjectData>(allTrackData.Count);
-            for (int index2 = 0; index2 < allTrackData.Count; ++index2)
+            for (int dataIdx = 0; dataIdx < allTrackData.Count; ++dataIdx)
             {
                 // Each configuration is tested as a single bit mask, so configuration index 3 is
                 // tested with flag 8.
-                if (TrackLayer.IsTrackDataActive(allTrackData[index2], 1 << index1, _decorationLevel))
-                    trackObjectDataList.Add(allTrackData[index2]);
+                if (TrackLayer.IsTrackDataActive(allTrackData[dataIdx], 1 << configIdx, _decorationLevel))
+                    trackObjectDataList.Add(allTrackData[dataIdx]);
             }
-            this.configCaches[index1].Set(this.layerPrefab, index1, _decorationLevel, trackObjectDataList);
+            this.configCaches[configIdx].Set(this.layerPrefab, configIdx, _decorationLevel, trackObjectDataList);
         }
-        List<int> intList = new List<int>();
+        List<int> nonIgnoredConfigIdxs = new List<int>();
         for (int configurationIndex = 0; configurationIndex < _layerPrefab.configurationCount; ++configurationIndex)
         {
             if (!_layerPrefab.GetConfiguration(configurationIndex).ignore)
-                intList.Add(configurationIndex);
+                nonIgnoredConfigIdxs.Add(configurationIndex);
         }
-        this.configOrder = intList.ToArray();
+        this.configOrder = nonIgnoredConfigIdxs.ToArray();
         this.configOrderPos = 0;
         // Runs after configOrderPos is set to 0, because the shuffle reads the entry at the
         // current position.
@@ -90,9 +90,9 @@ public class TrackLayerMeta
             return;
         // If the shuffle leaves the same configuration at the current position, the position is
         // advanced one step so the next pick is less likely to repeat it.
-        int num = this.configOrder[this.configOrderPos];
+        int previousConfigIdx = this.configOrder[this.configOrderPos];
         FenleZoUtils.Shuffle<int>(_deterministicRand, this.configOrder);
-        if (this.configOrder[this.configOrderPos] != num)
+        if (this.configOrder[this.configOrderPos] != previousConfigIdx)
             return;
         this.NextConfigOrder();
     }
@@ -110,10 +110,10 @@ public class TrackLayerMeta
     {
         if (this.configOrder.Length == 0)
             return -1;
-        int num = this.configOrderPos;
+        int currentPos = this.configOrderPos;
         // Wraps around, so with 3 entries the position goes 0, 1, 2, 0.
         this.configOrderPos = (this.configOrderPos + 1) % this.configOrder.Length;
-        return this.configOrder[num];
+        return this.configOrder[currentPos];
     }
 
     /// <summary>
@@ -132,9 +132,9 @@ public class TrackLayerMeta
             // The position advances before the read, so the entry at the position before the call
             // is only tried last.
             this.configOrderPos = (this.configOrderPos + 1) % this.configOrder.Length;
-            int num = this.configOrder[this.configOrderPos];
-            if (this.layerPrefab.GetConfiguration(num).IsSpeedInRange(speedLimit))
-                return num;
+            int configIdx = this.configOrder[this.configOrderPos];
+            if (this.layerPrefab.GetConfiguration(configIdx).IsSpeedInRange(speedLimit))
+                return configIdx;
         }
         Debug.LogError(string.Format("No config that supports a speed of {0} in layer {1}", speedLimit, this.layerPath), this.layerPrefab.gameObject);
         return -1;
@@ -143,13 +143,13 @@ public class TrackLayerMeta
     public void ResetCounts()
     {
         // Either dictionary may still be null before its Construct call has run.
-        Dictionary<string, int> dictionary1 = this.assetRequirements;
-        if (dictionary1 != null)
-            dictionary1.Clear();
-        Dictionary<Type, int> dictionary2 = this.objectRequirements;
-        if (dictionary2 == null)
+        Dictionary<string, int> assetReqs = this.assetRequirements;
+        if (assetReqs != null)
+            assetReqs.Clear();
+        Dictionary<Type, int> objectReqs = this.objectRequirements;
+        if (objectReqs == null)
             return;
-        dictionary2.Clear();
+        objectReqs.Clear();
     }
 
     public void AddTrack(string _trackPath, TrackBase _trackPrefab, TrackBase _lastTracksPrefab)
@@ -216,7 +216,7 @@ public class TrackLayerMeta
 
     public bool HasTracks(TrackCategory includingCategories, TrackCategory excludingCategories)
     {
-        bool flag = false;
+        bool hasMatchingTrack = false;
         using (Dictionary<string, TrackLayerCache>.Enumerator enumerator = this.trackLayerCaches.GetEnumerator())
         {
             while (enumerator.MoveNext())
@@ -226,10 +226,10 @@ public class TrackLayerMeta
                 // excludes none. The loop keeps going after the first match, but the result is the
                 // same.
                 if ((includingCategories == 0 || (categories & includingCategories) != 0) && (excludingCategories == 0 || (categories & excludingCategories) == 0))
-                    flag = true;
+                    hasMatchingTrack = true;
             }
         }
-        return flag;
+        return hasMatchingTrack;
     }
 
     /// <summary>
@@ -259,30 +259,30 @@ public class TrackLayerMeta
             this.configIdx = _configIdx;
             this.orderedTrackObjectData = _trackObjectDataList;
             this.contiguousGroupIdxs = new Dictionary<string, List<int>>();
-            for (int index1 = 0; index1 < this.orderedTrackObjectData.Count; ++index1)
+            for (int dataIdx = 0; dataIdx < this.orderedTrackObjectData.Count; ++dataIdx)
             {
-                ITrackObjectData trackObjectData1 = this.orderedTrackObjectData[index1];
+                ITrackObjectData trackObjectData = this.orderedTrackObjectData[dataIdx];
                 // Each group is gathered only the first time its name is seen; later members are
                 // skipped because the key already exists.
-                if (!string.IsNullOrEmpty(trackObjectData1.contiguousGroup) && !this.contiguousGroupIdxs.ContainsKey(trackObjectData1.contiguousGroup))
+                if (!string.IsNullOrEmpty(trackObjectData.contiguousGroup) && !this.contiguousGroupIdxs.ContainsKey(trackObjectData.contiguousGroup))
                 {
-                    List<int> intList = new List<int>();
-                    for (int index2 = 0; index2 < this.orderedTrackObjectData.Count; ++index2)
+                    List<int> groupIdxs = new List<int>();
+                    for (int otherIdx = 0; otherIdx < this.orderedTrackObjectData.Count; ++otherIdx)
                     {
-                        ITrackObjectData trackObjectData2 = this.orderedTrackObjectData[index2];
-                        if (trackObjectData2.contiguousGroup == trackObjectData1.contiguousGroup)
-                            intList.Add(index2);
+                        ITrackObjectData otherData = this.orderedTrackObjectData[otherIdx];
+                        if (otherData.contiguousGroup == trackObjectData.contiguousGroup)
+                            groupIdxs.Add(otherIdx);
                     }
-                    this.contiguousGroupIdxs.Add(trackObjectData1.contiguousGroup, intList);
+                    this.contiguousGroupIdxs.Add(trackObjectData.contiguousGroup, groupIdxs);
                 }
             }
         }
 
         public List<int> GetDataIndexesForGroup(string _key)
         {
-            List<int> intList;
+            List<int> groupIdxs;
             // Returns null, not an empty list, for an unknown group.
-            return this.contiguousGroupIdxs.TryGetValue(_key, out intList) ? intList : null;
+            return this.contiguousGroupIdxs.TryGetValue(_key, out groupIdxs) ? groupIdxs : null;
         }
     }
 }
