@@ -24,15 +24,15 @@ public class TrackLayerMetricVisualiser : MonoBehaviour
         this.allEntries.Clear();
         this.highestPopulation = 0;
         this.m_Size = _size;
-        for (int index1 = 0; index1 < _positions.Count; ++index1)
+        for (int posIdx = 0; posIdx < _positions.Count; ++posIdx)
         {
             // Positions are snapped to the nearest cube center in grid units. With size 2, the
             // point (3.1, 0, 5) lands on cell (2, 0, 3), after rounding 1.55 and 2.5.
-            Vector3 position = _positions[index1] / _size;
-            Vector3 vector3 = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y), Mathf.Round(position.z));
-            TrackLayerMetricVisualiser.Voxel voxel = this.GetVoxel(vector3);
+            Vector3 position = _positions[posIdx] / _size;
+            Vector3 cellPos = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y), Mathf.Round(position.z));
+            TrackLayerMetricVisualiser.Voxel voxel = this.GetVoxel(cellPos);
             TrackLayerMetricVisualiser.Entry entry;
-            entry.position = _positions[index1];
+            entry.position = _positions[posIdx];
             // Voxel is a struct, but entries is a shared list reference, so adding through the
             // copy still updates the stored voxel.
             voxel.entries.Add(entry);
@@ -50,11 +50,11 @@ public class TrackLayerMetricVisualiser : MonoBehaviour
             if (voxel.position == pos)
                 return this.voxels[index];
         }
-        TrackLayerMetricVisualiser.Voxel voxel1;
-        voxel1.position = pos;
-        voxel1.entries = new List<TrackLayerMetricVisualiser.Entry>();
-        this.voxels.Add(voxel1);
-        return voxel1;
+        TrackLayerMetricVisualiser.Voxel newVoxel;
+        newVoxel.position = pos;
+        newVoxel.entries = new List<TrackLayerMetricVisualiser.Entry>();
+        this.voxels.Add(newVoxel);
+        return newVoxel;
     }
 
     private void OnDrawGizmo3D()
