@@ -70,21 +70,21 @@ public class TrackLevelState : TrackControllerState
         if (this.m_Level.PickupLimits != null && this.m_Level.PickupLimits.Length != 0)
         {
             // The level asset is copied, so the limit changes below never write back into it.
-            PickupLimitData[] dst = new PickupLimitData[this.m_Level.PickupLimits.Length];
-            Array.Copy(this.m_Level.PickupLimits, dst, dst.Length);
-            for (int index = 0; index < dst.Length; ++index)
+            PickupLimitData[] pickupLimits = new PickupLimitData[this.m_Level.PickupLimits.Length];
+            Array.Copy(this.m_Level.PickupLimits, pickupLimits, pickupLimits.Length);
+            for (int index = 0; index < pickupLimits.Length; ++index)
             {
-                BrivaRo.PickupManager.FFPickupDefinition pickupDefition = dst[index].LoadPickupDefition();
+                BrivaRo.PickupManager.FFPickupDefinition pickupDefition = pickupLimits[index].LoadPickupDefition();
                 if (pickupDefition is SparksPickup)
                 {
-                    PickupLimitData pickupLimitData = dst[index];
+                    PickupLimitData pickupLimitData = pickupLimits[index];
                     // During the Qualify stage, spark pickups are capped at zero. In any other
                     // stage the Spark Hunter perk bonus is added to the level's limit.
                     pickupLimitData.MaxNumberInLevel = SingletonMonoBehaviour<CompetitionController>.Instance.CurrentCompetition.State != Competitions.CompetitionState.Qualifying ? pickupLimitData.MaxNumberInLevel + SingletonMonoBehaviour<PerkController>.Instance.GetScoreBonus(typeof (Perk_SparkHunter)) : 0;
-                    dst[index] = pickupLimitData;
+                    pickupLimits[index] = pickupLimitData;
                 }
             }
-            SingletonMonoBehaviour<PickupLimiter>.Instance.SetPickupLimits(dst);
+            SingletonMonoBehaviour<PickupLimiter>.Instance.SetPickupLimits(pickupLimits);
         }
         else
         {
@@ -109,7 +109,7 @@ public class TrackLevelState : TrackControllerState
 
     private float FastForwardToEndOfLevel()
     {
-        float num = 0.0f;
+        float totalLength = 0.0f;
         // Sized to the number of lane items.
         CyclicQueue<TrackQueueItem> cyclicQueue = new CyclicQueue<TrackQueueItem>(this.m_Level.LaneItems.Length);
         QueueConstructor queueConstructor = new QueueConstructor(512, QueueConstructor.LogReporting.DetailedLayerRejections);
@@ -123,7 +123,7 @@ public class TrackLevelState : TrackControllerState
         while (cyclicQueue.count > 0)
         {
             TrackQueueItem item = cyclicQueue.PopFront();
-            num += item.approxLength;
+            totalLength += item.approxLength;
             // A speed of -1 marks an item with no speed of its own; it takes the level's
             // configuration speed.
             if (item.speed == -1f)
@@ -131,25 +131,25 @@ public class TrackLevelState : TrackControllerState
             this.TrackBuilder.AddTrack(item, 0);
         }
         // Only logged. The level still builds with the full length and returns it.
-        if (num > this.m_MaxTrackLength)
-            Debug.LogError(string.Format("Currently, TrackLevelStates can only play tracks up to {2}m. Level {0} is {1}m in total length. Please re-export Meta or increase maxTrackLevelLength in the DecorationLevelSettings", this.m_Level.name, num, this.m_MaxTrackLength), this.Data);
-        return num;
+        if (totalLength > this.m_MaxTrackLength)
+            Debug.LogError(string.Format("Currently, TrackLevelStates can only play tracks up to {2}m. Level {0} is {1}m in total length. Please re-export Meta or increase maxTrackLevelLength in the DecorationLevelSettings", this.m_Level.name, totalLength, this.m_MaxTrackLength), this.Data);
+        return totalLength;
     }
 
     public void UpdateTrackObjects()
     {
         float _trackCullOffset;
-        Vector3 vector3 = this.m_GetPlayerPositionFunc();
-        float _playerWorldZ = vector3.z;
+        Vector3 playerPos = this.m_GetPlayerPositionFunc();
+        float _playerWorldZ = playerPos.z;
         TrackNode _closestTrack;
         float _trackTraversed;
         this.TrackBuilder.FindClosestNodeFast(_playerWorldZ, out _closestTrack, out _trackTraversed);
         this.TrackBuilder.SetCurrentNode(_closestTrack, 999);
         float _progressInTrack = this.TrackBuilder.currentNode.GetApproximateLengthFromTravelInTrack(_trackTraversed);
-        TrackNode trackNode = this.TrackBuilder.currentNode.FindRoot();
+        TrackNode rootNode = this.TrackBuilder.currentNode.FindRoot();
         // The cull offset is the player's distance past the root node in world z; it shrinks the
         // forward range so the whole window stays within m_MaxTrackLength.
-        _trackCullOffset = _playerWorldZ - trackNode.transform.position.z;
+        _trackCullOffset = _playerWorldZ - rootNode.transform.position.z;
         // The 0.001 margin keeps the back range above zero when the player sits on the root.
         this.TrackBuilder.currentNode.UpdateNodeTree(_progressInTrack, this.m_MaxTrackLength - _trackCullOffset, _trackCullOffset + 0.001f, this.m_MaxTrackLength - _trackCullOffset, _trackCullOffset + 0.001f, TrackLayer.RangeType.Partial, TrackNode.LayerMgrFlags.All);
     }
