@@ -46,11 +46,11 @@ public class PooledAssetProvider : MonoBehaviour, IThemedAssetProvider
 		List<PooledAssetProvider.AssetEntry> assetEntries = this.CompileAssetEntries();
 
 		// Slowest first, so a capped log still shows the most expensive pools.
-		List<PooledAssetProvider.AssetEntry> list = (from e in assetEntries
+		List<PooledAssetProvider.AssetEntry> sortedEntries = (from e in assetEntries
 		orderby measuredTime(e.pool) descending
 		select e).ToList<PooledAssetProvider.AssetEntry>();
 		StringBuilder stringBuilder = new StringBuilder();
-		stringBuilder.AppendLine(title + ": " + list.Count);
+		stringBuilder.AppendLine(title + ": " + sortedEntries.Count);
 		stringBuilder.Append(" # : load time ms : theme : path");
 		Dictionary<string, TrackAssetPoolGroup>.Enumerator enumerator = this.themedPools.GetEnumerator();
 		while (enumerator.MoveNext())
@@ -60,30 +60,30 @@ public class PooledAssetProvider : MonoBehaviour, IThemedAssetProvider
 		}
 		stringBuilder.AppendLine();
 		int j;
-		for (j = 0; j < list.Count; j++)
+		for (j = 0; j < sortedEntries.Count; j++)
 		{
-			PooledAssetProvider.AssetEntry assetEntry = list[j];
-			string str = string.Format("{0,8:N3}", measuredTime(assetEntry.pool) * 1000f);
-			string text = string.Empty;
+			PooledAssetProvider.AssetEntry assetEntry = sortedEntries[j];
+			string timeText = string.Format("{0,8:N3}", measuredTime(assetEntry.pool) * 1000f);
+			string padding = string.Empty;
 			// Pads the theme column to 15 characters; a theme of 15 or more characters gets no
 			// padding.
-			while (text.Length < 15 - assetEntry.theme.Length)
+			while (padding.Length < 15 - assetEntry.theme.Length)
 			{
-				text += " ";
+				padding += " ";
 			}
-			string str2 = (!useGenericName) ? assetEntry.assetPath : ResourceMan.ResMan.PrettyAssetName(assetEntry.assetPath);
+			string displayPath = (!useGenericName) ? assetEntry.assetPath : ResourceMan.ResMan.PrettyAssetName(assetEntry.assetPath);
 			stringBuilder.AppendLine(string.Format("{0,5}  {1}  {2}{3} : {4}", new object[]
 			{
 				j.ToString("0000"),
-				str,
+				timeText,
 				assetEntry.theme,
-				text,
-				str2
+				padding,
+				displayPath
 			}));
 			// Printing stops once the entry at index cap has been written.
-			if (j >= cap && j < list.Count)
+			if (j >= cap && j < sortedEntries.Count)
 			{
-				stringBuilder.AppendLine("... but the remaining " + (list.Count - cap) + " are hidden.");
+				stringBuilder.AppendLine("... but the remaining " + (sortedEntries.Count - cap) + " are hidden.");
 				break;
 			}
 		}
@@ -92,25 +92,25 @@ public class PooledAssetProvider : MonoBehaviour, IThemedAssetProvider
 
 	public List<PooledAssetProvider.AssetEntry> CompileAssetEntries()
 	{
-		List<PooledAssetProvider.AssetEntry> list = new List<PooledAssetProvider.AssetEntry>();
+		List<PooledAssetProvider.AssetEntry> entries = new List<PooledAssetProvider.AssetEntry>();
 		Dictionary<string, TrackAssetPoolGroup>.Enumerator enumerator = this.themedPools.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			KeyValuePair<string, TrackAssetPoolGroup> keyValuePair = enumerator.Current;
-			string key = keyValuePair.Key;
-			TrackAssetPoolGroup value = enumerator.Current.Value;
-			Dictionary<string, AssetPool>.Enumerator uniquePoolsEnumerator = value.GetUniquePoolsEnumerator();
+			string themeName = keyValuePair.Key;
+			TrackAssetPoolGroup poolGroup = enumerator.Current.Value;
+			Dictionary<string, AssetPool>.Enumerator uniquePoolsEnumerator = poolGroup.GetUniquePoolsEnumerator();
 			while (uniquePoolsEnumerator.MoveNext())
 			{
-				list.Add(new PooledAssetProvider.AssetEntry
+				entries.Add(new PooledAssetProvider.AssetEntry
 				{
 					assetPath = uniquePoolsEnumerator.Current.Key,
-					theme = key,
+					theme = themeName,
 					pool = uniquePoolsEnumerator.Current.Value
 				});
 			}
 		}
-		return list;
+		return entries;
 	}
 
 	public Dictionary<string, TrackAssetPoolGroup>.Enumerator GetThemedPoolEnumerator()
@@ -204,8 +204,8 @@ public class PooledAssetProvider : MonoBehaviour, IThemedAssetProvider
 	public bool TryTakeAsset(string assetPath, ResourceMan.Context context, out AssetToken assetToken)
 	{
 		AssetPool assetPool;
-		string text;
-		if (this.GetAssetPool(assetPath, context, out assetPool, out text))
+		string themeName;
+		if (this.GetAssetPool(assetPath, context, out assetPool, out themeName))
 		{
 			// A true result means a pool was found, not that an instance was taken; assetToken can
 			// still be null here.
@@ -229,8 +229,8 @@ public class PooledAssetProvider : MonoBehaviour, IThemedAssetProvider
 				Dictionary<string, TrackAssetPoolGroup>.KeyCollection.Enumerator enumerator = this.themedPools.Keys.GetEnumerator();
 				while (enumerator.MoveNext())
 				{
-					string str = enumerator.Current;
-					stringBuilder.Append(str + " ");
+					string theme = enumerator.Current;
+					stringBuilder.Append(theme + " ");
 				}
 				throw new Exception("operation for: " + assetPath + " within theme(s): " + context + " found no TrackAssetPoolGroup for theme: " + stringBuilder.ToString());
 			}
