@@ -103,7 +103,7 @@ namespace LevelObjectives
             base.Update();
             if (this.State == LevelObjectiveInstance.eState.Active && !base.IsComplete && this.DoingManual && (string.IsNullOrEmpty(this.Definition.Zone) || SingletonMonoBehaviour<PlayerController>.Instance.ZoneDetector.IsZoneActive(this.Definition.Zone)))
             {
-                float currentDist = this.CurrentDist;
+                float previousDist = this.CurrentDist;
                 // Adds this frame's movement delta; the counter is not reset on activation, so
                 // restored or earlier progress carries over.
                 this.CurrentDist += SingletonMonoBehaviour<PlayerController>.Instance.CurrentVelocityDelta;
@@ -119,9 +119,9 @@ namespace LevelObjectives
                     // Reports only when a multiple is crossed: with step 10, going from 19.6 to
                     // 20.1 gives remainders 9 then 0 and reports once; staying at 20.x does not
                     // report again.
-                    int num = (int)currentDist % (int)this.Definition.ReportProgressMeters;
-                    int num2 = (int)this.CurrentDist % (int)this.Definition.ReportProgressMeters;
-                    if (num2 == 0 && num2 != num)
+                    int previousRemainder = (int)previousDist % (int)this.Definition.ReportProgressMeters;
+                    int currentRemainder = (int)this.CurrentDist % (int)this.Definition.ReportProgressMeters;
+                    if (currentRemainder == 0 && currentRemainder != previousRemainder)
                     {
                         this.ReportProgressChanged(false);
                     }
