@@ -60,12 +60,12 @@ namespace LevelObjectives {
 
 		public override IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()
 		{
-			List<LevelObjectiveDefinition.IntroCameraInfo> list = new List<LevelObjectiveDefinition.IntroCameraInfo>();
+			List<LevelObjectiveDefinition.IntroCameraInfo> introCameras = new List<LevelObjectiveDefinition.IntroCameraInfo>();
 			if (m_introCamerasList.Count > 0)
 			{
-				list.Add(SelectIntroCameraInfo());
+				introCameras.Add(SelectIntroCameraInfo());
 			}
-			return list;
+			return introCameras;
 		}
 
 		protected override void OnActivated()
@@ -96,35 +96,35 @@ namespace LevelObjectives {
 				return;
 			}
 			int i = 0;
-			bool flag = false;
-			bool flag2 = false;
+			bool stageReached = false;
+			bool lastStageReached = false;
 			int index = SelectValidObjectiveIndex(PlayerXPLevelAtStart);
-			long num = total + toAdd;
+			long newTotal = total + toAdd;
 			// Starts at the current stage, and can pass several stages in one score change.
 			for (i = targetCurrentLevel; i < Definition.TargetScores.GetLength(0); i++)
 			{
 				index = Math.Min(PlayerXPLevelAtStart, Definition.TargetScores[i].Stage.Length - 1);
-				if (num >= Definition.TargetScores[i].Stage[index])
+				if (newTotal >= Definition.TargetScores[i].Stage[index])
 				{
 					// Reaching the final stage marks completion without moving past the last
 					// index.
 					if (targetCurrentLevel + 1 >= Definition.TargetScores.GetLength(0))
 					{
-						flag = true;
-						flag2 = true;
+						stageReached = true;
+						lastStageReached = true;
 					}
 					else
 					{
-						flag = true;
+						stageReached = true;
 						targetCurrentLevel++;
 					}
 				}
 			}
-			if (flag || flag2)
+			if (stageReached || lastStageReached)
 			{
 				ReportProgressChanged(false);
 			}
-			if (flag2)
+			if (lastStageReached)
 			{
 				CompleteObjective(false);
 			}
