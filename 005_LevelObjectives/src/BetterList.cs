@@ -41,12 +41,12 @@ public class BetterList<T>
 	private void AllocateMore()
 	{
 		// Doubles capacity, at least 32.
-		T[] array = (this.buffer == null) ? new T[32] : new T[Mathf.Max(this.buffer.Length << 1, 32)];
+		T[] newBuffer = (this.buffer == null) ? new T[32] : new T[Mathf.Max(this.buffer.Length << 1, 32)];
 		if (this.buffer != null && this.size > 0)
 		{
-			this.buffer.CopyTo(array, 0);
+			this.buffer.CopyTo(newBuffer, 0);
 		}
-		this.buffer = array;
+		this.buffer = newBuffer;
 	}
 	
 	/// <summary>
@@ -58,12 +58,12 @@ public class BetterList<T>
 		{
 			if (this.size < this.buffer.Length)
 			{
-				T[] array = new T[this.size];
+				T[] trimmed = new T[this.size];
 				for (int i = 0; i < this.size; i++)
 				{
-					array[i] = this.buffer[i];
+					trimmed[i] = this.buffer[i];
 				}
-				this.buffer = array;
+				this.buffer = trimmed;
 			}
 		}
 		else
@@ -155,10 +155,10 @@ public class BetterList<T>
 	{
 		if (this.buffer != null)
 		{
-			EqualityComparer<T> @default = EqualityComparer<T>.Default;
+			EqualityComparer<T> equalityComparer = EqualityComparer<T>.Default;
 			for (int i = 0; i < this.size; i++)
 			{
-				if (@default.Equals(this.buffer[i], item))
+				if (equalityComparer.Equals(this.buffer[i], item))
 				{
 					// Later entries shift down one and the freed last slot is defaulted so it
 					// holds no reference.
@@ -215,24 +215,24 @@ public class BetterList<T>
 	[DebuggerHidden]
 	public void Sort(BetterList<T>.CompareFunc comparer)
 	{
-		int num = 0;
-		int num2 = this.size - 1;
-		bool flag = true;
-		while (flag)
+		int start = 0;
+		int lastIndex = this.size - 1;
+		bool swapped = true;
+		while (swapped)
 		{
-			flag = false;
-			for (int i = num; i < num2; i++)
+			swapped = false;
+			for (int i = start; i < lastIndex; i++)
 			{
 				if (comparer(this.buffer[i], this.buffer[i + 1]) > 0)
 				{
-					T t = this.buffer[i];
+					T temp = this.buffer[i];
 					this.buffer[i] = this.buffer[i + 1];
-					this.buffer[i + 1] = t;
-					flag = true;
+					this.buffer[i + 1] = temp;
+					swapped = true;
 				}
-				else if (!flag)
+				else if (!swapped)
 				{
-					num = ((i != 0) ? (i - 1) : 0);
+					start = ((i != 0) ? (i - 1) : 0);
 				}
 			}
 		}
