@@ -79,10 +79,10 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 			global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage sparksCostPackage = costs[i] as global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage;
 			if (sparksCostPackage != null)
 			{
-				int num;
-				global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375759943), out num);
+				int sparksBalance;
+				global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375759943), out sparksBalance);
 				// Compares against the decrypted amount, so a balance equal to the cost passes.
-				if (num < sparksCostPackage.decryptedSparks)
+				if (sparksBalance < sparksCostPackage.decryptedSparks)
 				{
 					return false;
 				}
@@ -90,9 +90,9 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 			global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage kudosCostPackage = costs[i] as global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
 			if (kudosCostPackage != null)
 			{
-				int num2;
-				global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375729622), out num2);
-				if (num2 < kudosCostPackage.decryptedKudos)
+				int kudosBalance;
+				global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375729622), out kudosBalance);
+				if (kudosBalance < kudosCostPackage.decryptedKudos)
 				{
 					return false;
 				}
@@ -170,7 +170,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 	public void PurchaseAtUITransform(global::UnityEngine.Transform itemTransform, global::SelnoRelClient.Store.Core.StoreItem item, global::BrivaRo.Store.StoreManagerBase.SuccessHandler onSuccess, global::BrivaRo.Store.StoreManagerBase.FailureHandler onFailure)
 	{
 		this.ReserveItemPurchase(item, itemTransform);
-		global::BrivaRo.Store.StoreManagerBase.SuccessHandler onSuccess2 = delegate(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
+		global::BrivaRo.Store.StoreManagerBase.SuccessHandler successWrapper = delegate(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
 		{
 			this.ClearPurchaseInformationUIStack(itemTransform);
 			if (onSuccess != null)
@@ -178,7 +178,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				onSuccess.Invoke(item);
 			}
 		};
-		global::BrivaRo.Store.StoreManagerBase.FailureHandler onFailure2 = delegate(global::SelnoRelClient.Store.Core.StoreItem failedItem)
+		global::BrivaRo.Store.StoreManagerBase.FailureHandler failureWrapper = delegate(global::SelnoRelClient.Store.Core.StoreItem failedItem)
 		{
 			this.ClearPurchaseInformationUIStack(itemTransform);
 			if (onFailure != null)
@@ -186,7 +186,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				onFailure.Invoke(item);
 			}
 		};
-		base.Purchase(item, onSuccess2, onFailure2);
+		base.Purchase(item, successWrapper, failureWrapper);
 	}
 
 	public override bool IsItemPurchased(int storeItemId)
@@ -234,7 +234,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage sparksCostPackage = item.Costs[0] as global::SelnoRelClient.Welrovio.StoreItems.SparksCostPackage;
 				if (sparksCostPackage != null)
 				{
-					global::System.Action action = delegate()
+					global::System.Action spendSparks = delegate()
 					{
 						// Sparks purchases save the inventory before reporting success; the Kudos
 						// branch below does not.
@@ -245,20 +245,20 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 							onSuccess.Invoke(item);
 						}
 					};
-					int num;
-					global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375759943), out num);
+					int sparksBalance;
+					global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375759943), out sparksBalance);
 					// When funds fall short the popup is given the shortfall, for example a
 					// 120-Sparks cost with 45 held shows 75. Its first callback continues the
 					// purchase and its second fails it.
-					if (num < sparksCostPackage.decryptedSparks)
+					if (sparksBalance < sparksCostPackage.decryptedSparks)
 					{
 						if (this.OnAttemptPurchaseSparks != null)
 						{
 							this.OnAttemptPurchaseSparks(item);
 						}
-						global::UISingletonScreen<global::CantAffordSparks>.Instance.ShowCantAffordPopup(sparksCostPackage.decryptedSparks - num, delegate
+						global::UISingletonScreen<global::CantAffordSparks>.Instance.ShowCantAffordPopup(sparksCostPackage.decryptedSparks - sparksBalance, delegate
 						{
-							action.Invoke();
+							spendSparks.Invoke();
 						}, delegate
 						{
 							if (onFailure != null)
@@ -269,7 +269,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 					}
 					else
 					{
-						action.Invoke();
+						spendSparks.Invoke();
 					}
 				}
 				else
@@ -277,7 +277,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 					global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage kudosCostPackage = item.Costs[0] as global::SelnoRelClient.Welrovio.StoreItems.KudosCostPackage;
 					if (kudosCostPackage != null)
 					{
-						global::System.Action action2 = delegate()
+						global::System.Action spendKudos = delegate()
 						{
 							global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375729622)), true, -kudosCostPackage.decryptedKudos);
 							if (onSuccess != null)
@@ -285,17 +285,17 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 								onSuccess.Invoke(item);
 							}
 						};
-						int num2;
-						global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375729622), out num2);
-						if (num2 < kudosCostPackage.decryptedKudos)
+						int kudosBalance;
+						global::SingletonMonoBehaviour<global::User>.Instance.GetSetting(global::jf.axu(375729622), out kudosBalance);
+						if (kudosBalance < kudosCostPackage.decryptedKudos)
 						{
 							if (this.OnAttemptPurchaseKudos != null)
 							{
 								this.OnAttemptPurchaseKudos(item);
 							}
-							global::UISingletonScreen<global::CantAffordKudos>.Instance.ShowCantAffordPopup(kudosCostPackage.decryptedKudos - num2, delegate
+							global::UISingletonScreen<global::CantAffordKudos>.Instance.ShowCantAffordPopup(kudosCostPackage.decryptedKudos - kudosBalance, delegate
 							{
-								action2.Invoke();
+								spendKudos.Invoke();
 							}, delegate
 							{
 								if (onFailure != null)
@@ -306,7 +306,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 						}
 						else
 						{
-							action2.Invoke();
+							spendKudos.Invoke();
 						}
 					}
 					else
@@ -331,7 +331,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 		// either outcome.
 		global::SingletonMonoBehaviour<global::GameController>.Instance.AddAppBackgroundSyncLock();
 		global::UISingletonScreen<global::WaitScreen>.Instance.ShowMenu();
-		global::BrivaRo.Store.StoreManagerBase.SuccessHandler onSuccess2 = delegate(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
+		global::BrivaRo.Store.StoreManagerBase.SuccessHandler successWrapper = delegate(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
 		{
 			global::UISingletonScreen<global::WaitScreen>.Instance.HideMenu();
 			global::SingletonMonoBehaviour<global::GameController>.Instance.ReleaseAppBackgroundSyncLock();
@@ -340,7 +340,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				onSuccess.Invoke(purchasedItem);
 			}
 		};
-		global::BrivaRo.Store.StoreManagerBase.FailureHandler onFailure2 = delegate(global::SelnoRelClient.Store.Core.StoreItem failedItem)
+		global::BrivaRo.Store.StoreManagerBase.FailureHandler failureWrapper = delegate(global::SelnoRelClient.Store.Core.StoreItem failedItem)
 		{
 			global::UISingletonScreen<global::WaitScreen>.Instance.HideMenu();
 			global::SingletonMonoBehaviour<global::GameController>.Instance.ReleaseAppBackgroundSyncLock();
@@ -349,7 +349,7 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 				onFailure.Invoke(failedItem);
 			}
 		};
-		base.ProcessCostsIAP(item, iapCost, onSuccess2, onFailure2);
+		base.ProcessCostsIAP(item, iapCost, successWrapper, failureWrapper);
 	}
 
 	/// <summary>
@@ -358,28 +358,28 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 	/// </summary>
 	public override void ProcessReward(global::SelnoRelClient.Store.Core.StoreItem item, global::SelnoRelClient.Store.Core.StoreRewardPackage rewardPackage, bool storingForLater)
 	{
-		global::System.Collections.Generic.List<global::CardDefinitionQuantity> list = new global::System.Collections.Generic.List<global::CardDefinitionQuantity>();
+		global::System.Collections.Generic.List<global::CardDefinitionQuantity> cards = new global::System.Collections.Generic.List<global::CardDefinitionQuantity>();
 		global::SelnoRelClient.Welrovio.StoreItems.SparksRewardPackage sparksRewardPackage = rewardPackage as global::SelnoRelClient.Welrovio.StoreItems.SparksRewardPackage;
 		if (sparksRewardPackage != null)
 		{
 			// UnityEngine.Random.Range with int arguments excludes the maximum, so min 10 and max
 			// 20 gives 10 to 19. When min equals max it returns min.
-			int num = global::UnityEngine.Random.Range(sparksRewardPackage.decryptedMinSparks, sparksRewardPackage.decryptedMaxSparks);
-			global::CardDefinition cardByName = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375759943));
-			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(cardByName, true, num);
+			int sparksAmount = global::UnityEngine.Random.Range(sparksRewardPackage.decryptedMinSparks, sparksRewardPackage.decryptedMaxSparks);
+			global::CardDefinition sparksCard = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375759943));
+			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(sparksCard, true, sparksAmount);
 		}
 		global::TicketsReward ticketsReward = rewardPackage as global::TicketsReward;
 		if (ticketsReward != null)
 		{
-			global::CardDefinition cardByName2 = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375761413));
-			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(cardByName2, true, ticketsReward.DecryptedQuantity);
+			global::CardDefinition ticketsCard = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375761413));
+			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(ticketsCard, true, ticketsReward.DecryptedQuantity);
 		}
 		global::SelnoRelClient.Welrovio.StoreItems.KudosRewardPackage kudosRewardPackage = rewardPackage as global::SelnoRelClient.Welrovio.StoreItems.KudosRewardPackage;
 		if (kudosRewardPackage != null)
 		{
-			int num2 = global::UnityEngine.Random.Range(kudosRewardPackage.decryptedMinKudos, kudosRewardPackage.decryptedMaxKudos);
-			global::CardDefinition cardByName3 = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375729622));
-			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(cardByName3, true, num2);
+			int kudosAmount = global::UnityEngine.Random.Range(kudosRewardPackage.decryptedMinKudos, kudosRewardPackage.decryptedMaxKudos);
+			global::CardDefinition kudosCard = global::SingletonMonoBehaviour<global::CardManager>.Instance.GetCardByName(global::jf.axu(375729622));
+			global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(kudosCard, true, kudosAmount);
 		}
 		global::CardPackRewardPackageBase cardPackRewardPackageBase = rewardPackage as global::CardPackRewardPackageBase;
 		if (cardPackRewardPackageBase != null)
@@ -387,24 +387,24 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 			// Cards are drawn only from those unlocked up to the player's current XP level.
 			global::CardDefinition[] unlockedCards = global::SingletonMonoBehaviour<global::CardManager>.Instance.DataClient.GetCardsUnlockedUptoXPLevel(global::SingletonMonoBehaviour<global::XPManager>.Instance.CurrentXPLevel.XPLevel);
 			global::CardDefinition[] generatedCards = global::SingletonMonoBehaviour<global::CardPackManager>.Instance.GenerateCardPack(global::System.Linq.Enumerable.ToList<global::CardDefinition>(unlockedCards), cardPackRewardPackageBase).ToArray();
-			list = global::CardDefinitionQuantity.CreateList(generatedCards);
-			for (int i = 0; i < list.Count; i++)
+			cards = global::CardDefinitionQuantity.CreateList(generatedCards);
+			for (int i = 0; i < cards.Count; i++)
 			{
 				// Cards are added with the flag false and the inventory is saved once after the
 				// loop, not once per card.
-				global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(list[i].Card, false, list[i].Quantity);
+				global::SingletonMonoBehaviour<global::CardManager>.Instance.AddToInventory(cards[i].Card, false, cards[i].Quantity);
 			}
 			global::SingletonMonoBehaviour<global::CardManager>.Instance.SaveInventory();
 			// When the reward is being stored for later, the opening screen is skipped but
 			// OnCardPackOpened still fires with the cards.
 			if (!storingForLater)
 			{
-				global::OpenCardPackScreen instance = global::UISingletonScreen<global::OpenCardPackScreen>.Instance;
-				instance.PrepareCardsForDisplay(item, list, new global::System.Action<global::UIScreen>(global::StoreManager.HideWaitScreen));
+				global::OpenCardPackScreen openCardPackScreen = global::UISingletonScreen<global::OpenCardPackScreen>.Instance;
+				openCardPackScreen.PrepareCardsForDisplay(item, cards, new global::System.Action<global::UIScreen>(global::StoreManager.HideWaitScreen));
 			}
 			if (this.OnCardPackOpened != null)
 			{
-				this.OnCardPackOpened(item, list);
+				this.OnCardPackOpened(item, cards);
 			}
 		}
 	}
@@ -430,9 +430,9 @@ internal sealed class StoreManager : global::BrivaRo.Store.StoreManagerBase
 		global::UnityEngine.Debug.LogError(global::jf.axu(375681478));
 	}
 
-	private static void HideWaitScreen(global::UIScreen s)
+	private static void HideWaitScreen(global::UIScreen screen)
 	{
-		s.HideMenu();
+		screen.HideMenu();
 	}
 
 	public sealed class PathInformation
