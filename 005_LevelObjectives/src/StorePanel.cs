@@ -49,24 +49,24 @@ public class StorePanel : global::MainMenuPanelController
 	[global::UnityEngine.ContextMenu("Recalculate Bounds")]
 	private void CalculateSectionBounds()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float sectionOffset = 0f;
+		float previousExtent = 0f;
 		for (int i = 0; i < this.m_PageSections.Length; i++)
 		{
-			float num3 = this.m_PageSections[i].CalculateGridHeight();
-			global::UIWidget component = this.m_PageSections[i].GetComponent<global::UIWidget>();
+			float gridHeight = this.m_PageSections[i].CalculateGridHeight();
+			global::UIWidget widget = this.m_PageSections[i].GetComponent<global::UIWidget>();
 			// The widget height is set from the grid before its bounds are read, so the layout
 			// uses the new height.
-			component.height = (int)num3;
-			global::UnityEngine.Bounds bounds = component.CalculateBounds();
+			widget.height = (int)gridHeight;
+			global::UnityEngine.Bounds bounds = widget.CalculateBounds();
 			if (i > 0)
 			{
-				num += bounds.extents.y + num2 + this.m_SectionSpacing;
+				sectionOffset += bounds.extents.y + previousExtent + this.m_SectionSpacing;
 			}
-			num2 = bounds.extents.y;
-			global::UnityEngine.Vector3 localPosition = component.transform.localPosition;
-			localPosition.y = -num;
-			component.transform.localPosition = localPosition;
+			previousExtent = bounds.extents.y;
+			global::UnityEngine.Vector3 localPosition = widget.transform.localPosition;
+			localPosition.y = -sectionOffset;
+			widget.transform.localPosition = localPosition;
 		}
 	}
 }
