@@ -53,17 +53,17 @@ public class StorePanelGroup : global::UnityEngine.MonoBehaviour
 
 	protected virtual global::UnityEngine.GameObject CreateTile(string name = null)
 	{
-		global::UnityEngine.GameObject gameObject = global::UnityEngine.Object.Instantiate<global::UnityEngine.GameObject>(this.m_TileTemplate);
-		global::UnityEngine.Transform transform = gameObject.transform;
+		global::UnityEngine.GameObject tile = global::UnityEngine.Object.Instantiate<global::UnityEngine.GameObject>(this.m_TileTemplate);
+		global::UnityEngine.Transform tileTransform = tile.transform;
 		// Reparenting keeps the world scale, so the local scale is reset to one to match the grid.
-		transform.parent = this.m_Grid.transform;
-		transform.localScale = global::UnityEngine.Vector3.one;
-		gameObject.layer = global::UnityEngine.LayerMask.NameToLayer(global::jf.axu(375728045));
+		tileTransform.parent = this.m_Grid.transform;
+		tileTransform.localScale = global::UnityEngine.Vector3.one;
+		tile.layer = global::UnityEngine.LayerMask.NameToLayer(global::jf.axu(375728045));
 		if (name != null)
 		{
-			gameObject.name = name;
+			tile.name = name;
 		}
-		return gameObject;
+		return tile;
 	}
 
 	public void ActivatePage()
@@ -80,9 +80,9 @@ public class StorePanelGroup : global::UnityEngine.MonoBehaviour
 
 	public virtual void OnBuyButtonClicked(global::UnityEngine.Transform itemTransform, global::SelnoRelClient.Store.Core.StoreItem item)
 	{
-		global::StoreManager instance = global::StoreManager.instance;
+		global::StoreManager storeManager = global::StoreManager.instance;
 		// No failure handler is passed, so a failed purchase only clears the reserved entry.
-		instance.PurchaseAtUITransform(itemTransform, item, new global::BrivaRo.Store.StoreManagerBase.SuccessHandler(global::StorePanelGroup.OnItemPurchased), null);
+		storeManager.PurchaseAtUITransform(itemTransform, item, new global::BrivaRo.Store.StoreManagerBase.SuccessHandler(global::StorePanelGroup.OnItemPurchased), null);
 	}
 
 	/// <summary>
@@ -93,9 +93,9 @@ public class StorePanelGroup : global::UnityEngine.MonoBehaviour
 	{
 		// Assumes maxPerLine is above zero. With zero the float division gives infinity or NaN and
 		// no usable height.
-		float num = global::UnityEngine.Mathf.Ceil((float)this.m_Grid.transform.childCount / (float)this.m_Grid.maxPerLine);
-		float num2 = 33f - this.m_Grid.transform.localPosition.y;
-		return this.m_Grid.cellHeight * num + num2;
+		float rowCount = global::UnityEngine.Mathf.Ceil((float)this.m_Grid.transform.childCount / (float)this.m_Grid.maxPerLine);
+		float margin = 33f - this.m_Grid.transform.localPosition.y;
+		return this.m_Grid.cellHeight * rowCount + margin;
 	}
 
 	private static void OnItemPurchased(global::SelnoRelClient.Store.Core.StoreItem purchasedItem)
