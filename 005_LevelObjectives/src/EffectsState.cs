@@ -118,11 +118,7 @@ public class EffectsState
 		MaterialTints = new MaterialTint[copy.MaterialTints.Length];
 		for (int i = 0; i < MaterialTints.Length; i++)
 		{
-			MaterialTint[] materialTints = MaterialTints;
-			int num = i;
-			MaterialTint[] materialTints2 = copy.MaterialTints;
-			int num2 = i;
-			materialTints[num] = materialTints2[num2];
+			MaterialTints[i] = copy.MaterialTints[i];
 		}
 	}
 
@@ -140,17 +136,17 @@ public class EffectsState
 		{
 			return GradientCopy(bGrad);
 		}
-		GradientColorKey[] array = new GradientColorKey[8];
-		GradientAlphaKey[] array2 = new GradientAlphaKey[8];
+		GradientColorKey[] colorKeys = new GradientColorKey[8];
+		GradientAlphaKey[] alphaKeys = new GradientAlphaKey[8];
 		for (int i = 0; i < 8; i++)
 		{
-			float num = (float)i / 7f;
-			Color32 color = LerpColour(aGrad.Evaluate(num), bGrad.Evaluate(num), t, useHSB);
-			array[i] = new GradientColorKey(color, num);
-			array2[i] = new GradientAlphaKey(color.a, num);
+			float keyTime = (float)i / 7f;
+			Color32 color = LerpColour(aGrad.Evaluate(keyTime), bGrad.Evaluate(keyTime), t, useHSB);
+			colorKeys[i] = new GradientColorKey(color, keyTime);
+			alphaKeys[i] = new GradientAlphaKey(color.a, keyTime);
 		}
 		Gradient gradient = new Gradient();
-		gradient.SetKeys(array, array2);
+		gradient.SetKeys(colorKeys, alphaKeys);
 		return gradient;
 	}
 
@@ -277,16 +273,16 @@ public class EffectsState
 	/// </summary>
 	private static void UpdateGradientTexture(Texture2D tex, Gradient gradient, int count)
 	{
-		Color[] array = new Color[count];
+		Color[] pixels = new Color[count];
 		if (tex.height != count || tex.width != 1)
 		{
 			tex.Resize(1, count);
 		}
 		for (int i = 0; i < count; i++)
 		{
-			array[i] = gradient.Evaluate(1f - (float)i / ((float)count - 1f));
+			pixels[i] = gradient.Evaluate(1f - (float)i / ((float)count - 1f));
 		}
-		tex.SetPixels(array);
+		tex.SetPixels(pixels);
 		tex.Apply(false);
 	}
 
