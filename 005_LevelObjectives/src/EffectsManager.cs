@@ -92,15 +92,15 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>, Validation
 			}
 			// Fog progress is the distance covered past the trigger point, e.g. a start of 100,
 			// range 50 and player z of 125 give t = 0.5.
-			float num = SingletonMonoBehaviour<PlayerController>.Instance.m_MiderelTransform.position.z - m_TransitionStart;
+			float distancePastStart = SingletonMonoBehaviour<PlayerController>.Instance.m_MiderelTransform.position.z - m_TransitionStart;
 			// m_TransitionRange is never zero here, because a zero trigger range takes the
 			// immediate-apply branch in DoEffect.
-			float t = Mathf.Clamp01(num / m_TransitionRange);
+			float t = Mathf.Clamp01(distancePastStart / m_TransitionRange);
 			// Bloom progress runs from 0 to 1 as the timer counts down, then is shaped by the
 			// target's curve.
-			float num2 = 1f - m_BloomLerpTime * m_BloomLerpTimeMultiplier;
-			num2 = m_CurrentTargetState.BloomCurve.Evaluate(num2);
-			m_CurrentEffect.Lerp(m_CurrentEffectState, m_CurrentTargetState, t, num2, useHSBColorLerp);
+			float bloomLerp = 1f - m_BloomLerpTime * m_BloomLerpTimeMultiplier;
+			bloomLerp = m_CurrentTargetState.BloomCurve.Evaluate(bloomLerp);
+			m_CurrentEffect.Lerp(m_CurrentEffectState, m_CurrentTargetState, t, bloomLerp, useHSBColorLerp);
 			m_CurrentEffect.ApplyLerped(m_SkyCameraRoot, cachedBloomComponent, m_GradientTexture);
 			// The transition ends only when both the bloom time has run out and the full distance
 			// is covered.
@@ -221,18 +221,18 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>, Validation
 	/// </summary>
 	public List<string> ListAllMaterialTintNames()
 	{
-		List<string> list = new List<string>();
+		List<string> tintNames = new List<string>();
 		for (int i = 0; i < m_EffectStates.Count; i++)
 		{
 			EffectsState effectsState = m_EffectStates[i];
 			for (int j = 0; j < effectsState.MaterialTints.Length; j++)
 			{
-				if (!list.Contains(effectsState.MaterialTints[j].Name))
+				if (!tintNames.Contains(effectsState.MaterialTints[j].Name))
 				{
-					list.Add(effectsState.MaterialTints[j].Name);
+					tintNames.Add(effectsState.MaterialTints[j].Name);
 				}
 			}
 		}
-		return list;
+		return tintNames;
 	}
 }
