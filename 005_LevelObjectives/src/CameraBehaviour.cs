@@ -197,16 +197,16 @@ public class CameraBehaviour : MonoBehaviour
 		{
 			currentSecY = 0f;
 		}
-		float num = (XAxisBendMax - XAxisBendMin) / 2f;
-		float num2 = (YAxisBendMax - YAxisBendMin) / 2f;
+		float xBendHalfRange = (XAxisBendMax - XAxisBendMin) / 2f;
+		float yBendHalfRange = (YAxisBendMax - YAxisBendMin) / 2f;
 		// Maps curve values of -1..1 onto Min..Max. With Min 2 and Max 6: -1 gives 2, 0 gives 4, 1
 		// gives 6. Durations must be above zero.
-		float num3 = XAxisBendCurve.Evaluate(currentSecX / XAxisBendDuration) * num + (num + XAxisBendMin);
-		float num4 = YAxisBendCurve.Evaluate(currentSecY / YAxisBendDuration) * num2 + (num2 + YAxisBendMin);
+		float xBend = XAxisBendCurve.Evaluate(currentSecX / XAxisBendDuration) * xBendHalfRange + (xBendHalfRange + XAxisBendMin);
+		float yBend = YAxisBendCurve.Evaluate(currentSecY / YAxisBendDuration) * yBendHalfRange + (yBendHalfRange + YAxisBendMin);
 		// Adds rather than assigns, so weighted contributions from several views accumulate in the
 		// global bend values.
-		curvedWorld._V_CW_X_Bend_Size_GLOBAL += num3 * weight;
-		curvedWorld._V_CW_Y_Bend_Size_GLOBAL += num4 * weight;
+		curvedWorld._V_CW_X_Bend_Size_GLOBAL += xBend * weight;
+		curvedWorld._V_CW_Y_Bend_Size_GLOBAL += yBend * weight;
 	}
 
 	public virtual void Reset()
