@@ -26,12 +26,12 @@ public class CameraBehaviourFollowShake : CameraBehaviourFollow
 		{
 			if (Time.timeScale > 0f)
 			{
-				float num = shakeDuration * shakeFullIntensityFraction;
+				float fullIntensityTime = shakeDuration * shakeFullIntensityFraction;
 				// Full strength until shakeFullIntensityFraction of the duration, then linear down
 				// to 0. For example, duration 2 and fraction 0.5 give 0.5 at 1.5 s.
-				float num2 = ((!(currentTime < num)) ? (1f - (currentTime - num) / (shakeDuration - num)) : 1f);
-				Vector3 rhs = new Vector3(Random.Range(-shakeIntensity.x, shakeIntensity.x), Random.Range(-shakeIntensity.y, shakeIntensity.y), Random.Range(-shakeIntensity.z, shakeIntensity.z));
-				position += rhs * num2;
+				float intensityScale = ((!(currentTime < fullIntensityTime)) ? (1f - (currentTime - fullIntensityTime) / (shakeDuration - fullIntensityTime)) : 1f);
+				Vector3 jitter = new Vector3(Random.Range(-shakeIntensity.x, shakeIntensity.x), Random.Range(-shakeIntensity.y, shakeIntensity.y), Random.Range(-shakeIntensity.z, shakeIntensity.z));
+				position += jitter * intensityScale;
 				currentTime += Time.deltaTime;
 			}
 		}
