@@ -34,20 +34,20 @@ public class UIPlaceholderTarget : MonoBehaviour
 	/// </summary>
 	private void OnValidate()
 	{
-		for (int num = CustomisableLabels.Count - 1; num >= 0; num--)
+		for (int labelIndex = CustomisableLabels.Count - 1; labelIndex >= 0; labelIndex--)
 		{
-			if (CustomisableLabels.Count((UILabel el) => el == CustomisableLabels[num]) > 1)
+			if (CustomisableLabels.Count((UILabel el) => el == CustomisableLabels[labelIndex]) > 1)
 			{
-				Debug.LogError("SimpleUI: More than one label with name '" + CustomisableLabels[num].name, base.gameObject);
-				CustomisableLabels.RemoveAt(num);
+				Debug.LogError("SimpleUI: More than one label with name '" + CustomisableLabels[labelIndex].name, base.gameObject);
+				CustomisableLabels.RemoveAt(labelIndex);
 			}
 		}
-		for (int num2 = CustomisableSprites.Count - 1; num2 >= 0; num2--)
+		for (int spriteIndex = CustomisableSprites.Count - 1; spriteIndex >= 0; spriteIndex--)
 		{
-			if (CustomisableSprites.Count((UISprite el) => el == CustomisableSprites[num2]) > 1)
+			if (CustomisableSprites.Count((UISprite el) => el == CustomisableSprites[spriteIndex]) > 1)
 			{
-				Debug.LogError("SimpleUI: More than one sprite with name '" + CustomisableSprites[num2].name, base.gameObject);
-				CustomisableSprites.RemoveAt(num2);
+				Debug.LogError("SimpleUI: More than one sprite with name '" + CustomisableSprites[spriteIndex].name, base.gameObject);
+				CustomisableSprites.RemoveAt(spriteIndex);
 			}
 		}
 	}
