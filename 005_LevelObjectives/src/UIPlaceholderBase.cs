@@ -34,23 +34,23 @@ public abstract class UIPlaceholderBase<T> : MonoBehaviour where T : Component
 		}
 		// The whole GameObject is cloned and attached here. m_Instance is set before
 		// UpdateInstance, because subclasses read Instance there.
-		GameObject gameObject = UnityEngine.Object.Instantiate(((Component)Prefab).gameObject);
-		Generic.ObjectAttach(gameObject.transform, base.transform);
-		m_Instance = gameObject.GetComponent<T>();
+		GameObject instanceObject = UnityEngine.Object.Instantiate(((Component)Prefab).gameObject);
+		Generic.ObjectAttach(instanceObject.transform, base.transform);
+		m_Instance = instanceObject.GetComponent<T>();
 		UpdateInstance();
 	}
 
 	private void UpdatePrefabPlaceholder()
 	{
-		UIWidget component = ((Component)Prefab).GetComponent<UIWidget>();
-		UIWidget component2 = GetComponent<UIWidget>();
-		if (component == null)
+		UIWidget prefabWidget = ((Component)Prefab).GetComponent<UIWidget>();
+		UIWidget placeholderWidget = GetComponent<UIWidget>();
+		if (prefabWidget == null)
 		{
 			Debug.LogWarning("Placeholder UIWidget not found on prefab " + Prefab.name, ((Component)Prefab).gameObject);
 			return;
 		}
-		component2.width = component.width;
-		component2.height = component.height;
+		placeholderWidget.width = prefabWidget.width;
+		placeholderWidget.height = prefabWidget.height;
 	}
 
 	private void Start()
