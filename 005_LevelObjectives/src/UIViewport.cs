@@ -21,21 +21,21 @@ public class UIViewport : MonoBehaviour
             // The camera is turned off while the top-left marker is inactive.
             if (this.topLeft.gameObject.activeInHierarchy)
             {
-                Vector3 vector = this.sourceCamera.WorldToScreenPoint(this.topLeft.position);
-                Vector3 vector2 = this.sourceCamera.WorldToScreenPoint(this.bottomRight.position);
+                Vector3 topLeftScreen = this.sourceCamera.WorldToScreenPoint(this.topLeft.position);
+                Vector3 bottomRightScreen = this.sourceCamera.WorldToScreenPoint(this.bottomRight.position);
                 // Screen y grows upward, so the top marker has the larger y. Example: on a
                 // 1080-pixel screen, markers at y 810 and 270 give a height fraction of 0.5 with
                 // fullSize 1, and the rect starts at y 0.25.
-                float num = this.fullSize * ((vector.y - vector2.y) / ((float) Screen.height));
-                Rect rect = new Rect(vector.x / ((float) Screen.width), vector2.y / ((float) Screen.height), (vector2.x - vector.x) / ((float) Screen.width), (vector.y - vector2.y) / ((float) Screen.height));
+                float orthographicSize = this.fullSize * ((topLeftScreen.y - bottomRightScreen.y) / ((float) Screen.height));
+                Rect rect = new Rect(topLeftScreen.x / ((float) Screen.width), bottomRightScreen.y / ((float) Screen.height), (bottomRightScreen.x - topLeftScreen.x) / ((float) Screen.width), (topLeftScreen.y - bottomRightScreen.y) / ((float) Screen.height));
                 // Values are written only when they change.
                 if (rect != this.mCam.rect)
                 {
                     this.mCam.rect = rect;
                 }
-                if (this.mCam.orthographicSize != num)
+                if (this.mCam.orthographicSize != orthographicSize)
                 {
-                    this.mCam.orthographicSize = num;
+                    this.mCam.orthographicSize = orthographicSize;
                 }
                 this.mCam.enabled = true;
             }
