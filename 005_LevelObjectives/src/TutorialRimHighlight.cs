@@ -11,13 +11,13 @@ public class TutorialRimHighlight : UnityEngine.MonoBehaviour
    private UnityEngine.Color m_OriginalColour;
    private void Start()
    {
-      UnityEngine.Renderer component = base.GetComponent<UnityEngine.Renderer>();
+      UnityEngine.Renderer targetRenderer = base.GetComponent<UnityEngine.Renderer>();
 
       // A private copy of the material lets colour changes affect only this object, not everything
       // else sharing the material.
-      m_MaterialInstance = UnityEngine.Object.Instantiate<UnityEngine.Material>(component.sharedMaterial);
+      m_MaterialInstance = UnityEngine.Object.Instantiate<UnityEngine.Material>(targetRenderer.sharedMaterial);
 
-      component.material = m_MaterialInstance;
+      targetRenderer.material = m_MaterialInstance;
 
       m_OriginalColour = m_MaterialInstance.color;
    }
@@ -39,12 +39,12 @@ public class TutorialRimHighlight : UnityEngine.MonoBehaviour
          return;
       }
 
-      float num = UnityEngine.Vector3.Distance(base.transform.position, ((UnityEngine.Component)SingletonMonoBehaviour<PlayerController>.Instance.m_MiderelMidPoint).transform.position);
+      float playerDistance = UnityEngine.Vector3.Distance(base.transform.position, ((UnityEngine.Component)SingletonMonoBehaviour<PlayerController>.Instance.m_MiderelMidPoint).transform.position);
 
       // The weight is 0 at or beyond the max distance and 1 at or inside the min distance. With 8
       // and 4, a distance of 6 gives 0.5.
-      float num2 = UnityEngine.Mathf.InverseLerp(m_HighlightMaxDistance, m_HighlightMinDistance, num);
+      float highlightWeight = UnityEngine.Mathf.InverseLerp(m_HighlightMaxDistance, m_HighlightMinDistance, playerDistance);
 
-      m_MaterialInstance.SetColor(jf.axu(375669757), UnityEngine.Color.Lerp(m_OriginalColour, m_HighlightTargetColour, num2));
+      m_MaterialInstance.SetColor(jf.axu(375669757), UnityEngine.Color.Lerp(m_OriginalColour, m_HighlightTargetColour, highlightWeight));
    }
 }
