@@ -7,7 +7,7 @@ internal sealed partial class QuestsClient
     {
         internal void ayh(an.ao response)
         {
-            if (response.Status == dk.dr.VALID)
+            if (response.Status == NativeTypes.AcceptStatus.VALID)
             {
                 callback(QuestAcceptStatus.Success, response.Quest);
             }
@@ -22,7 +22,7 @@ internal sealed partial class QuestsClient
     {
         internal void ayj(an.ap response)
         {
-            if (response.Status == dk.dq.VALID)
+            if (response.Status == NativeTypes.ClaimMilestoneStatus.VALID)
             {
                 callback(QuestClaimMilestoneStatus.Success, response.Quest, response.Milestone);
             }
@@ -37,7 +37,7 @@ internal sealed partial class QuestsClient
     {
         internal void ayl(an.at response)
         {
-            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {
                 callback(ResponseStatus.Success, response.Quest);
             }
@@ -56,7 +56,7 @@ internal sealed partial class QuestsClient
         /// </summary>
         internal void ayn(an.ar response)
         {
-            if (response.Status != dk.dm.VALID)
+            if (response.Status != NativeTypes.UiStatus.VALID)
             {
                 callback(AsQuestUiResult(response.Status), null, null);
             }
@@ -79,7 +79,7 @@ internal sealed partial class QuestsClient
     {
         internal void ayp(an.aq response)
         {
-            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {
                 callback(ResponseStatus.Success, response.Quests);
             }

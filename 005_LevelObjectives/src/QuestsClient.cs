@@ -77,21 +77,21 @@ internal sealed partial class QuestsClient : IQuestsClient
     /// <summary>
     /// Statuses without a case here are logged and reported as InternalError rather than thrown.
     /// </summary>
-    private static QuestUiResult AsQuestUiResult(dk.dm uiStatus)
+    private static QuestUiResult AsQuestUiResult(NativeTypes.UiStatus uiStatus)
     {
         switch (uiStatus)
         {
-            case dk.dm.ERROR_INTERNAL:
+            case NativeTypes.UiStatus.ERROR_INTERNAL:
                 return QuestUiResult.InternalError;
-            case dk.dm.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.UiStatus.ERROR_NOT_AUTHORIZED:
                 return QuestUiResult.NotAuthorized;
-            case dk.dm.ERROR_CANCELED:
+            case NativeTypes.UiStatus.ERROR_CANCELED:
                 return QuestUiResult.UserCanceled;
-            case dk.dm.ERROR_VERSION_UPDATE_REQUIRED:
+            case NativeTypes.UiStatus.ERROR_VERSION_UPDATE_REQUIRED:
                 return QuestUiResult.VersionUpdateRequired;
-            case dk.dm.ERROR_TIMEOUT:
+            case NativeTypes.UiStatus.ERROR_TIMEOUT:
                 return QuestUiResult.Timeout;
-            case dk.dm.ERROR_UI_BUSY:
+            case NativeTypes.UiStatus.ERROR_UI_BUSY:
                 return QuestUiResult.UiBusy;
             default:
                 break;
@@ -137,21 +137,21 @@ internal sealed partial class QuestsClient : IQuestsClient
     /// <summary>
     /// Unknown statuses are logged and become InternalError.
     /// </summary>
-    private static QuestAcceptStatus AsQuestAcceptStatus(dk.dr acceptStatus)
+    private static QuestAcceptStatus AsQuestAcceptStatus(NativeTypes.AcceptStatus acceptStatus)
     {
         switch (acceptStatus)
         {
-            case dk.dr.VALID:
+            case NativeTypes.AcceptStatus.VALID:
                 return QuestAcceptStatus.Success;
-            case dk.dr.ERROR_INTERNAL:
+            case NativeTypes.AcceptStatus.ERROR_INTERNAL:
                 return QuestAcceptStatus.InternalError;
-            case dk.dr.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.AcceptStatus.ERROR_NOT_AUTHORIZED:
                 return QuestAcceptStatus.NotAuthorized;
-            case dk.dr.ERROR_QUEST_NOT_STARTED:
+            case NativeTypes.AcceptStatus.ERROR_QUEST_NOT_STARTED:
                 return QuestAcceptStatus.QuestNotStarted;
-            case dk.dr.ERROR_QUEST_NO_LONGER_AVAILABLE:
+            case NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE:
                 return QuestAcceptStatus.QuestNoLongerAvailable;
-            case dk.dr.ERROR_TIMEOUT:
+            case NativeTypes.AcceptStatus.ERROR_TIMEOUT:
                 return QuestAcceptStatus.Timeout;
             default:
                 break;
@@ -188,21 +188,21 @@ internal sealed partial class QuestsClient : IQuestsClient
     /// <summary>
     /// Unknown statuses are logged and become InternalError.
     /// </summary>
-    private static QuestClaimMilestoneStatus AsQuestClaimMilestoneStatus(dk.dq result)
+    private static QuestClaimMilestoneStatus AsQuestClaimMilestoneStatus(NativeTypes.ClaimMilestoneStatus result)
     {
         switch (result)
         {
-            case dk.dq.VALID:
+            case NativeTypes.ClaimMilestoneStatus.VALID:
                 return QuestClaimMilestoneStatus.Success;
-            case dk.dq.ERROR_INTERNAL:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_INTERNAL:
                 return QuestClaimMilestoneStatus.InternalError;
-            case dk.dq.ERROR_MILESTONE_ALREADY_CLAIMED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_ALREADY_CLAIMED:
                 return QuestClaimMilestoneStatus.MilestoneAlreadyClaimed;
-            case dk.dq.ERROR_MILESTONE_CLAIM_FAILED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED:
                 return QuestClaimMilestoneStatus.MilestoneClaimFailed;
-            case dk.dq.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_NOT_AUTHORIZED:
                 return QuestClaimMilestoneStatus.NotAuthorized;
-            case dk.dq.ERROR_TIMEOUT:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_TIMEOUT:
                 return QuestClaimMilestoneStatus.Timeout;
             default:
                 break;

@@ -8,21 +8,21 @@ public class an
     /// <summary>The answer to a fetch of one quest.</summary>
     public class at
     {
-        public dk.ds Status;
+        public NativeTypes.FetchStatus Status;
         public cd Quest;
     }
 
     /// <summary>The answer to a fetch of the quests in some states.</summary>
     public class aq
     {
-        public dk.ds Status;
+        public NativeTypes.FetchStatus Status;
         public List<IQuest> Quests = new List<IQuest>();
     }
 
     /// <summary>How the quest screen closed, with the quest to accept or the milestone to claim.</summary>
     public class ar
     {
-        public dk.dm Status;
+        public NativeTypes.UiStatus Status;
         public cd Quest;
         public du Milestone;
     }
@@ -30,48 +30,48 @@ public class an
     /// <summary>The answer to accepting a quest.</summary>
     public class ao
     {
-        public dk.dr Status;
+        public NativeTypes.AcceptStatus Status;
         public cd Quest;
     }
 
     /// <summary>The answer to claiming a milestone.</summary>
     public class ap
     {
-        public dk.dq Status;
+        public NativeTypes.ClaimMilestoneStatus Status;
         public cd Quest;
         public du Milestone;
     }
 
     /// <summary>No quest has that id.</summary>
-    public void afx(dk.dl source, string questId, Action<at> callback)
+    public void afx(NativeTypes.DataSource source, string questId, Action<at> callback)
     {
-        callback(new at { Status = dk.ds.ERROR_INTERNAL });
+        callback(new at { Status = NativeTypes.FetchStatus.ERROR_INTERNAL });
     }
 
     /// <summary>No quest is in any state, so the list is empty.</summary>
-    public void afx(dk.dl source, int flags, Action<aq> callback)
+    public void afx(NativeTypes.DataSource source, int flags, Action<aq> callback)
     {
-        callback(new aq { Status = dk.ds.VALID });
+        callback(new aq { Status = NativeTypes.FetchStatus.VALID });
     }
 
     /// <summary>There is nothing to show, so the quest screen closes as if the player closed it.</summary>
     public void afx(Action<ar> callback)
     {
-        callback(new ar { Status = dk.dm.ERROR_CANCELED });
+        callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
     public void afx(cd quest, Action<ar> callback)
     {
-        callback(new ar { Status = dk.dm.ERROR_CANCELED });
+        callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
     public void afx(cd quest, Action<ao> callback)
     {
-        callback(new ao { Status = dk.dr.ERROR_QUEST_NO_LONGER_AVAILABLE });
+        callback(new ao { Status = NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE });
     }
 
     public void afx(du milestone, Action<ap> callback)
     {
-        callback(new ap { Status = dk.dq.ERROR_MILESTONE_CLAIM_FAILED });
+        callback(new ap { Status = NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED });
     }
 }

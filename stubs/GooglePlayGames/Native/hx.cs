@@ -3,26 +3,26 @@ using GooglePlayGames.BasicApi;
 
 public static class hx
 {
-    public static dk.dl avr(DataSource source)
+    public static NativeTypes.DataSource avr(DataSource source)
     {
-        return source == DataSource.ReadNetworkOnly ? dk.dl.NETWORK_ONLY : dk.dl.CACHE_OR_NETWORK;
+        return source == DataSource.ReadNetworkOnly ? NativeTypes.DataSource.NETWORK_ONLY : NativeTypes.DataSource.CACHE_OR_NETWORK;
     }
 
-    public static ResponseStatus avs(dk.ds status)
+    public static ResponseStatus avs(NativeTypes.FetchStatus status)
     {
         switch (status)
         {
-            case dk.ds.VALID:
+            case NativeTypes.FetchStatus.VALID:
                 return ResponseStatus.Success;
-            case dk.ds.VALID_BUT_STALE:
+            case NativeTypes.FetchStatus.VALID_BUT_STALE:
                 return ResponseStatus.SuccessWithStale;
-            case dk.ds.ERROR_LICENSE_CHECK_FAILED:
+            case NativeTypes.FetchStatus.ERROR_LICENSE_CHECK_FAILED:
                 return ResponseStatus.LicenseCheckFailed;
-            case dk.ds.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.FetchStatus.ERROR_NOT_AUTHORIZED:
                 return ResponseStatus.NotAuthorized;
-            case dk.ds.ERROR_VERSION_UPDATE_REQUIRED:
+            case NativeTypes.FetchStatus.ERROR_VERSION_UPDATE_REQUIRED:
                 return ResponseStatus.VersionUpdateRequired;
-            case dk.ds.ERROR_TIMEOUT:
+            case NativeTypes.FetchStatus.ERROR_TIMEOUT:
                 return ResponseStatus.Timeout;
             default:
                 return ResponseStatus.InternalError;

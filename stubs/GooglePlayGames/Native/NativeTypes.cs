@@ -1,15 +1,15 @@
-// Stand-in for Google Play Games' native status types (obfuscated as dk): the codes the native quest calls answer with.
-public static class dk
+// Stand-in for Google Play Games' native status types: the codes the native quest calls answer with.
+public static class NativeTypes
 {
     /// <summary>Where a native fetch reads from.</summary>
-    public enum dl
+    public enum DataSource
     {
         CACHE_OR_NETWORK = 1,
         NETWORK_ONLY = 2
     }
 
     /// <summary>How a native UI call ended.</summary>
-    public enum dm
+    public enum UiStatus
     {
         VALID = 1,
         ERROR_INTERNAL = -2,
@@ -21,7 +21,7 @@ public static class dk
     }
 
     /// <summary>How a native milestone claim ended.</summary>
-    public enum dq
+    public enum ClaimMilestoneStatus
     {
         VALID = 1,
         ERROR_INTERNAL = -2,
@@ -32,7 +32,7 @@ public static class dk
     }
 
     /// <summary>How a native quest acceptance ended.</summary>
-    public enum dr
+    public enum AcceptStatus
     {
         VALID = 1,
         ERROR_INTERNAL = -2,
@@ -43,7 +43,7 @@ public static class dk
     }
 
     /// <summary>How a native fetch ended.</summary>
-    public enum ds
+    public enum FetchStatus
     {
         VALID = 1,
         VALID_BUT_STALE = 2,
