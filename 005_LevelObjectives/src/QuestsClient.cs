@@ -53,7 +53,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     }
 
     /// <summary>
-    /// Only quests of type cd can be shown. Any other quest gets BadInput through the wrapped
+    /// Only quests of type NativeQuest can be shown. Any other quest gets BadInput through the wrapped
     /// callback at once, with no service call.
     /// </summary>
     public void ShowSpecificQuestUI(
@@ -63,7 +63,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(callback);
         callback = db.ana(callback);
-        cd questIntermediate = quest as cd;
+        NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
             Logger.e("Encountered quest which did not originate from the server.");
@@ -113,7 +113,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     }
 
     /// <summary>
-    /// The null checks run before the type check. A quest that is not a cd is reported as BadInput
+    /// The null checks run before the type check. A quest that is not a NativeQuest is reported as BadInput
     /// with a null quest.
     /// </summary>
     public void Accept(IQuest quest, System.Action<QuestAcceptStatus, IQuest> callback)
@@ -123,7 +123,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(context.callback);
         context.callback = db.amz(context.callback);
-        cd questIntermediate = quest as cd;
+        NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
             Logger.e("Encountered quest which did not originate from the server.");
@@ -162,7 +162,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     }
 
     /// <summary>
-    /// A milestone must be a du. Any other milestone gets BadInput and two nulls without reaching
+    /// A milestone must be a NativeQuestMilestone. Any other milestone gets BadInput and two nulls without reaching
     /// the service.
     /// </summary>
     public void ClaimMilestone(
@@ -174,7 +174,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(milestone);
         Misc.CheckNotNull(context.callback);
         context.callback = db.ana(context.callback);
-        du milestoneIntermediate = milestone as du;
+        NativeQuestMilestone milestoneIntermediate = milestone as NativeQuestMilestone;
         if (milestoneIntermediate == null)
         {
             Logger.e("Encountered quest milestone which did not originate from the server.");

@@ -1,9 +1,9 @@
-// Stand-in for Google Play Games' NativeQuest (obfuscated as cd): a quest that came from the game service.
+// Stand-in for Google Play Games' NativeQuest: a quest that came from the game service.
 using GooglePlayGames.BasicApi.Quests;
 
-public class cd : IQuest
+public class NativeQuest : IQuest
 {
-    public cd(string id)
+    public NativeQuest(string id)
     {
         Id = id;
     }

@@ -1,9 +1,9 @@
-// Stand-in for Google Play Games' NativeQuestMilestone (obfuscated as du): a milestone that came from the game service.
+// Stand-in for Google Play Games' NativeQuestMilestone: a milestone that came from the game service.
 using GooglePlayGames.BasicApi.Quests;
 
-public class du : IQuestMilestone
+public class NativeQuestMilestone : IQuestMilestone
 {
-    public du(string id, string questId)
+    public NativeQuestMilestone(string id, string questId)
     {
         Id = id;
         QuestId = questId;

@@ -9,7 +9,7 @@ public class an
     public class at
     {
         public NativeTypes.FetchStatus Status;
-        public cd Quest;
+        public NativeQuest Quest;
     }
 
     /// <summary>The answer to a fetch of the quests in some states.</summary>
@@ -23,23 +23,23 @@ public class an
     public class ar
     {
         public NativeTypes.UiStatus Status;
-        public cd Quest;
-        public du Milestone;
+        public NativeQuest Quest;
+        public NativeQuestMilestone Milestone;
     }
 
     /// <summary>The answer to accepting a quest.</summary>
     public class ao
     {
         public NativeTypes.AcceptStatus Status;
-        public cd Quest;
+        public NativeQuest Quest;
     }
 
     /// <summary>The answer to claiming a milestone.</summary>
     public class ap
     {
         public NativeTypes.ClaimMilestoneStatus Status;
-        public cd Quest;
-        public du Milestone;
+        public NativeQuest Quest;
+        public NativeQuestMilestone Milestone;
     }
 
     /// <summary>No quest has that id.</summary>
@@ -60,17 +60,17 @@ public class an
         callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
-    public void afx(cd quest, Action<ar> callback)
+    public void afx(NativeQuest quest, Action<ar> callback)
     {
         callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
-    public void afx(cd quest, Action<ao> callback)
+    public void afx(NativeQuest quest, Action<ao> callback)
     {
         callback(new ao { Status = NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE });
     }
 
-    public void afx(du milestone, Action<ap> callback)
+    public void afx(NativeQuestMilestone milestone, Action<ap> callback)
     {
         callback(new ap { Status = NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED });
     }
