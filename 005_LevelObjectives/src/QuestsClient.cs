@@ -28,7 +28,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(questId);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         gameServices.afx(hx.avr(source), questId, new System.Action<an.at>(context.ayl));
     }
 
@@ -40,7 +40,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         FetchMatchingContext context = new FetchMatchingContext();
         context.callback = callback;
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         // The flags go to the service as a plain int.
         gameServices.afx(hx.avr(source), (int)flags, new System.Action<an.aq>(context.ayp));
     }
@@ -48,7 +48,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     public void ShowAllQuestsUI(System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
     {
         Misc.CheckNotNull(callback);
-        callback = db.ana(callback);
+        callback = Callbacks.AsOnGameThreadCallback(callback);
         gameServices.afx(AsQuestUiCallback(callback));
     }
 
@@ -62,7 +62,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     {
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(callback);
-        callback = db.ana(callback);
+        callback = Callbacks.AsOnGameThreadCallback(callback);
         NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
@@ -122,7 +122,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
@@ -173,7 +173,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(milestone);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.ana(context.callback);
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         NativeQuestMilestone milestoneIntermediate = milestone as NativeQuestMilestone;
         if (milestoneIntermediate == null)
         {

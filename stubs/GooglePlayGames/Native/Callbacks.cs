@@ -1,9 +1,9 @@
-// Stand-in for Google Play Games' Callbacks (obfuscated as db): wraps a callback to run on the game thread, which is the only thread here.
+// Stand-in for Google Play Games' Callbacks: wraps a callback to run on the game thread, which is the only thread here.
 using System;
 
-public static class db
+public static class Callbacks
 {
-    public static Action<T1, T2> amz<T1, T2>(Action<T1, T2> callback)
+    public static Action<T1, T2> AsOnGameThreadCallback<T1, T2>(Action<T1, T2> callback)
     {
         return (a, b) =>
         {
@@ -14,7 +14,7 @@ public static class db
         };
     }
 
-    public static Action<T1, T2, T3> ana<T1, T2, T3>(Action<T1, T2, T3> callback)
+    public static Action<T1, T2, T3> AsOnGameThreadCallback<T1, T2, T3>(Action<T1, T2, T3> callback)
     {
         return (a, b, c) =>
         {
