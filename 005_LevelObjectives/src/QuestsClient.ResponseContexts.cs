@@ -43,7 +43,7 @@ internal sealed partial class QuestsClient
             }
             else
             {
-                callback(hx.avs(response.Status), null);
+                callback(ConversionUtils.ConvertResponseStatus(response.Status), null);
             }
         }
     }
@@ -85,7 +85,7 @@ internal sealed partial class QuestsClient
             }
             else
             {
-                callback(hx.avs(response.Status), null);
+                callback(ConversionUtils.ConvertResponseStatus(response.Status), null);
             }
         }
     }

@@ -29,7 +29,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(questId);
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
-        gameServices.afx(hx.avr(source), questId, new System.Action<an.at>(context.ayl));
+        gameServices.afx(ConversionUtils.ConvertDataSource(source), questId, new System.Action<an.at>(context.ayl));
     }
 
     public void FetchMatchingState(
@@ -42,7 +42,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         // The flags go to the service as a plain int.
-        gameServices.afx(hx.avr(source), (int)flags, new System.Action<an.aq>(context.ayp));
+        gameServices.afx(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<an.aq>(context.ayp));
     }
 
     public void ShowAllQuestsUI(System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)

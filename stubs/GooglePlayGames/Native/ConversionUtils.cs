@@ -1,14 +1,14 @@
-// Stand-in for Google Play Games' ConversionUtils (obfuscated as hx): between the plugin's public and native codes.
+// Stand-in for Google Play Games' ConversionUtils: between the plugin's public and native codes.
 using GooglePlayGames.BasicApi;
 
-public static class hx
+public static class ConversionUtils
 {
-    public static NativeTypes.DataSource avr(DataSource source)
+    public static NativeTypes.DataSource ConvertDataSource(DataSource source)
     {
         return source == DataSource.ReadNetworkOnly ? NativeTypes.DataSource.NETWORK_ONLY : NativeTypes.DataSource.CACHE_OR_NETWORK;
     }
 
-    public static ResponseStatus avs(NativeTypes.FetchStatus status)
+    public static ResponseStatus ConvertResponseStatus(NativeTypes.FetchStatus status)
     {
         switch (status)
         {
