@@ -5,14 +5,14 @@ using GooglePlayGames.OurUtils;
 
 internal sealed partial class QuestsClient : IQuestsClient
 {
-    private readonly an gameServices;
+    private readonly QuestManager gameServices;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="QuestsClient"/> class.
     /// </summary>
     /// <param name="manager"> The game services instance. </param>
     [System.ObsoleteAttribute("Quests are being removed in 2018.")]
-    internal QuestsClient(an manager)
+    internal QuestsClient(QuestManager manager)
     {
         // A null manager fails here instead of on a later call.
         gameServices = Misc.CheckNotNull(manager);
@@ -29,7 +29,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(questId);
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
-        gameServices.afx(ConversionUtils.ConvertDataSource(source), questId, new System.Action<an.at>(context.ayl));
+        gameServices.Fetch(ConversionUtils.ConvertDataSource(source), questId, new System.Action<QuestManager.FetchResponse>(context.ayl));
     }
 
     public void FetchMatchingState(
@@ -42,14 +42,14 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         // The flags go to the service as a plain int.
-        gameServices.afx(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<an.aq>(context.ayp));
+        gameServices.FetchMatchingState(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<QuestManager.FetchMatchingResponse>(context.ayp));
     }
 
     public void ShowAllQuestsUI(System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
     {
         Misc.CheckNotNull(callback);
         callback = Callbacks.AsOnGameThreadCallback(callback);
-        gameServices.afx(AsQuestUiCallback(callback));
+        gameServices.ShowAllQuestsUI(AsQuestUiCallback(callback));
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(questIntermediate, AsQuestUiCallback(callback));
+        gameServices.ShowSpecificQuestUI(questIntermediate, AsQuestUiCallback(callback));
     }
 
     /// <summary>
@@ -104,12 +104,12 @@ internal sealed partial class QuestsClient : IQuestsClient
     /// <summary>
     /// Each call makes its own context, so concurrent screens never share a callback.
     /// </summary>
-    private static System.Action<an.ar> AsQuestUiCallback(
+    private static System.Action<QuestManager.QuestUiResponse> AsQuestUiCallback(
         System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
     {
         QuestUiContext context = new QuestUiContext();
         context.callback = callback;
-        return new System.Action<an.ar>(context.ayn);
+        return new System.Action<QuestManager.QuestUiResponse>(context.ayn);
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(questIntermediate, new System.Action<an.ao>(context.ayh));
+        gameServices.Accept(questIntermediate, new System.Action<QuestManager.AcceptResponse>(context.ayh));
     }
 
     /// <summary>
@@ -182,7 +182,7 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(milestoneIntermediate, new System.Action<an.ap>(context.ayj));
+        gameServices.ClaimMilestone(milestoneIntermediate, new System.Action<QuestManager.ClaimMilestoneResponse>(context.ayj));
     }
 
     /// <summary>

@@ -1,26 +1,26 @@
-// Stand-in for Google Play Games' QuestManager (obfuscated as an): a game service that defines no quests; each call answers at once.
+// Stand-in for Google Play Games' QuestManager: a game service that defines no quests; each call answers at once.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi.Quests;
 
-public class an
+public class QuestManager
 {
     /// <summary>The answer to a fetch of one quest.</summary>
-    public class at
+    public class FetchResponse
     {
         public NativeTypes.FetchStatus Status;
         public NativeQuest Quest;
     }
 
     /// <summary>The answer to a fetch of the quests in some states.</summary>
-    public class aq
+    public class FetchMatchingResponse
     {
         public NativeTypes.FetchStatus Status;
         public List<IQuest> Quests = new List<IQuest>();
     }
 
     /// <summary>How the quest screen closed, with the quest to accept or the milestone to claim.</summary>
-    public class ar
+    public class QuestUiResponse
     {
         public NativeTypes.UiStatus Status;
         public NativeQuest Quest;
@@ -28,14 +28,14 @@ public class an
     }
 
     /// <summary>The answer to accepting a quest.</summary>
-    public class ao
+    public class AcceptResponse
     {
         public NativeTypes.AcceptStatus Status;
         public NativeQuest Quest;
     }
 
     /// <summary>The answer to claiming a milestone.</summary>
-    public class ap
+    public class ClaimMilestoneResponse
     {
         public NativeTypes.ClaimMilestoneStatus Status;
         public NativeQuest Quest;
@@ -43,35 +43,35 @@ public class an
     }
 
     /// <summary>No quest has that id.</summary>
-    public void afx(NativeTypes.DataSource source, string questId, Action<at> callback)
+    public void Fetch(NativeTypes.DataSource source, string questId, Action<FetchResponse> callback)
     {
-        callback(new at { Status = NativeTypes.FetchStatus.ERROR_INTERNAL });
+        callback(new FetchResponse { Status = NativeTypes.FetchStatus.ERROR_INTERNAL });
     }
 
     /// <summary>No quest is in any state, so the list is empty.</summary>
-    public void afx(NativeTypes.DataSource source, int flags, Action<aq> callback)
+    public void FetchMatchingState(NativeTypes.DataSource source, int flags, Action<FetchMatchingResponse> callback)
     {
-        callback(new aq { Status = NativeTypes.FetchStatus.VALID });
+        callback(new FetchMatchingResponse { Status = NativeTypes.FetchStatus.VALID });
     }
 
     /// <summary>There is nothing to show, so the quest screen closes as if the player closed it.</summary>
-    public void afx(Action<ar> callback)
+    public void ShowAllQuestsUI(Action<QuestUiResponse> callback)
     {
-        callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
+        callback(new QuestUiResponse { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
-    public void afx(NativeQuest quest, Action<ar> callback)
+    public void ShowSpecificQuestUI(NativeQuest quest, Action<QuestUiResponse> callback)
     {
-        callback(new ar { Status = NativeTypes.UiStatus.ERROR_CANCELED });
+        callback(new QuestUiResponse { Status = NativeTypes.UiStatus.ERROR_CANCELED });
     }
 
-    public void afx(NativeQuest quest, Action<ao> callback)
+    public void Accept(NativeQuest quest, Action<AcceptResponse> callback)
     {
-        callback(new ao { Status = NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE });
+        callback(new AcceptResponse { Status = NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE });
     }
 
-    public void afx(NativeQuestMilestone milestone, Action<ap> callback)
+    public void ClaimMilestone(NativeQuestMilestone milestone, Action<ClaimMilestoneResponse> callback)
     {
-        callback(new ap { Status = NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED });
+        callback(new ClaimMilestoneResponse { Status = NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED });
     }
 }
