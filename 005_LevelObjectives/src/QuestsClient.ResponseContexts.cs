@@ -5,7 +5,7 @@ internal sealed partial class QuestsClient
 {
     private sealed partial class AcceptContext
     {
-        internal void ayh(QuestManager.AcceptResponse response)
+        internal void OnAcceptResponse(QuestManager.AcceptResponse response)
         {
             if (response.Status == NativeTypes.AcceptStatus.VALID)
             {
@@ -20,7 +20,7 @@ internal sealed partial class QuestsClient
 
     private sealed partial class ClaimMilestoneContext
     {
-        internal void ayj(QuestManager.ClaimMilestoneResponse response)
+        internal void OnClaimMilestoneResponse(QuestManager.ClaimMilestoneResponse response)
         {
             if (response.Status == NativeTypes.ClaimMilestoneStatus.VALID)
             {
@@ -35,7 +35,7 @@ internal sealed partial class QuestsClient
 
     private sealed partial class FetchContext
     {
-        internal void ayl(QuestManager.FetchResponse response)
+        internal void OnFetchResponse(QuestManager.FetchResponse response)
         {
             if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {
@@ -54,7 +54,7 @@ internal sealed partial class QuestsClient
         /// A successful screen hands back either a quest the player chose to accept or a milestone
         /// to claim.
         /// </summary>
-        internal void ayn(QuestManager.QuestUiResponse response)
+        internal void OnQuestUiResponse(QuestManager.QuestUiResponse response)
         {
             if (response.Status != NativeTypes.UiStatus.VALID)
             {
@@ -77,7 +77,7 @@ internal sealed partial class QuestsClient
 
     private sealed partial class FetchMatchingContext
     {
-        internal void ayp(QuestManager.FetchMatchingResponse response)
+        internal void OnFetchMatchingResponse(QuestManager.FetchMatchingResponse response)
         {
             if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {

@@ -29,7 +29,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(questId);
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
-        gameServices.Fetch(ConversionUtils.ConvertDataSource(source), questId, new System.Action<QuestManager.FetchResponse>(context.ayl));
+        gameServices.Fetch(ConversionUtils.ConvertDataSource(source), questId, new System.Action<QuestManager.FetchResponse>(context.OnFetchResponse));
     }
 
     public void FetchMatchingState(
@@ -42,7 +42,7 @@ internal sealed partial class QuestsClient : IQuestsClient
         Misc.CheckNotNull(context.callback);
         context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         // The flags go to the service as a plain int.
-        gameServices.FetchMatchingState(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<QuestManager.FetchMatchingResponse>(context.ayp));
+        gameServices.FetchMatchingState(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<QuestManager.FetchMatchingResponse>(context.OnFetchMatchingResponse));
     }
 
     public void ShowAllQuestsUI(System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
@@ -109,7 +109,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     {
         QuestUiContext context = new QuestUiContext();
         context.callback = callback;
-        return new System.Action<QuestManager.QuestUiResponse>(context.ayn);
+        return new System.Action<QuestManager.QuestUiResponse>(context.OnQuestUiResponse);
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.Accept(questIntermediate, new System.Action<QuestManager.AcceptResponse>(context.ayh));
+        gameServices.Accept(questIntermediate, new System.Action<QuestManager.AcceptResponse>(context.OnAcceptResponse));
     }
 
     /// <summary>
@@ -182,7 +182,7 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.ClaimMilestone(milestoneIntermediate, new System.Action<QuestManager.ClaimMilestoneResponse>(context.ayj));
+        gameServices.ClaimMilestone(milestoneIntermediate, new System.Action<QuestManager.ClaimMilestoneResponse>(context.OnClaimMilestoneResponse));
     }
 
     /// <summary>
