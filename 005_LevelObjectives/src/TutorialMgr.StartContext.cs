@@ -6,7 +6,7 @@ public partial class TutorialMgr
       /// Called by the tutorial when it ends: entries flagged AutoSaveCompleted are saved as
       /// complete before the caller's callback runs.
       /// </summary>
-      internal void hpe(FFTutorial.Tutorial tutorial)
+      internal void OnTutorialComplete(FFTutorial.Tutorial tutorial)
       {
          if (Entry.AutoSaveCompleted)
          {

@@ -80,8 +80,8 @@ public partial class TutorialMgr : UnityEngine.MonoBehaviour
             return false;
          }
 
-         // The context keeps the entry, callback and owner for the completion callback hpe.
-         context.Entry.Tutorial.Begin(new System.Action<FFTutorial.Tutorial>(context.hpe));
+         // The context keeps the entry, callback and owner for the completion callback OnTutorialComplete.
+         context.Entry.Tutorial.Begin(new System.Action<FFTutorial.Tutorial>(context.OnTutorialComplete));
          return true;
       }
 
