@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A list helper under the name the obfuscator gave it.
+/// A list helper.
 /// </summary>
-public static class c
+public static class ListUtil
 {
 	/// <summary>
 	/// The first item, or the default when the list is empty.
 	/// </summary>
-	public static T adr<T>(List<T> list)
+	public static T FirstOrDefault<T>(List<T> list)
 	{
 		return list.Count > 0 ? list[0] : default(T);
 	}

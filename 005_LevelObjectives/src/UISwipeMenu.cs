@@ -212,7 +212,7 @@ public class UISwipeMenu : MonoBehaviour {
         // Try to find a new `focusedPanel`, by cascading down the list of possible panels.
 
         UISwipeMenuPanel newPanel =
-            targetPanel ?? focusedPanel ?? c.adr<UISwipeMenuPanel>(panels);
+            targetPanel ?? focusedPanel ?? ListUtil.FirstOrDefault<UISwipeMenuPanel>(panels);
         if (!(panels.Contains(newPanel))) {
             newPanel = null;
         }
