@@ -5,9 +5,9 @@ internal sealed partial class QuestsClient
 {
     private sealed partial class AcceptContext
     {
-        internal void ayh(an.ao response)
+        internal void OnAcceptResponse(QuestManager.AcceptResponse response)
         {
-            if (response.Status == dk.dr.VALID)
+            if (response.Status == NativeTypes.AcceptStatus.VALID)
             {
                 callback(QuestAcceptStatus.Success, response.Quest);
             }
@@ -20,9 +20,9 @@ internal sealed partial class QuestsClient
 
     private sealed partial class ClaimMilestoneContext
     {
-        internal void ayj(an.ap response)
+        internal void OnClaimMilestoneResponse(QuestManager.ClaimMilestoneResponse response)
         {
-            if (response.Status == dk.dq.VALID)
+            if (response.Status == NativeTypes.ClaimMilestoneStatus.VALID)
             {
                 callback(QuestClaimMilestoneStatus.Success, response.Quest, response.Milestone);
             }
@@ -35,15 +35,15 @@ internal sealed partial class QuestsClient
 
     private sealed partial class FetchContext
     {
-        internal void ayl(an.at response)
+        internal void OnFetchResponse(QuestManager.FetchResponse response)
         {
-            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {
                 callback(ResponseStatus.Success, response.Quest);
             }
             else
             {
-                callback(hx.avs(response.Status), null);
+                callback(ConversionUtils.ConvertResponseStatus(response.Status), null);
             }
         }
     }
@@ -54,9 +54,9 @@ internal sealed partial class QuestsClient
         /// A successful screen hands back either a quest the player chose to accept or a milestone
         /// to claim.
         /// </summary>
-        internal void ayn(an.ar response)
+        internal void OnQuestUiResponse(QuestManager.QuestUiResponse response)
         {
-            if (response.Status != dk.dm.VALID)
+            if (response.Status != NativeTypes.UiStatus.VALID)
             {
                 callback(AsQuestUiResult(response.Status), null, null);
             }
@@ -77,15 +77,15 @@ internal sealed partial class QuestsClient
 
     private sealed partial class FetchMatchingContext
     {
-        internal void ayp(an.aq response)
+        internal void OnFetchMatchingResponse(QuestManager.FetchMatchingResponse response)
         {
-            if (response.Status == dk.ds.VALID || response.Status == dk.ds.VALID_BUT_STALE)
+            if (response.Status == NativeTypes.FetchStatus.VALID || response.Status == NativeTypes.FetchStatus.VALID_BUT_STALE)
             {
                 callback(ResponseStatus.Success, response.Quests);
             }
             else
             {
-                callback(hx.avs(response.Status), null);
+                callback(ConversionUtils.ConvertResponseStatus(response.Status), null);
             }
         }
     }

@@ -5,14 +5,14 @@ using GooglePlayGames.OurUtils;
 
 internal sealed partial class QuestsClient : IQuestsClient
 {
-    private readonly an gameServices;
+    private readonly QuestManager gameServices;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="QuestsClient"/> class.
     /// </summary>
     /// <param name="manager"> The game services instance. </param>
     [System.ObsoleteAttribute("Quests are being removed in 2018.")]
-    internal QuestsClient(an manager)
+    internal QuestsClient(QuestManager manager)
     {
         // A null manager fails here instead of on a later call.
         gameServices = Misc.CheckNotNull(manager);
@@ -28,8 +28,8 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(questId);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
-        gameServices.afx(hx.avr(source), questId, new System.Action<an.at>(context.ayl));
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
+        gameServices.Fetch(ConversionUtils.ConvertDataSource(source), questId, new System.Action<QuestManager.FetchResponse>(context.OnFetchResponse));
     }
 
     public void FetchMatchingState(
@@ -40,20 +40,20 @@ internal sealed partial class QuestsClient : IQuestsClient
         FetchMatchingContext context = new FetchMatchingContext();
         context.callback = callback;
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
         // The flags go to the service as a plain int.
-        gameServices.afx(hx.avr(source), (int)flags, new System.Action<an.aq>(context.ayp));
+        gameServices.FetchMatchingState(ConversionUtils.ConvertDataSource(source), (int)flags, new System.Action<QuestManager.FetchMatchingResponse>(context.OnFetchMatchingResponse));
     }
 
     public void ShowAllQuestsUI(System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
     {
         Misc.CheckNotNull(callback);
-        callback = db.ana(callback);
-        gameServices.afx(AsQuestUiCallback(callback));
+        callback = Callbacks.AsOnGameThreadCallback(callback);
+        gameServices.ShowAllQuestsUI(AsQuestUiCallback(callback));
     }
 
     /// <summary>
-    /// Only quests of type cd can be shown. Any other quest gets BadInput through the wrapped
+    /// Only quests of type NativeQuest can be shown. Any other quest gets BadInput through the wrapped
     /// callback at once, with no service call.
     /// </summary>
     public void ShowSpecificQuestUI(
@@ -62,8 +62,8 @@ internal sealed partial class QuestsClient : IQuestsClient
     {
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(callback);
-        callback = db.ana(callback);
-        cd questIntermediate = quest as cd;
+        callback = Callbacks.AsOnGameThreadCallback(callback);
+        NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
             Logger.e("Encountered quest which did not originate from the server.");
@@ -71,27 +71,27 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(questIntermediate, AsQuestUiCallback(callback));
+        gameServices.ShowSpecificQuestUI(questIntermediate, AsQuestUiCallback(callback));
     }
 
     /// <summary>
     /// Statuses without a case here are logged and reported as InternalError rather than thrown.
     /// </summary>
-    private static QuestUiResult AsQuestUiResult(dk.dm uiStatus)
+    private static QuestUiResult AsQuestUiResult(NativeTypes.UiStatus uiStatus)
     {
         switch (uiStatus)
         {
-            case dk.dm.ERROR_INTERNAL:
+            case NativeTypes.UiStatus.ERROR_INTERNAL:
                 return QuestUiResult.InternalError;
-            case dk.dm.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.UiStatus.ERROR_NOT_AUTHORIZED:
                 return QuestUiResult.NotAuthorized;
-            case dk.dm.ERROR_CANCELED:
+            case NativeTypes.UiStatus.ERROR_CANCELED:
                 return QuestUiResult.UserCanceled;
-            case dk.dm.ERROR_VERSION_UPDATE_REQUIRED:
+            case NativeTypes.UiStatus.ERROR_VERSION_UPDATE_REQUIRED:
                 return QuestUiResult.VersionUpdateRequired;
-            case dk.dm.ERROR_TIMEOUT:
+            case NativeTypes.UiStatus.ERROR_TIMEOUT:
                 return QuestUiResult.Timeout;
-            case dk.dm.ERROR_UI_BUSY:
+            case NativeTypes.UiStatus.ERROR_UI_BUSY:
                 return QuestUiResult.UiBusy;
             default:
                 break;
@@ -104,16 +104,16 @@ internal sealed partial class QuestsClient : IQuestsClient
     /// <summary>
     /// Each call makes its own context, so concurrent screens never share a callback.
     /// </summary>
-    private static System.Action<an.ar> AsQuestUiCallback(
+    private static System.Action<QuestManager.QuestUiResponse> AsQuestUiCallback(
         System.Action<QuestUiResult, IQuest, IQuestMilestone> callback)
     {
         QuestUiContext context = new QuestUiContext();
         context.callback = callback;
-        return new System.Action<an.ar>(context.ayn);
+        return new System.Action<QuestManager.QuestUiResponse>(context.OnQuestUiResponse);
     }
 
     /// <summary>
-    /// The null checks run before the type check. A quest that is not a cd is reported as BadInput
+    /// The null checks run before the type check. A quest that is not a NativeQuest is reported as BadInput
     /// with a null quest.
     /// </summary>
     public void Accept(IQuest quest, System.Action<QuestAcceptStatus, IQuest> callback)
@@ -122,8 +122,8 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(quest);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.amz(context.callback);
-        cd questIntermediate = quest as cd;
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
+        NativeQuest questIntermediate = quest as NativeQuest;
         if (questIntermediate == null)
         {
             Logger.e("Encountered quest which did not originate from the server.");
@@ -131,27 +131,27 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(questIntermediate, new System.Action<an.ao>(context.ayh));
+        gameServices.Accept(questIntermediate, new System.Action<QuestManager.AcceptResponse>(context.OnAcceptResponse));
     }
 
     /// <summary>
     /// Unknown statuses are logged and become InternalError.
     /// </summary>
-    private static QuestAcceptStatus AsQuestAcceptStatus(dk.dr acceptStatus)
+    private static QuestAcceptStatus AsQuestAcceptStatus(NativeTypes.AcceptStatus acceptStatus)
     {
         switch (acceptStatus)
         {
-            case dk.dr.VALID:
+            case NativeTypes.AcceptStatus.VALID:
                 return QuestAcceptStatus.Success;
-            case dk.dr.ERROR_INTERNAL:
+            case NativeTypes.AcceptStatus.ERROR_INTERNAL:
                 return QuestAcceptStatus.InternalError;
-            case dk.dr.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.AcceptStatus.ERROR_NOT_AUTHORIZED:
                 return QuestAcceptStatus.NotAuthorized;
-            case dk.dr.ERROR_QUEST_NOT_STARTED:
+            case NativeTypes.AcceptStatus.ERROR_QUEST_NOT_STARTED:
                 return QuestAcceptStatus.QuestNotStarted;
-            case dk.dr.ERROR_QUEST_NO_LONGER_AVAILABLE:
+            case NativeTypes.AcceptStatus.ERROR_QUEST_NO_LONGER_AVAILABLE:
                 return QuestAcceptStatus.QuestNoLongerAvailable;
-            case dk.dr.ERROR_TIMEOUT:
+            case NativeTypes.AcceptStatus.ERROR_TIMEOUT:
                 return QuestAcceptStatus.Timeout;
             default:
                 break;
@@ -162,7 +162,7 @@ internal sealed partial class QuestsClient : IQuestsClient
     }
 
     /// <summary>
-    /// A milestone must be a du. Any other milestone gets BadInput and two nulls without reaching
+    /// A milestone must be a NativeQuestMilestone. Any other milestone gets BadInput and two nulls without reaching
     /// the service.
     /// </summary>
     public void ClaimMilestone(
@@ -173,8 +173,8 @@ internal sealed partial class QuestsClient : IQuestsClient
         context.callback = callback;
         Misc.CheckNotNull(milestone);
         Misc.CheckNotNull(context.callback);
-        context.callback = db.ana(context.callback);
-        du milestoneIntermediate = milestone as du;
+        context.callback = Callbacks.AsOnGameThreadCallback(context.callback);
+        NativeQuestMilestone milestoneIntermediate = milestone as NativeQuestMilestone;
         if (milestoneIntermediate == null)
         {
             Logger.e("Encountered quest milestone which did not originate from the server.");
@@ -182,27 +182,27 @@ internal sealed partial class QuestsClient : IQuestsClient
             return;
         }
 
-        gameServices.afx(milestoneIntermediate, new System.Action<an.ap>(context.ayj));
+        gameServices.ClaimMilestone(milestoneIntermediate, new System.Action<QuestManager.ClaimMilestoneResponse>(context.OnClaimMilestoneResponse));
     }
 
     /// <summary>
     /// Unknown statuses are logged and become InternalError.
     /// </summary>
-    private static QuestClaimMilestoneStatus AsQuestClaimMilestoneStatus(dk.dq result)
+    private static QuestClaimMilestoneStatus AsQuestClaimMilestoneStatus(NativeTypes.ClaimMilestoneStatus result)
     {
         switch (result)
         {
-            case dk.dq.VALID:
+            case NativeTypes.ClaimMilestoneStatus.VALID:
                 return QuestClaimMilestoneStatus.Success;
-            case dk.dq.ERROR_INTERNAL:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_INTERNAL:
                 return QuestClaimMilestoneStatus.InternalError;
-            case dk.dq.ERROR_MILESTONE_ALREADY_CLAIMED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_ALREADY_CLAIMED:
                 return QuestClaimMilestoneStatus.MilestoneAlreadyClaimed;
-            case dk.dq.ERROR_MILESTONE_CLAIM_FAILED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_MILESTONE_CLAIM_FAILED:
                 return QuestClaimMilestoneStatus.MilestoneClaimFailed;
-            case dk.dq.ERROR_NOT_AUTHORIZED:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_NOT_AUTHORIZED:
                 return QuestClaimMilestoneStatus.NotAuthorized;
-            case dk.dq.ERROR_TIMEOUT:
+            case NativeTypes.ClaimMilestoneStatus.ERROR_TIMEOUT:
                 return QuestClaimMilestoneStatus.Timeout;
             default:
                 break;
