@@ -155,6 +155,7 @@ namespace UnityEngine
             s_Loading = false;
             Exceptions.Clear();
             Time.Reset();
+            Random.InitState(0);
             if (OnReset != null)
             {
                 OnReset();
