@@ -61,10 +61,7 @@ namespace LevelObjectives {
 		public override IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()
 		{
 			List<LevelObjectiveDefinition.IntroCameraInfo> introCameras = new List<LevelObjectiveDefinition.IntroCameraInfo>();
-			if (m_introCamerasList.Count > 0)
-			{
-				introCameras.Add(SelectIntroCameraInfo());
-			}
+			introCameras.Add(SelectIntroCameraInfo());
 			return introCameras;
 		}
 

@@ -58,10 +58,7 @@ namespace LevelObjectives {
 		public override IList<LevelObjectiveDefinition.IntroCameraInfo> GetIntroCameras()
 		{
 			List<LevelObjectiveDefinition.IntroCameraInfo> list = new List<LevelObjectiveDefinition.IntroCameraInfo>();
-			if (m_introCamerasList.Count > 0)
-			{
-				list.Add(SelectIntroCameraInfo());
-			}
+			list.Add(SelectIntroCameraInfo());
 			return list;
 		}
 
