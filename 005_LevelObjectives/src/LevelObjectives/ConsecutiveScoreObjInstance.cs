@@ -95,12 +95,11 @@ namespace LevelObjectives {
 			int i = 0;
 			bool stageReached = false;
 			bool lastStageReached = false;
-			int index = SelectValidObjectiveIndex(PlayerXPLevelAtStart);
 			long newTotal = total + toAdd;
 			// Starts at the current stage, and can pass several stages in one score change.
 			for (i = targetCurrentLevel; i < Definition.TargetScores.GetLength(0); i++)
 			{
-				index = Math.Min(PlayerXPLevelAtStart, Definition.TargetScores[i].Stage.Length - 1);
+				int index = Math.Min(PlayerXPLevelAtStart, Definition.TargetScores[i].Stage.Length - 1);
 				if (newTotal >= Definition.TargetScores[i].Stage[index])
 				{
 					// Reaching the final stage marks completion without moving past the last
