@@ -258,14 +258,15 @@ public class PickupManager : BrivaRo.PickupManager.FFPickupManager
 	{
 		// The player is told first, then listeners; TypeToPickup throws if the type was never
 		// mapped.
-		SingletonMonoBehaviour<PlayerController>.Instance.CollectPickup( TypeToPickup(pickup.GetPickupType()), activate );
+		ePickups pickupType = TypeToPickup(pickup.GetPickupType());
+		SingletonMonoBehaviour<PlayerController>.Instance.CollectPickup( pickupType, activate );
 
 		if( _pickupEvent != null )
-			_pickupEvent(TypeToPickup(pickup.GetPickupType()), activate);
+			_pickupEvent(pickupType, activate);
 
-		PickupStateChanged typedEvent = _pickupEvents[(int)TypeToPickup(pickup.GetPickupType())];
+		PickupStateChanged typedEvent = _pickupEvents[(int)pickupType];
 		if( typedEvent != null )
-			typedEvent(TypeToPickup(pickup.GetPickupType()), activate);
+			typedEvent(pickupType, activate);
 
 	}
 
