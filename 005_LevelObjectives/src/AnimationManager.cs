@@ -632,8 +632,7 @@ public class AnimationManager : MonoBehaviour {
 					}
 				}
 
-				// PlayAnimationFromGroup always returns false, so this out-clip branch is never
-				// reached.
+				// A non-looping clip that was queued is followed by its group's out clip.
 				if( animFound && m_Animation[ mAnimationKey ].wrapMode == WrapMode.Once )
 				{
 					outAnimKey = mAnimationKey + "_out";
@@ -729,6 +728,7 @@ public class AnimationManager : MonoBehaviour {
 		if (animItem != null)
 		{
 			animationQueue.AddItemToQueue( animItem, type );
+			return true;
 		}
 
 		return false;
