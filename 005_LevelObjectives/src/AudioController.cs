@@ -90,7 +90,8 @@ public class AudioController : SingletonMonoBehaviour<AudioController> {
 	{
 		bool isSFXOn = this.sfxEnabled;
 		
-		// AudioListener.volume is global, so this mutes every source, music included.
+		// AudioListener.volume is global; the music player's source ignores it, so music keeps to
+		// its own setting.
 		AudioListener.volume = isSFXOn ? 1:0;
 	}
 	

@@ -94,6 +94,7 @@ public class FFMusicPlayer : MonoBehaviour
 	public virtual				void Awake()
 	{
 		audioSource = gameObject.AddComponent<AudioSource>();
+		audioSource.ignoreListenerVolume = true;
 	}
 
 	public virtual				void Update()

@@ -118,6 +118,9 @@ namespace Game.Tests
             AudioController.Instance.musicEnabled = true;
             AudioController.Instance.sfxEnabled = false;
             Assert.Equal(0f, AudioListener.volume);
+            // Sound effects off leave the music heard: its source ignores the listener's volume.
+            Engine.Run(1f);
+            Assert.True(music.isPlaying && music.ignoreListenerVolume);
             AudioController.Instance.sfxEnabled = true;
             Assert.Equal(1f, AudioListener.volume);
         }
