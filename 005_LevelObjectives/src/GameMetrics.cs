@@ -421,12 +421,12 @@ public partial class GameMetrics : SingletonMonoBehaviour<GameMetrics> {
         User.Instance.SetSetting(UserSettingID.Runcount_Current, 0);
     }
 
-    void OnSparksSpent(int kudos) {
-        User.Instance.IncrementSetting(UserSettingID.KudosSpender_KudosSpent, kudos);
+    void OnSparksSpent(int sparks) {
+        User.Instance.IncrementSetting(UserSettingID.SparkSpender_SparksSpent, sparks);
     }
 
-    void OnKudosSpent(int sparks) {
-        User.Instance.IncrementSetting(UserSettingID.SparkSpender_SparksSpent, sparks);
+    void OnKudosSpent(int kudos) {
+        User.Instance.IncrementSetting(UserSettingID.KudosSpender_KudosSpent, kudos);
     }
 
     void OnTrophyCollection(GameLeaderboards.LeaderboardController.ILeaderboardMeta meta) {
