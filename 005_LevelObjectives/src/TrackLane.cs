@@ -176,7 +176,8 @@ public class TrackLane
 		
 		if (cachedSqrDist < nextCachedSqrDist) return cached;
 
-		// The result goes above 1 to show the point is on the next lane.
-		return 1 + nextCached;
+		// The result goes above 1 to show the point is on the next lane, by its TF past that
+		// lane's start TF.
+		return 1 + nextCached - nextLaneStartingPosition;
 	}
 }
