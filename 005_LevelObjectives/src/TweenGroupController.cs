@@ -413,8 +413,8 @@ public class TweenGroupController : MonoBehaviour
 		}
 		for (int j = 0; j < this.GroupsToBeRemoved.Count; j++)
 		{
-			this.GroupHasFinishedPlaying(this.GroupsToBeRemoved[j]);
 			this.ActiveGroups.Remove(this.GroupsToBeRemoved[j]);
+			this.GroupHasFinishedPlaying(this.GroupsToBeRemoved[j]);
 		}
 		this.GroupsToBeRemoved.Clear();
 	}
