@@ -74,9 +74,9 @@ public class TweenProgress : UITweener
     /// Tween the value.
     /// </summary>
 
-    static public TweenFill Begin(GameObject go, float duration, float value)
+    static public TweenProgress Begin(GameObject go, float duration, float value)
     {
-        TweenFill comp = UITweener.Begin<TweenFill>(go, duration);
+        TweenProgress comp = UITweener.Begin<TweenProgress>(go, duration);
         comp.from = comp.value;
         comp.to = value;
 
