@@ -334,7 +334,7 @@ public class LayerDevelopmentHelper : MonoBehaviour
 
 	/// <summary>
 	/// Snaps each X offset key within keyValueRange of a lane value (0, ±1.5, ±3) onto it; keys
-	/// near no lane keep value 0 in the new array.
+	/// near no lane keep their value.
 	/// </summary>
 	public void CleanCoinPaths()
 	{
@@ -385,6 +385,7 @@ public class LayerDevelopmentHelper : MonoBehaviour
 						else
 						{
 							Debug.Log("Ignored Key value @ " + pickupData.splineOffsetCurveX.keys[csr7].time + " has a corrected value of " + pickupData.splineOffsetCurveX.keys[csr7].value);
+							frames[csr7].value = pickupData.splineOffsetCurveX.keys[csr7].value;
 						}
 						// Time is copied and finite tangents are negated; infinite tangents keep
 						// their sign so stepped keys stay stepped.
