@@ -5,8 +5,8 @@ using SelnoRelClient.Store.Core;
 public static class StoreItemExtensions
 {
     /// <summary>
-    /// Keyed by sprite name, not item name. It remaps icons whose asset names differ from the
-    /// derived ones, and several items share one upgrade icon.
+    /// Keyed by item name. It remaps icons whose asset names differ from the derived ones, and
+    /// several items share one upgrade icon.
     /// </summary>
     private static Dictionary<string, string> _storeItemToSpriteMap = new Dictionary<string, string>()
     {
@@ -236,9 +236,9 @@ public static class StoreItemExtensions
         }
 
         // Applied last, so the remap overrides every name derived above.
-        if (_storeItemToSpriteMap.ContainsKey(spriteName))
+        if (_storeItemToSpriteMap.ContainsKey(item.Name))
         {
-            spriteName = _storeItemToSpriteMap[spriteName];
+            spriteName = _storeItemToSpriteMap[item.Name];
         }
 
         return spriteName;
