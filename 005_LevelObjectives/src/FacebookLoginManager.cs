@@ -323,8 +323,8 @@ public class FacebookLoginManager : MonoBehaviour
 
         var connectFacebookResponse = request.selnorelResponse as SelnoRelClient.Facebook.SignIn.ConnectFacebookResponse;
 
-        // A missing response or one of the wrong type is ignored without notice: no settings are
-        // written and no event is raised.
+        // A missing response or one of the wrong type is a failed login: nothing is stored, the
+        // wait screen goes and the listeners get the request with its error.
         if (request.selnorelResponse != null && connectFacebookResponse != null)
         {
             //Store facebook user ID to local settings
@@ -350,6 +350,15 @@ public class FacebookLoginManager : MonoBehaviour
 
             });
 
+            UISingletonScreen<WaitScreen>.Instance.HideMenu();
+            if (FacebookLoginComplete != null)
+            {
+                FacebookLoginComplete(request);
+            }
+        }
+        else
+        {
+            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
             UISingletonScreen<WaitScreen>.Instance.HideMenu();
             if (FacebookLoginComplete != null)
             {

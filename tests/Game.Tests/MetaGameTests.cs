@@ -400,6 +400,26 @@ namespace Game.Tests
             {
                 SceneBuilder scene = Boot();
                 FacebookLoginManager fb = FacebookLoginManager.Singleton;
+                // A sign-in the server refuses (in maintenance) takes the wait screen down and hands the failed request on.
+                SelnoRelClient.Facebook.SignIn.ConnectFacebook failed = null;
+                FacebookLoginManager.FacebookLoginCompleteHandler onFailed = r => failed = r;
+                fb.FacebookLoginComplete += onFailed;
+                Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", "active");
+                try
+                {
+                    fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                    Engine.Run(0.5f);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", null);
+                }
+                fb.FacebookLoginComplete -= onFailed;
+                Assert.NotNull(failed);
+                Assert.NotNull(failed.selnorelError);
+                Assert.False(fb.IsLoggedIn());
+                Assert.DoesNotContain("WaitScreen", scene.DescribeScreen());
+
                 bool complete = false;
                 fb.FacebookLoginComplete += r => complete = true;
                 fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
