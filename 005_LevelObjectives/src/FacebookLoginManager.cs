@@ -274,11 +274,18 @@ public class FacebookLoginManager : MonoBehaviour
         {
             UISingletonScreen<WaitScreen>.Instance.HideMenu();
 
+            if (request.disconnected)
+            {
+                facebookConnectedUserId = null;
+                facebookConnectedAuthToken = null;
+                SingletonMonoBehaviour<User>.Instance.SetSetting(M.E("FacebookUserId"), Consts.USER_SETTING_DEFAULT_VALUE);
+            }
+
             facebookDisconnectedCallback(request.disconnected);
         };
 
         // The SDK logs out right after the send, without waiting for the backend reply. Local ids
-        // and stored settings are left as they are.
+        // and the stored id are cleared once the backend reports the account disconnected.
         selnorelter.Send(request);
 
         FB.LogOut();

@@ -445,6 +445,8 @@ namespace Game.Tests
                 fb.DisconnectFacebook(SingletonMonoBehaviour<GameController>.Instance.selnoRelter, d => disconnected = d);
                 Engine.Run(2f);
                 Assert.True(disconnected);
+                Assert.False(fb.IsLoggedIn());
+                Assert.False(fb.HasFacebookAccount());
                 Assert.Empty(Engine.Exceptions);
                 PlayerPrefs.Save();
 
