@@ -141,15 +141,15 @@ public class FacebookLoginManager : MonoBehaviour
         UISingletonScreen<WaitScreen>.Instance.SetCancelButtonsActive(true);
         UISingletonScreen<WaitScreen>.Instance.ShowMenu();
 
-        // The delegate is built once and reused, so the -= calls in the cancel and error paths
-        // remove the same handler that += added.
+        // The delegate is built once and reused, so the -= calls in the success, cancel and error
+        // paths remove the same handler that += added.
         if (waitScreenBackButtonDelegate == null)
         {
             waitScreenBackButtonDelegate = new WaitScreen.WaitBackButtonPressedDelegate( WaitScreenBackButtonPressed );
         }
 
-        // Each Login adds the handler again. It is removed only on error, cancel or back press, so
-        // a successful login leaves it attached.
+        // Each Login adds the handler again. It is removed when the login succeeds, fails, is
+        // cancelled or the back button is pressed.
         UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed += waitScreenBackButtonDelegate;
 
         currentSelnorelter = selnorelter;
@@ -357,6 +357,7 @@ public class FacebookLoginManager : MonoBehaviour
 
             });
 
+            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
             UISingletonScreen<WaitScreen>.Instance.HideMenu();
             if (FacebookLoginComplete != null)
             {

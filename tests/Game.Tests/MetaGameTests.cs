@@ -429,6 +429,24 @@ namespace Game.Tests
                 Assert.DoesNotContain("WaitScreen", scene.DescribeScreen());
                 string name;
                 Assert.True(Player.GetSetting(M.E("FacebookUsername"), out name));
+                // The signed-in login leaves the wait screen's back button: a later sign-in, made offline and
+                // cancelled with the back button, is cancelled once.
+                int cancels = 0;
+                fb.FacebookLoginCancelled += () => cancels++;
+                Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", "1");
+                try
+                {
+                    fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                    Engine.Run(1f);
+                    Assert.Contains("WaitScreen", scene.DescribeScreen());
+                    new Commands(scene, System.IO.TextWriter.Null).Run("key Escape");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", null);
+                }
+                Engine.Run(2f);
+                Assert.Equal(1, cancels);
                 PlayerPrefs.Save();
 
                 scene = Boot();
