@@ -141,15 +141,15 @@ public class FacebookLoginManager : MonoBehaviour
         UISingletonScreen<WaitScreen>.Instance.SetCancelButtonsActive(true);
         UISingletonScreen<WaitScreen>.Instance.ShowMenu();
 
-        // The delegate is built once and reused, so the -= calls in the cancel and error paths
-        // remove the same handler that += added.
+        // The delegate is built once and reused, so the -= calls in the success, cancel and error
+        // paths remove the same handler that += added.
         if (waitScreenBackButtonDelegate == null)
         {
             waitScreenBackButtonDelegate = new WaitScreen.WaitBackButtonPressedDelegate( WaitScreenBackButtonPressed );
         }
 
-        // Each Login adds the handler again. It is removed only on error, cancel or back press, so
-        // a successful login leaves it attached.
+        // Each Login adds the handler again. It is removed when the login succeeds, fails, is
+        // cancelled or the back button is pressed.
         UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed += waitScreenBackButtonDelegate;
 
         currentSelnorelter = selnorelter;
@@ -274,11 +274,18 @@ public class FacebookLoginManager : MonoBehaviour
         {
             UISingletonScreen<WaitScreen>.Instance.HideMenu();
 
+            if (request.disconnected)
+            {
+                facebookConnectedUserId = null;
+                facebookConnectedAuthToken = null;
+                SingletonMonoBehaviour<User>.Instance.SetSetting(M.E("FacebookUserId"), Consts.USER_SETTING_DEFAULT_VALUE);
+            }
+
             facebookDisconnectedCallback(request.disconnected);
         };
 
         // The SDK logs out right after the send, without waiting for the backend reply. Local ids
-        // and stored settings are left as they are.
+        // and the stored id are cleared once the backend reports the account disconnected.
         selnorelter.Send(request);
 
         FB.LogOut();
@@ -323,8 +330,8 @@ public class FacebookLoginManager : MonoBehaviour
 
         var connectFacebookResponse = request.selnorelResponse as SelnoRelClient.Facebook.SignIn.ConnectFacebookResponse;
 
-        // A missing response or one of the wrong type is ignored without notice: no settings are
-        // written and no event is raised.
+        // A missing response or one of the wrong type is a failed login: nothing is stored, the
+        // wait screen goes and the listeners get the request with its error.
         if (request.selnorelResponse != null && connectFacebookResponse != null)
         {
             //Store facebook user ID to local settings
@@ -350,6 +357,16 @@ public class FacebookLoginManager : MonoBehaviour
 
             });
 
+            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
+            UISingletonScreen<WaitScreen>.Instance.HideMenu();
+            if (FacebookLoginComplete != null)
+            {
+                FacebookLoginComplete(request);
+            }
+        }
+        else
+        {
+            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
             UISingletonScreen<WaitScreen>.Instance.HideMenu();
             if (FacebookLoginComplete != null)
             {

@@ -400,6 +400,26 @@ namespace Game.Tests
             {
                 SceneBuilder scene = Boot();
                 FacebookLoginManager fb = FacebookLoginManager.Singleton;
+                // A sign-in the server refuses (in maintenance) takes the wait screen down and hands the failed request on.
+                SelnoRelClient.Facebook.SignIn.ConnectFacebook failed = null;
+                FacebookLoginManager.FacebookLoginCompleteHandler onFailed = r => failed = r;
+                fb.FacebookLoginComplete += onFailed;
+                Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", "active");
+                try
+                {
+                    fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                    Engine.Run(0.5f);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SELNOREL_MAINTENANCE", null);
+                }
+                fb.FacebookLoginComplete -= onFailed;
+                Assert.NotNull(failed);
+                Assert.NotNull(failed.selnorelError);
+                Assert.False(fb.IsLoggedIn());
+                Assert.DoesNotContain("WaitScreen", scene.DescribeScreen());
+
                 bool complete = false;
                 fb.FacebookLoginComplete += r => complete = true;
                 fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
@@ -409,6 +429,24 @@ namespace Game.Tests
                 Assert.DoesNotContain("WaitScreen", scene.DescribeScreen());
                 string name;
                 Assert.True(Player.GetSetting(M.E("FacebookUsername"), out name));
+                // The signed-in login leaves the wait screen's back button: a later sign-in, made offline and
+                // cancelled with the back button, is cancelled once.
+                int cancels = 0;
+                fb.FacebookLoginCancelled += () => cancels++;
+                Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", "1");
+                try
+                {
+                    fb.Login(SingletonMonoBehaviour<GameController>.Instance.selnoRelter);
+                    Engine.Run(1f);
+                    Assert.Contains("WaitScreen", scene.DescribeScreen());
+                    new Commands(scene, System.IO.TextWriter.Null).Run("key Escape");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SELNOREL_OFFLINE", null);
+                }
+                Engine.Run(2f);
+                Assert.Equal(1, cancels);
                 PlayerPrefs.Save();
 
                 scene = Boot();
@@ -425,6 +463,8 @@ namespace Game.Tests
                 fb.DisconnectFacebook(SingletonMonoBehaviour<GameController>.Instance.selnoRelter, d => disconnected = d);
                 Engine.Run(2f);
                 Assert.True(disconnected);
+                Assert.False(fb.IsLoggedIn());
+                Assert.False(fb.HasFacebookAccount());
                 Assert.Empty(Engine.Exceptions);
                 PlayerPrefs.Save();
 
