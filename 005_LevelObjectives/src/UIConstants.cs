@@ -9,4 +9,9 @@ public static class UIConstants
 	/// Atlas sprite of the Sparks currency icon.
 	/// </summary>
 	public const string kSprite_CurrencySparkIcon = "Sprite_CurrencySparkIcon";
+
+	/// <summary>
+	/// Atlas sprite of the Kudos currency icon.
+	/// </summary>
+	public const string kSprite_CurrencyKudosIcon = "Sprite_CurrencyKudosIcon";
 }

@@ -172,7 +172,7 @@ public class UICostDisplay : MonoBehaviour, ValidationUtility.IValidatable
             {
                 if (CostSprite != null)
                 {
-                    SingletonMonoBehaviour<UI>.Instance.SetSprite(CostSprite, UIConstants.kSprite_CurrencySparkIcon);
+                    SingletonMonoBehaviour<UI>.Instance.SetSprite(CostSprite, UIConstants.kSprite_CurrencyKudosIcon);
                 }
 
                 m_CurrencyName = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Kudos);
