@@ -504,6 +504,7 @@ public partial class UICompetitionTable : MonoBehaviour
                     animatedBanner.AnimationFinished += OnAnimationFinished;
 
                     m_WaitingNotification = false;
+                    m_BonusCards.Clear();
 
                     break;
                 }

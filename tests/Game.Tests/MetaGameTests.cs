@@ -334,6 +334,12 @@ namespace Game.Tests
                 Boot();
                 Assert.Equal(CompetitionState.Competing, CompetitionController.Instance.CurrentCompetition.State);
             });
+
+            // A fresh player's run that also completes the bonus objective shows its banner once: the table pops no state it didn't push.
+            SceneBuilder fresh = Boot();
+            RunToResults(fresh, 12000f);
+            Assert.Contains("label ObjectiveLabel: Score 10000 points", fresh.DescribeScreen());
+            Assert.DoesNotContain(Engine.Exceptions, e => e is InvalidOperationException);
         }
 
         [Fact]
