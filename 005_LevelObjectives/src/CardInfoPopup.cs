@@ -174,6 +174,8 @@ public class CardInfoPopup : UISingletonScreen<CardInfoPopup>
             else
             {
                 m_NoUpgradeLabel.text = "$.Progress.Card.UpgradeNotPending";
+                m_ProgressLabel.gameObject.SetActive(true);
+                m_ProgressTitle.gameObject.SetActive(true);
             }
         }
     }

@@ -92,6 +92,16 @@ namespace Game.Tests
                 Assert.Equal(1, xp.XPLevel);
                 Assert.StartsWith("clicked", scene.Click("CardInfoCloseButton"));
 
+                // A maxed card's popup hides the progress; the popup then shown for Ollie, with no upgrade pending, shows it again.
+                TrickCardDefinition mute = Cards.GetAllTrickCards().First(c => c.name == "Trick_Mute");
+                Assert.True(Cards.TrySetCardInventoryUpgradeLevel(mute, Cards.GetMaxUpgradeLevel(mute)));
+                OpenCardInfo(scene, mute);
+                Assert.DoesNotContain("CardInfoPopupProgressLabel", scene.DescribeScreen());
+                Assert.StartsWith("clicked", scene.Click("CardInfoCloseButton"));
+                OpenCardInfo(scene, ollie);
+                Assert.Contains("label CardInfoPopupProgressLabel: 0 / 4", scene.DescribeScreen());
+                Assert.StartsWith("clicked", scene.Click("CardInfoCloseButton"));
+
                 // The uncommon Kickflip's 15 XP reach level 2; the popup closed by two taps shows the level-up with 5 XP carried over.
                 OpenCardInfo(scene, kickflip);
                 Assert.StartsWith("clicked", scene.Click("UpgradeButton"));
