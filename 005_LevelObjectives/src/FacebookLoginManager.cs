@@ -356,22 +356,13 @@ public class FacebookLoginManager : MonoBehaviour
             {
 
             });
-
-            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
-            UISingletonScreen<WaitScreen>.Instance.HideMenu();
-            if (FacebookLoginComplete != null)
-            {
-                FacebookLoginComplete(request);
-            }
         }
-        else
+
+        UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
+        UISingletonScreen<WaitScreen>.Instance.HideMenu();
+        if (FacebookLoginComplete != null)
         {
-            UISingletonScreen<WaitScreen>.Instance.OnCancelButtonPressed -= waitScreenBackButtonDelegate;
-            UISingletonScreen<WaitScreen>.Instance.HideMenu();
-            if (FacebookLoginComplete != null)
-            {
-                FacebookLoginComplete(request);
-            }
+            FacebookLoginComplete(request);
         }
     }
 
